@@ -1,0 +1,115 @@
+// Stand-in for Microsoft.Office.Core (the shared Office library): custom XML parts, document properties, ribbon UI.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+
+namespace Microsoft.Office.Core
+{
+    public enum RibbonControlSize { RibbonControlSizeRegular = 0, RibbonControlSizeLarge = 1 }
+
+    public enum MsoDocProperties { msoPropertyTypeNumber = 1, msoPropertyTypeBoolean = 2, msoPropertyTypeDate = 3, msoPropertyTypeString = 4, msoPropertyTypeFloat = 5 }
+
+    public partial interface IRibbonUI
+    {
+        void ActivateTab(string ControlID);
+        string ActiveTab { get; }
+    }
+
+    /// <summary>The ribbon UI handle: it records the tab last activated.</summary>
+    public partial class RibbonUI : IRibbonUI
+    {
+        public string ActiveTab { get; private set; }
+        public void ActivateTab(string ControlID) { ActiveTab = ControlID; }
+    }
+
+    /// <summary>A document's custom XML parts; the document saves their XML.</summary>
+    public partial class CustomXMLParts : IEnumerable<CustomXMLPart>
+    {
+        internal readonly List<CustomXMLPart> parts = new List<CustomXMLPart>();
+
+        public int Count => parts.Count;
+        public CustomXMLPart this[object Index] => parts[Convert.ToInt32(Index) - 1];
+
+        public CustomXMLPart Add(string XML = "", object SchemaCollection = null)
+        {
+            var part = new CustomXMLPart(this, XML);
+            parts.Add(part);
+            return part;
+        }
+
+        public IEnumerator<CustomXMLPart> GetEnumerator() => parts.ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public partial class CustomXMLPart
+    {
+        private readonly CustomXMLParts owner;
+        private readonly XmlDocument doc = new XmlDocument();
+
+        internal CustomXMLPart(CustomXMLParts owner, string xml)
+        {
+            this.owner = owner;
+            if (!string.IsNullOrEmpty(xml)) doc.LoadXml(xml);
+        }
+
+        public string XML => doc.OuterXml;
+
+        public CustomXMLNode SelectSingleNode(string XPath)
+        {
+            XmlNode node = doc.SelectSingleNode(XPath);
+            return node == null ? null : new CustomXMLNode(node);
+        }
+
+        public void Delete() { owner.parts.Remove(this); }
+    }
+
+    public partial class CustomXMLNode
+    {
+        private readonly XmlNode node;
+        internal CustomXMLNode(XmlNode node) { this.node = node; }
+
+        public string BaseName => node.LocalName;
+        public string Text { get { return node.InnerText; } set { node.InnerText = value; } }
+    }
+
+    public partial class DocumentProperty
+    {
+        public string Name { get; set; }
+        public MsoDocProperties Type { get; set; }
+        public object Value { get; set; }
+    }
+
+    /// <summary>A document's properties by name; reading an absent one throws, as Office does.</summary>
+    public partial class DocumentProperties : IEnumerable<DocumentProperty>
+    {
+        public readonly List<DocumentProperty> Items = new List<DocumentProperty>();
+
+        public object this[object Index]
+        {
+            get
+            {
+                return Items.FirstOrDefault(p => p.Name == Index.ToString())
+                    ?? throw new ArgumentException("No document property named " + Index);
+            }
+            set
+            {
+                var prop = Items.FirstOrDefault(p => p.Name == Index.ToString());
+                if (prop == null) Items.Add(prop = new DocumentProperty { Name = Index.ToString(), Type = MsoDocProperties.msoPropertyTypeString });
+                prop.Value = value is DocumentProperty other ? other.Value : value;
+            }
+        }
+
+        public DocumentProperty Add(string Name, bool LinkToContent, object Type = null, object Value = null, object LinkSource = null)
+        {
+            var prop = new DocumentProperty { Name = Name, Type = Type is MsoDocProperties t ? t : MsoDocProperties.msoPropertyTypeString, Value = Value };
+            Items.RemoveAll(p => p.Name == Name);
+            Items.Add(prop);
+            return prop;
+        }
+
+        public IEnumerator<DocumentProperty> GetEnumerator() => Items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
