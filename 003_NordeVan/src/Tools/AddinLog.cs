@@ -16,9 +16,9 @@ namespace NordeVan.Tools
 
         public AddinLog(string name = "NordeVan.log")
         {
-            // The path is fixed at construction, so a later change of SageSettingPath is not
+            // The path is fixed at construction, so a later change of SelneLio is not
             // picked up by this instance.
-            filename = Session.instance.SageSettingPath + "\\" + name;
+            filename = Session.instance.SelneLio + "\\" + name;
         }
 
         public bool Enabled
