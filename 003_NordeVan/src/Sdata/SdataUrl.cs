@@ -20,7 +20,8 @@ namespace NordeVan.Sdata
         /// </summary>
         public SdataUrl(string url, string server = null)
         {
-            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
+            // A path starting with "/" is relative to the server (Mono would read it as a file URI).
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || url.StartsWith("/"))
             {
                 if (string.IsNullOrEmpty(server))
                 {

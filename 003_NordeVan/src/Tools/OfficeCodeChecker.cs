@@ -83,11 +83,11 @@ namespace NordeVan.Tools
         {
             if (isValidLastPart(code))
                 return code;
-            // Unlike EncodeRangePrefix, the first character is dropped from the result when the
-            // code is not valid.
+            // The first character is kept as it is and the rest is escaped, so "A-B" and "X-B"
+            // stay apart.
             string value = code.Substring(1);
             if (code.Length > 1)
-                return encodeLastPart(value);
+                return code.Substring(0, 1) + encodeLastPart(value);
             return value;
         }
 

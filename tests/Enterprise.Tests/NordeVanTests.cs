@@ -1,0 +1,112 @@
+using NordeVan;
+using NordeVan.Sdata;
+using NordeVan.Sdata.SortFilter;
+using NordeVan.Tools;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    public class NordeVanTests
+    {
+        private static SdataPage newPage()
+        {
+            SdataCulture.instance = new SdataCulture();
+            Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture("en-US");
+            SdataPage page = new SdataPage();
+            page.AddField(new SdataField("NAM", "Name"));
+            page.AddField(new SdataField("UNAM", "Upper name") { filterableUpper = true });
+            page.AddField(new SdataField("DAT", "Date") { type = SdataFieldType.DATE });
+            page.AddField(new SdataField("QTY", "Quantity") { type = "application/x-integer" });
+            page.AddField(new SdataField("STA", "Status") { type = SdataFieldType.CHOICE, choiceEnum = new Dictionary<string, string> { { "1", "Open" }, { "2", "Closed" } } });
+            return page;
+        }
+
+        [Theory]
+        [InlineData("NAM", "like", "AB", "(NAM like '%AB%')", "like", "AB")]
+        [InlineData("NAM", "like_s", "AB", "(NAM like 'AB%')", "like_s", "AB")]
+        [InlineData("NAM", "like_e", "AB", "(NAM like '%AB')", "like_e", "AB")]
+        [InlineData("NAM", "empty", "", "(NAM eq '')", "empty", "")]
+        [InlineData("NAM", "notempty", "", "(NAM ne '')", "notempty", "")]
+        [InlineData("NAM", "eq", "O'BRIEN", "(NAM eq 'O''BRIEN')", "eq", "O'BRIEN")]
+        [InlineData("NAM", "like", "O'B", "(NAM like '%O''B%')", "like", "O'B")]
+        [InlineData("UNAM", "like_s", "ab", "(upper(UNAM) like 'AB%')", "like_s", "AB")]
+        [InlineData("DAT", "ge", "9/23/2017", "(DAT ge @2017-09-23@)", "ge", "9/23/2017")]
+        [InlineData("DAT", "like", "9/23/2017", "(DAT ge @2017-09-23@)", "ge", "9/23/2017")]
+        [InlineData("QTY", "gt", "5", "(QTY gt 5)", "gt", "5")]
+        [InlineData("STA", "like", "clo", "(STA eq 2)", "eq", "Closed")]
+        [InlineData("STA", "ne", "Open", "(STA ne 1)", "ne", "Open")]
+        public void FilterIsBuiltAndReadBack(string code, string op, string value, string filter, string readOp, string readValue)
+        {
+            SdataPage page = newPage();
+            page.filterCriterias.Add(new FilterCriteria { field = page.fields[code], filterOperator = op, filterValue = value });
+            Assert.Equal(filter, page.BuildQueryCriteria().filter);
+
+            page.ParseFilter(filter);
+            FilterCriteria read = Assert.Single(page.filterCriterias);
+            Assert.Equal(code, read.name);
+            Assert.Equal(readOp, read.filterOperator);
+            Assert.Equal(readValue, read.filterValue);
+        }
+
+        [Fact]
+        public void CriteriaOnUnknownFieldsOrWithoutValueAreLeftOut()
+        {
+            SdataPage page = newPage();
+            page.sortCriterias.Add(new SortCriteria { name = "NAM", sort = "asc" });
+            page.sortCriterias.Add(new SortCriteria { name = "GONE", sort = "asc" });
+            page.sortCriterias.Add(new SortCriteria { name = "DAT", sort = "desc" });
+            page.filterCriterias.Add(new FilterCriteria { name = "GONE", filterValue = "X" });
+            page.filterCriterias.Add(new FilterCriteria { name = "NAM", filterValue = "" });
+            page.filterCriterias.Add(new FilterCriteria { name = "QTY", filterOperator = "none", filterValue = "1" });
+            page.filterCriterias.Add(new FilterCriteria { name = "NAM", filterValue = "A" });
+            page.filterCriterias.Add(new FilterCriteria { name = "QTY", filterOperator = "le", filterValue = "3" });
+
+            QuerySortFilterCriteria query = page.BuildQueryCriteria();
+            Assert.Equal("NAM asc,DAT desc", query.sort);
+            Assert.Equal("(NAM like '%A%') and (QTY le 3)", query.filter);
+            Assert.Equal("&sdataOrderBy=NAM%20asc%2CDAT%20desc&sdataWhere=%28NAM%20like%20%27%25A%25%27%29%20and%20%28QTY%20le%203%29", query.getUrlParameters());
+
+            page.ParseFilter("(GONE eq 'X') and (QTY in 3) and (QTY le 3) and (upper(UNAM) like '%B%')");
+            Assert.Equal(new[] { "QTY le 3", "UNAM like B" }, page.filterCriterias.ConvertAll(c => c.name + " " + c.filterOperator + " " + c.filterValue));
+        }
+
+        [Theory]
+        [InlineData("http://host:8124/sdata/x3/erp/SEED/BPCUSTOMER?representation=BPCUSTOMER.$query&count=20", null, "sdata x3 erp SEED BPCUSTOMER BPCUSTOMER $query", "http://host:8124/sdata/x3/erp/SEED/BPCUSTOMER?representation=BPCUSTOMER.$query&count=20")]
+        [InlineData("/sdata/syracuse/collaboration/syracuse/documents?representation=document.$details", "http://host:8124/", "sdata syracuse collaboration syracuse documents document $details", "http://host:8124/sdata/syracuse/collaboration/syracuse/documents?representation=document.$details")]
+        [InlineData("/sdata/x3/erp/SEED/ITEM?representation=ITEM.$query", null, "      ", null)]
+        public void SdataUrlIsSplitIntoItsParts(string url, string server, string parts, string absolute)
+        {
+            SdataUrl sdataUrl = new SdataUrl(url, server);
+            Assert.Equal(parts, string.Join(" ", sdataUrl.Prefix, sdataUrl.Application, sdataUrl.Contract, sdataUrl.Dataset, sdataUrl.Entity, sdataUrl.RepresentationName, sdataUrl.Facet));
+            Assert.Equal(absolute, sdataUrl.AbsoluteUrl);
+        }
+
+        [Theory]
+        [InlineData("ITMREF", "ITMREF", "ITMREF")]
+        [InlineData("ITM_REF.2", "ITM_REF.2", "ITM_REF.2")]
+        [InlineData("1ITM", "_____49_____ITM", "1ITM")]
+        [InlineData("C", "_____67_____", "C")]
+        [InlineData("A-B", "A_____45_____B", "A_____45_____B")]
+        [InlineData("X-B", "X_____45_____B", "X_____45_____B")]
+        [InlineData("-B", "_____45_____B", "-B")]
+        public void OfficeNamesEscapeWhatASheetNameCannotHold(string code, string rangeName, string officeCode)
+        {
+            Assert.Equal(rangeName, OfficeCodeChecker.EncodeRangePrefix(code));
+            Assert.Equal(officeCode, OfficeCodeChecker.GetCompatibleValue(code));
+        }
+
+        [Theory]
+        [InlineData("en", "formOk", "OK")]
+        [InlineData("fr-FR", "sortOperatorDesc", "Descending")]
+        [InlineData("en-US", "noSuchKey", "")]
+        public void StringsComeFromTheEnglishTable(string locale, string key, string text)
+        {
+            NordeVanStrings.instance = new NordeVanStrings();
+            NordeVanStrings.instance.Load(locale);
+            Assert.Equal(text, NordeVanStrings.Get(key));
+        }
+    }
+}
