@@ -313,7 +313,7 @@ namespace EldeDex
             }
         }
 
-        public void Fetch(FetchMode mode = FetchMode.fetchData)
+        public void Fetch(FetchMode mode = FetchMode.data)
         {
             // Without an entity there is nothing to query, so no request is sent.
             if(string.IsNullOrEmpty(Datasource.entity))
@@ -323,29 +323,29 @@ namespace EldeDex
 
             switch(mode)
             {
-                case FetchMode.auto:
+                case FetchMode.all:
                     // Auto becomes a data fetch once fields are known; otherwise it stays auto and
                     // the server decides.
-                    if(fields.Count > 0) { mode = FetchMode.fetchData; }
+                    if(fields.Count > 0) { mode = FetchMode.data; }
                     break;
 
-                case FetchMode.fetchData:
+                case FetchMode.data:
                     if(fields.Count == 0)
                     {
                         // Report template modes with no fields yet ask only for metadata; other
                         // modes fall back to auto.
                         if (Datasource.CreateMode == "rpt_build_tpl" || Datasource.CreateMode == "rpt_is_tpl")
                         {
-                            mode = FetchMode.fetchMetadata;
+                            mode = FetchMode.proto;
                         }
                         else
                         {
-                            mode = FetchMode.auto;
+                            mode = FetchMode.all;
                         }
                     }
                     break;
 
-                case FetchMode.fetchMetadata:
+                case FetchMode.proto:
                     // Metadata is already present, so the request is skipped entirely.
                     if(fields.Count > 0) { return; }
                     break;
@@ -365,7 +365,7 @@ namespace EldeDex
 
                     // The mode parameter is only added for explicit modes; auto sends no mode.
                     string requestUri = "officeAddins/$service/fetch?addin=" + NordeVan.User.Session.instance.AddinType.ToString();
-                    if (mode != FetchMode.auto)
+                    if (mode != FetchMode.all)
                     {
                         requestUri += "&mode=" + mode.ToString();
                     }
@@ -383,7 +383,7 @@ namespace EldeDex
                 }
 
                 // get latest available fields from payload.fields if there is one.
-                if (mode != FetchMode.fetchData)
+                if (mode != FetchMode.data)
                 {
                     // In every mode except a data fetch the server's field list replaces the local
                     // one, then sort criteria are rebuilt against the new fields.
@@ -433,7 +433,7 @@ namespace EldeDex
                 }
                 // A preloaded datasource keeps its existing rows on a metadata fetch, so rendering
                 // is skipped.
-                if (Datasource.isPreloaded && mode == FetchMode.fetchMetadata)
+                if (Datasource.isPreloaded && mode == FetchMode.proto)
                 {
                     return;
                 }

@@ -43,13 +43,13 @@ namespace EldeDex
         {
             if (isSagePage)
             {
-                bool enabled = Session.instance.State == SessionState.Opened;
+                bool enabled = Session.instance.State == SessionState.CONNECTED;
                 logoutButton.Enabled = enabled;
                 logoutButton.Visible = enabled;
                 loginButton.Enabled = !enabled;
                 loginButton.Visible = !enabled;
                 // When no session has started, Login stays visible but disabled.
-                if (!enabled && Session.instance.State == SessionState.NotStarted)
+                if (!enabled && Session.instance.State == SessionState.CONNECTING)
                     loginButton.Enabled = false;
                 settingButton.Visible = true;
 

@@ -108,9 +108,9 @@ namespace EldeDex
                 // to LoggedOff and the ribbon buttons show the disconnected state.
                 if (!NordeVan.User.Session.instance.IsConnected)
                 {
-                    if (NordeVan.User.Session.instance.State == NordeVan.User.SessionState.NotStarted)
+                    if (NordeVan.User.Session.instance.State == NordeVan.User.SessionState.CONNECTING)
                     {
-                        NordeVan.User.Session.instance.State = NordeVan.User.SessionState.LoggedOff;
+                        NordeVan.User.Session.instance.State = NordeVan.User.SessionState.DISCONNECTED;
                     }
                     Globals.ThisAddIn.Ribbon.ChekButtonsState(true);
                 }
