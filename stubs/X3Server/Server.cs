@@ -77,7 +77,8 @@ namespace X3Server
                 probe.Stop();
             }
             Port = port;
-            dataFolder = dataFolder ?? Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "data");
+            // CodeBase: where the assembly was loaded from, even when a test runner shadow-copies it.
+            dataFolder = dataFolder ?? Path.Combine(Path.GetDirectoryName(new Uri(typeof(Server).Assembly.CodeBase).LocalPath), "data");
             foreach (string file in Directory.GetFiles(dataFolder, "*.json"))
             {
                 JObject data = parse(File.ReadAllText(file));
