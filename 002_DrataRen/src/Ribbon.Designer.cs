@@ -196,5 +196,20 @@ namespace DrataRen
         }
 
         #endregion
+
+        internal Microsoft.Office.Tools.Ribbon.RibbonTab sageTab;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup mainGroup;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton loginButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton logoutButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton settingButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup dataGroup;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton refreshButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton previewButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonToggleButton designFormButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup publishGroup;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton publishButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton publishAsDocButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton publishAsTemplateButton;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton publishMailMergeButton;
     }
 }

@@ -1,10 +1,7 @@
 using Microsoft.Office.Tools.Ribbon;
 using System.Web;
-using NordeVan.ACO;
 using NordeVan.User;
-using NordeVan.ACOSimul;
 using NordeVan.Publisher;
-using NordeVan.PreviewAddin;
 using NordeVan;
 namespace DrataRen
 {
@@ -48,11 +45,11 @@ namespace DrataRen
         {
             bool ocDocument = (page != null) && (page.CustomData != null);
 
-            bool bLoggedOn = ocDocument && Session.instance.State == SessionState.Logged;
+            bool bLoggedOn = ocDocument && Session.instance.State == SessionState.CONNECTED;
             logoutButton.Enabled = bLoggedOn;logoutButton.Visible = bLoggedOn;
             loginButton.Enabled = !bLoggedOn; loginButton.Visible = !bLoggedOn;
-            // With no session at all (state None), login is disabled even on an add-in document.
-            if (bLoggedOn == false && Session.instance.State == SessionState.None)
+            // While a logon is under way (state CONNECTING), login is disabled even on an add-in document.
+            if (bLoggedOn == false && Session.instance.State == SessionState.CONNECTING)
             {
                 loginButton.Enabled = false;
             }

@@ -18,7 +18,7 @@ namespace DrataRen
             string storedBinaryPath = page.Doc.FullName;
             // Convert.FromBase64String never returns null; it throws on malformed text, so the
             // null branch below is not reached.
-            byte[] binaryData = Convert.FromBase64String(page.CustomData.createMode);
+            byte[] binaryData = Convert.FromBase64String(page.CustomData.docContent);
             if (binaryData == null)
             {
                 // Cannot find document
@@ -85,12 +85,12 @@ namespace DrataRen
             }
 
             storedBinaryPath = binaryFilePath;
-            // A .doc file is saved again as .docx; the underscore prefix avoids overwriting an
-            // existing file.
+            // A .doc file is saved again as .docx; an underscore in front of the file name avoids
+            // overwriting an existing file.
             binaryFilePath = binaryFilePath.Replace(extension, ".docx");
             while (File.Exists(binaryFilePath))
             {
-                binaryFilePath = "_" + binaryFilePath;
+                binaryFilePath = Path.Combine(Path.GetDirectoryName(binaryFilePath), "_" + Path.GetFileName(binaryFilePath));
             }
             doc.SaveAs2(binaryFilePath, WdSaveFormat.wdFormatDocumentDefault);
             doc.Close();

@@ -243,8 +243,8 @@ namespace DrataRen
             {
                 switch (Page.FormDesignStatus)
                 {
-                    case FormsDesignStatus.ON:
-                    case FormsDesignStatus.STARTED:
+                    case FormsDesignStatus.Entered:
+                    case FormsDesignStatus.Enabling:
                         value = Field.title;
                         break;
                     default:

@@ -174,10 +174,10 @@ namespace DrataRen
                 Globals.ThisAddIn.Ribbon.ActivateSageTab();
                 if (!NordeVan.User.Session.instance.IsConnected)
                 {
-                    // The state moves to ConnectionRequired only from Default. Any other state set
+                    // The state moves to DISCONNECTED only from CONNECTING. Any other state set
                     // during the logon is kept.
-                    if (NordeVan.User.Session.instance.State == NordeVan.User.SessionState.Default)
-                        NordeVan.User.Session.instance.State = NordeVan.User.SessionState.ConnectionRequired;
+                    if (NordeVan.User.Session.instance.State == NordeVan.User.SessionState.CONNECTING)
+                        NordeVan.User.Session.instance.State = NordeVan.User.SessionState.DISCONNECTED;
                     Globals.ThisAddIn.Ribbon.ChekButtonsState(this);
                     ShowAddinPanel(true);
                     AddinPanel.ActivateSettingTab();
@@ -321,7 +321,7 @@ namespace DrataRen
         public void Fetch()
         {
             designModeSavedData = null;
-            FetchMode mode = FetchMode.Normal;
+            FetchMode mode = FetchMode.all;
             if (Datasource == null)
             {
                 Datasource = new SdataDataSource();
@@ -360,17 +360,17 @@ namespace DrataRen
                 // Because Data is still empty here, nothing is saved aside.
                 if (createMode == "rpt_build_tpl" || createMode == "rpt_is_tpl")
                 {
-                    mode = FetchMode.RebuildDocumentTemplate;
+                    mode = FetchMode.proto;
                     FormDesignEnabled = true;
                 }
                 else
-                    mode = FetchMode.Normal;
+                    mode = FetchMode.all;
             }
             else
             {
-                // In RefreshLayout mode the existing fields and filter are kept, and only the
+                // In data mode the existing fields and filter are kept, and only the
                 // layout, pager and records are replaced.
-                mode = fields.Count > 0 ? FetchMode.RefreshLayout : FetchMode.Normal;
+                mode = fields.Count > 0 ? FetchMode.data : FetchMode.all;
             }
            
             AddinPanel.SetDocumentInfo();
@@ -380,7 +380,7 @@ namespace DrataRen
             {
                 answer.datasource = Datasource;
                 string fetchAPI = "officeAddins/$service/fetch?addin=" + NordeVan.User.Session.instance.AddinType.ToString();
-                if (mode != FetchMode.Normal)
+                if (mode != FetchMode.all)
                     fetchAPI += "&mode=" + mode.ToString();
 
                 if (AddinLog.instance.Enabled)
@@ -389,7 +389,7 @@ namespace DrataRen
                 if (AddinLog.instance.Enabled)
                     AddinLog.instance.LogInfo("WordPage fetch " + fetchAPI + " result=" + Newtonsoft.Json.JsonConvert.SerializeObject(answer, Newtonsoft.Json.Formatting.Indented));
             }
-            if (mode != FetchMode.RefreshLayout)
+            if (mode != FetchMode.data)
             {
                 this.ClearFields();
                 // List-type documents wrap the returned fields under a "$resources" array field,
@@ -594,7 +594,7 @@ namespace DrataRen
                 Globals.ThisAddIn.SetCursorToWaiting();
                 FormDesignEnabled = false;
                 ShowProgressForm(true);
-                ProgressDialog.SetFetchingMessage(FetchMode.Normal);
+                ProgressDialog.SetFetchingMessage(FetchMode.all);
                 Fetch();
             }
             catch (Exception ex)
@@ -636,6 +636,9 @@ namespace DrataRen
         {
             if (show == false && taskPane == null)
                 show = true;
+            // The flag keeps what was asked for, so the settings button's next click hides a pane
+            // this call showed.
+            PanelVisible = show;
 
             bool visible = Globals.ThisAddIn.Application.ActiveDocument == Doc;
             if (show & visible)

@@ -78,7 +78,7 @@ namespace Microsoft.Office.Core
     {
         public string Name { get; set; }
         public MsoDocProperties Type { get; set; }
-        public object Value { get; set; }
+        public dynamic Value { get; set; }
     }
 
     /// <summary>A document's properties by name; reading an absent one throws, as Office does.</summary>
