@@ -53,7 +53,12 @@ namespace Microsoft.Office.Interop.Word
         public string Version => "16.0";
         public WdWindowState WindowState { get; set; } = WdWindowState.wdWindowStateMaximize;
 
-        internal void Opened(Document doc) { Documents.list.Add(doc); DocumentOpen?.Invoke(doc); doc.Activate(); }
+        internal void Opened(Document doc)
+        {
+            Documents.list.Add(doc);
+            DocumentOpen?.Invoke(doc);
+            if (Documents.list.Contains(doc)) doc.Activate();
+        }
         internal void Activated(Document doc) { ActiveDocument = doc; DocumentChange?.Invoke(); }
         internal void SelectionChanged(Document doc) { if (doc == ActiveDocument) WindowSelectionChange?.Invoke(doc.Selection); }
 
