@@ -136,7 +136,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             activeIndex = Math.Max(0, sheets.IndexOf(ActiveSheet));
             xmlParts = CustomXMLParts.Select(p => p.XML).ToList();
-            System.IO.File.WriteAllText(System.IO.Path.GetFullPath((string)Filename), JsonConvert.SerializeObject(this, Formatting.Indented));
+            System.IO.File.WriteAllText(System.IO.Path.GetFullPath((string)Filename), JsonConvert.SerializeObject(this, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
         }
 
         public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
@@ -201,7 +201,7 @@ namespace Microsoft.Office.Interop.Excel
         internal Dictionary<(int, int), Cell> cells = new Dictionary<(int, int), Cell>();
         internal readonly List<Area> areas = new List<Area>();
 
-        [JsonProperty("cells")]
+        [JsonProperty("cells", ObjectCreationHandling = ObjectCreationHandling.Replace)]
         internal List<Cell> CellList
         {
             get { return cells.Values.Where(c => c.Value != null || c.NumberFormat != null || c.Hyperlink != null).OrderBy(c => c.Row).ThenBy(c => c.Col).ToList(); }
