@@ -1,16 +1,75 @@
 using NordeVan;
+using NordeVan.Administration;
+using NordeVan.Connection.Server;
+using NordeVan.Publisher;
 using NordeVan.Sdata;
 using NordeVan.Sdata.SortFilter;
 using NordeVan.Tools;
+using NordeVan.User;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Enterprise.Tests
 {
     public class NordeVanTests
     {
+        private static Control find(Form form, string name)
+        {
+            return form.Controls.Find(name, true)[0];
+        }
+
+        [Fact]
+        public void ServersAddedAndMovedUpInTheServersFormAreSaved()
+        {
+            Session session = TestEnvironment.NewSession(AddinType.Excel, "http://localhost:8124/");
+            TestEnvironment.WithForms(() => Assert.Equal(DialogResult.OK, new WebServersForm().ShowDialog()), form =>
+            {
+                find(form, "txtUrl").Text = "http://127.0.0.1:9000/any/path";
+                ((Button)find(form, "btnAdd")).PerformClick();
+                ((ToolStripButton)((ToolStrip)form.Controls[0]).Items["btnUp"]).PerformClick();
+                ((Button)find(form, "btnOk")).PerformClick();
+                return true;
+            });
+
+            Session reread = new Session(AddinType.Word, NordeVanStrings.instance);
+            Assert.Equal(new[] { "http://127.0.0.1:9000/", "http://localhost:8124/" }, reread.WebServerUrls.ConvertAll(w => w.url));
+        }
+
+        [Fact]
+        public void LookupFieldSearchesTheEntityAndTakesTheChosenRecord()
+        {
+            using (X3Server.Server server = TestEnvironment.StartServer())
+            {
+                Session session = TestEnvironment.NewSession(AddinType.Word, server.BaseUrl);
+                session.CookieContainer = TestEnvironment.SignIn(server.BaseUrl);
+                Assert.True(session.Logon());
+                X3EntityLookupField field = new X3EntityLookupField
+                {
+                    Endpoint = new EndpointEntity { application = "x3", contract = "erp", dataset = "DEMO", protocol = "x3" },
+                    X3Entity = "COMPANY", X3EntityCode = "CPY", X3EntityDescription = "CPYNAM", LookupFormTitle = "Company",
+                };
+                int listed = 0;
+                TestEnvironment.WithForms(() => ((Button)field.Controls["searchBtn"]).PerformClick(), form =>
+                {
+                    DataGridView grid = (DataGridView)find(form, "gridItems");
+                    listed = grid.Rows.Count;
+                    find(form, "txtSearch").Text = "hold";
+                    ((Button)find(form, "btnSearch")).PerformClick();
+                    Assert.Equal("C30", ((X3EntityItem)Assert.Single(grid.Rows.Cast<DataGridViewRow>()).DataBoundItem).code);
+                    ((Button)find(form, "btnOk")).PerformClick();
+                    return true;
+                });
+
+                Assert.Equal(3, listed);
+                Assert.Equal("C30 Demo Holding", field.SelectedItem.code + " " + field.SelectedItem.description);
+                Assert.Equal("C30: Demo Holding", field.Controls["seachField"].Text);
+            }
+        }
+
         private static SdataPage newPage()
         {
             SdataCulture.instance = new SdataCulture();
