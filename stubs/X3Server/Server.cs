@@ -225,10 +225,12 @@ namespace X3Server
                     serve(service, method, query, request, response, sid, host);
                 return;
             }
-            if (path.StartsWith(Admin))
+            // A saved document: repository(selector)[/content].
+            Match document = Regex.Match(path, "^" + Regex.Escape(Admin) + @"(?<repo>\w+)\((?<sel>.*)\)(?<content>/content)?$");
+            if (document.Success && publish["documents"][document.Groups["repo"].Value] != null)
             {
                 lock (sync)
-                    document(path.Substring(Admin.Length), method, request, response);
+                    serveDocument(document, method, request, response);
                 return;
             }
             if (method == "GET" && path.StartsWith("/sdata/"))
@@ -570,12 +572,8 @@ namespace X3Server
             doc["length"] = content.Data.Length;
         }
 
-        void document(string rest, string method, HttpListenerRequest request, HttpListenerResponse response)
+        void serveDocument(Match m, string method, HttpListenerRequest request, HttpListenerResponse response)
         {
-            // repository(selector)[/content]
-            Match m = Regex.Match(rest, @"^(?<repo>\w+)\((?<sel>.*)\)(?<content>/content)?$");
-            if (!m.Success)
-                throw new HttpError(404, "Nothing at " + Admin + rest);
             JObject doc = findDocument(m.Groups["repo"].Value, m.Groups["sel"].Value);
             if (!m.Groups["content"].Success && method == "GET")
                 write(response, doc);
