@@ -571,8 +571,8 @@ namespace EldeDex
                         // Each column is filled in a single range call, spanning from the first to
                         // the last record row.
                         Excel.Range cellRange = ExcelTable.DataBodyRange.Range[
-                                                ExcelTable.DataBodyRange.Cells[0, efc.Column.Index],
-                                                ExcelTable.DataBodyRange.Cells[DataRecords.Count - 1, efc.Column.Index]];
+                                                ExcelTable.DataBodyRange.Cells[1, efc.Column.Index],
+                                                ExcelTable.DataBodyRange.Cells[DataRecords.Count, efc.Column.Index]];
                         efc.fillCell(cellRange);
                     }
                 }

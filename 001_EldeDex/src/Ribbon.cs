@@ -239,15 +239,15 @@ namespace EldeDex
                             fetchMoveToPrevious.Enabled = true;
                         }
                         // Next and Last are offered only while records remain after this page;
-                        // e.g. 81 + 20 = 101 is not below 95, so both stay off.
-                        if (pager.startIndex + datasource.fetchLimit < datasource.pager.totalResult)
+                        // e.g. 81 + 20 = 101 is above 95, so both stay off.
+                        if (pager.startIndex + datasource.fetchLimit <= datasource.pager.totalResult)
                         {
                             fetchMoveToNext.Enabled = true;
                             fetchMoveToLast.Enabled = true;
                         }
                         // The shown end index is clipped to the total so the last page reads "81
-                        // to 95" rather than "81 to 101".
-                        var index = Math.Min(pager.startIndex + datasource.fetchLimit, datasource.pager.totalResult);
+                        // to 95" rather than "81 to 100".
+                        var index = Math.Min(pager.startIndex + datasource.fetchLimit - 1, datasource.pager.totalResult);
                         recordsGroup.Label = String.Format(SageExcelStrings.Get("fetchResultPagingCount"), currentPage, totalPages, pager.startIndex, index, datasource.pager.totalResult);
                     }
                     else
