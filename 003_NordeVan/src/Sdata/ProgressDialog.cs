@@ -20,6 +20,11 @@ namespace NordeVan.Sdata
 		{
 			lblMessage = new Label { Name = "lblMessage", Location = new Point(12, 15), Size = new Size(300, 40), Text = "Please wait..." };
 			btnCancel = new Button { Name = "btnCancel", Location = new Point(237, 60), Size = new Size(75, 23), Text = "Cancel" };
+			if (NordeVanStrings.instance != null)
+			{
+				btnCancel.Text = NordeVanStrings.Get("formCancel");
+				Text = NordeVanStrings.Get("addinTitle");
+			}
 			btnCancel.Click += (s, e) => { Aborted = true; lblMessage.Text = "Cancelling..."; };
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			ControlBox = false;
@@ -27,7 +32,6 @@ namespace NordeVan.Sdata
 			ClientSize = new Size(324, 95);
 			Controls.Add(lblMessage);
 			Controls.Add(btnCancel);
-			Text = NordeVanStrings.instance != null ? NordeVanStrings.Get("addinTitle") : "";
 		}
 
 		public void SetFetchingMessage(FetchMode mode)
