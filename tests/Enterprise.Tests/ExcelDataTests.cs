@@ -1,0 +1,288 @@
+using EldeDex;
+using EldeDex.Host;
+using NordeVan.Administration;
+using NordeVan.Sdata.SortFilter;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
+using MenuItem = EldeDex.MenuItem;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// The Excel add-in's data jobs, run from the host against the server stand-in: the data source form,
+    /// refresh, paging, a saved workbook opened again, classic report content and an embedded document.
+    /// </summary>
+    public class ExcelDataTests : IDisposable
+    {
+        private readonly X3Server.Server server = TestEnvironment.StartServer();
+        private readonly string folder = TestEnvironment.NewSettingsFolder();
+        private readonly List<string> messages = new List<string>();
+        private ExcelHost host;
+
+        public void Dispose()
+        {
+            server.Dispose();
+        }
+
+        private static string examples()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "examples")))
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            return Path.Combine(dir, "examples");
+        }
+
+        /// <summary>A copy of an example workbook in the test's folder, its server being the stand-in.</summary>
+        private string copyOf(string example)
+        {
+            string file = Path.Combine(folder, example);
+            File.WriteAllText(file, File.ReadAllText(Path.Combine(examples(), example)).Replace("http://localhost:8124/", server.BaseUrl));
+            return file;
+        }
+
+        /// <summary>Runs the action as the user would, filling the data source form it opens and answering no message box.</summary>
+        private void run(Action action, Action<ExcelDatasourceForm> fill = null)
+        {
+            var filled = new HashSet<Form>();
+            TestEnvironment.WithForms(action, form =>
+            {
+                string text = TestEnvironment.MessageBoxText(form);
+                if (text != null)
+                {
+                    messages.Add(text);
+                    form.DialogResult = DialogResult.OK;
+                    return true;
+                }
+                if (!(form is ExcelDatasourceForm) || fill == null || !filled.Add(form))
+                    return false;
+                fill((ExcelDatasourceForm)form);
+                find<Button>(form, "okButton").PerformClick();
+                return true;
+            });
+            Assert.Empty(messages);
+        }
+
+        private ExcelHost start(string file)
+        {
+            var started = new ExcelHost();
+            run(() => started.Start(file));
+            return started;
+        }
+
+        private void click(string button, Action<ExcelDatasourceForm> fill = null)
+        {
+            string said = null;
+            run(() => said = host.Execute("click " + button), fill);
+            Assert.Equal("clicked " + button, said);
+        }
+
+        private static T find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        private static void select<T>(Control form, string combo, Func<T, bool> match)
+        {
+            ComboBox box = find<ComboBox>(form, combo);
+            box.SelectedIndex = box.Items.Cast<T>().ToList().FindIndex(item => match(item));
+        }
+
+        private static IList<T> rows<T>(Control form, string grid)
+        {
+            return (IList<T>)((BindingSource)find<DataGridView>(form, grid).DataSource).List;
+        }
+
+        /// <summary>The source, with one filter and one sort, and the fetch limit (0: fetch all).</summary>
+        private static Action<ExcelDatasourceForm> choose(string endpoint, string entity, FilterCriteria filter = null, SortCriteria sort = null, int fetchLimit = 1000)
+        {
+            return form =>
+            {
+                select<EndpointEntity>(form, "endpointCombo", ep => ep._id == endpoint);
+                select<MenuItem>(form, "sourceCombo", item => item.entity == entity);
+                if (filter != null)
+                    rows<FilterCriteria>(form, "filterGrid").Add(filter);
+                if (sort != null)
+                    rows<SortCriteria>(form, "sortGrid").Add(sort);
+                find<CheckBox>(form, "fetchAllCheckBox").Checked = fetchLimit == 0;
+                if (fetchLimit > 0)
+                    find<NumericUpDown>(form, "fetchLimitUpDown").Value = fetchLimit;
+            };
+        }
+
+        private Excel.Worksheet Sheet => host.Application.ActiveWorkbook.ActiveSheet;
+
+        private Excel.ListObject Table => Sheet.ListObjects.Cast<Excel.ListObject>().Single();
+
+        private List<string> Headers => Table.ListColumns.Cast<Excel.ListColumn>().Select(c => c.Name).ToList();
+
+        /// <summary>The body cells of the table's column with that header, as text.</summary>
+        private List<string> column(string header)
+        {
+            object value = Table.ListColumns.Cast<Excel.ListColumn>().Single(c => c.Name == header).DataBodyRange.Value;
+            return value is object[,] cells ? cells.Cast<object>().Select(Convert.ToString).ToList() : new List<string> { Convert.ToString(value) };
+        }
+
+        private string RecordsLabel => ((Microsoft.Office.Tools.Ribbon.RibbonGroup)host.Control("recordsGroup")).Label;
+
+        private string EnabledPager => string.Join(" ", new[] { "fetchMoveToFirst", "fetchMoveToPrevious", "fetchMoveToNext", "fetchMoveToLast" }
+            .Where(name => ((Microsoft.Office.Tools.Ribbon.RibbonButton)host.Control(name)).Enabled).Select(name => name.Substring("fetchMoveTo".Length)));
+
+        private static readonly string[] openByAmount = { "ORD0030", "ORD0024", "ORD0036", "ORD0042", "ORD0038", "ORD0001", "ORD0003", "ORD0012", "ORD0011",
+            "ORD0004", "ORD0037", "ORD0033", "ORD0025", "ORD0043", "ORD0034", "ORD0017", "ORD0006", "ORD0016", "ORD0021", "ORD0040", "ORD0007", "ORD0009",
+            "ORD0020", "ORD0041", "ORD0002", "ORD0014" };
+
+        private void chooseOpenOrdersByAmount()
+        {
+            host = start(copyOf("Report.xlsx"));
+            click("datasourceBtn", choose("ep-x3", "ORDERS", new FilterCriteria { name = "STATUS", filterOperator = "eq", filterValue = "Open" }, new SortCriteria { name = "AMOUNT", sort = "desc" }));
+        }
+
+        [Fact]
+        public void DatasourceFormFillsTheSheetWithTheFilteredSortedRecords()
+        {
+            chooseOpenOrdersByAmount();
+
+            Assert.Equal("Sage.X3.DS.DEMO_ORDERS", Table.Name);
+            Assert.Equal("Sage.X3.DS.DEMO_ORDERS", Sheet.Name);
+            Assert.Equal(new[] { "Order", "Date", "Customer", "Status", "Amount", "Lines" }, Headers);
+            Assert.Equal(openByAmount, column("Order"));
+            Assert.All(column("Status"), status => Assert.Equal("Open", status));
+            Assert.Equal("26 records", RecordsLabel);
+        }
+
+        [Fact]
+        public void RefreshFetchesAgainAndFollowsTheChangedFilter()
+        {
+            chooseOpenOrdersByAmount();
+            Table.ListColumns[1].DataBodyRange.Value = "edited";
+
+            click("refreshButton");
+            Assert.Equal(openByAmount, column("Order"));
+
+            click("datasourceBtn", form => rows<FilterCriteria>(form, "filterGrid").Single().filterValue = "Delivered");
+            Assert.Equal(new[] { "ORD0022", "ORD0035", "ORD0029", "ORD0018", "ORD0031", "ORD0026", "ORD0044", "ORD0032" }, column("Order"));
+        }
+
+        [Fact]
+        public void ColumnsFollowTheFormsChoiceAndOrder()
+        {
+            host = start(copyOf("Report.xlsx"));
+            click("datasourceBtn", form =>
+            {
+                choose("ep-x3", "ORDERS")(form);
+                IList<ExcelDatasourceForm.FieldColumnItem> items = rows<ExcelDatasourceForm.FieldColumnItem>(form, "columnsGrid");
+                items.Single(item => item.code == "LINES").Shown = false;
+                items.Single(item => item.code == "DAT").Shown = false;
+                // Amount up to the top: four moves up.
+                ((BindingSource)find<DataGridView>(form, "columnsGrid").DataSource).Position = items.IndexOf(items.Single(item => item.code == "AMOUNT"));
+                ToolStripItem up = find<ToolStrip>(form, "columnsToolStrip").Items["upButton"];
+                for (int i = 0; i < 4; i++)
+                    up.PerformClick();
+            });
+
+            Assert.Equal(new[] { "Amount", "Order", "Customer", "Status" }, Headers);
+            Assert.Equal("4288.9", column("Amount")[0]);
+            Assert.Equal("ORD0001", column("Order")[0]);
+
+            // Shown again, at the end.
+            click("datasourceBtn", form => rows<ExcelDatasourceForm.FieldColumnItem>(form, "columnsGrid").Single(item => item.code == "DAT").Shown = true);
+            Assert.Equal(new[] { "Amount", "Order", "Customer", "Status", "Date" }, Headers);
+            Assert.Equal(45, column("Date").Count(date => date != ""));
+        }
+
+        private void page(string button, string label, string enabled, string firstRecord, string key)
+        {
+            if (button != null)
+                click(button);
+            Assert.Equal(label, RecordsLabel);
+            Assert.Equal(enabled, EnabledPager);
+            Assert.Equal(firstRecord, column(key)[0]);
+        }
+
+        [Fact]
+        public void PagingOnTheCollaborationEndpointMovesByStartIndex()
+        {
+            host = start(copyOf("Report.xlsx"));
+            // 12 contacts by 11: the 12th is on a page of its own.
+            click("datasourceBtn", choose("ep-collab", "contacts", fetchLimit: 11));
+
+            page(null, "Page 1/2: records 1 to 11 of 12", "Next Last", "Ada Moreau", "Name");
+            page("fetchMoveToNext", "Page 2/2: records 12 to 12 of 12", "First Previous", "Luc Petit", "Name");
+            page("fetchMoveToPrevious", "Page 1/2: records 1 to 11 of 12", "Next Last", "Ada Moreau", "Name");
+            page("fetchMoveToLast", "Page 2/2: records 12 to 12 of 12", "First Previous", "Luc Petit", "Name");
+            page("fetchMoveToFirst", "Page 1/2: records 1 to 11 of 12", "Next Last", "Ada Moreau", "Name");
+        }
+
+        [Fact]
+        public void PagingOnTheX3EndpointFollowsTheServersLinks()
+        {
+            host = start(copyOf("Report.xlsx"));
+            click("datasourceBtn", choose("ep-x3", "ORDERS", fetchLimit: 20));
+
+            page(null, "20 records", "Next Last", "ORD0001", "Order");
+            page("fetchMoveToNext", "20 records", "First Previous Next Last", "ORD0021", "Order");
+            page("fetchMoveToLast", "5 records", "First Previous", "ORD0041", "Order");
+            page("fetchMoveToPrevious", "20 records", "First Previous Next Last", "ORD0021", "Order");
+            page("fetchMoveToFirst", "20 records", "Next Last", "ORD0001", "Order");
+        }
+
+        [Fact]
+        public void ASavedWorkbookOpensWithItsDatasourceAndItsFilledTable()
+        {
+            chooseOpenOrdersByAmount();
+            string saved = Path.Combine(folder, "Saved.xlsx");
+            Assert.Equal("saved " + saved, host.Execute("save " + saved));
+
+            host = start(saved);
+            SageWorkbook workbook = host.AddIn.GetSageWorkbook(null);
+            ExcelPageDatasource datasource = workbook.GetDatasourceSheet(Sheet);
+            Assert.Equal("ORDERS", datasource.entity);
+            Assert.Equal("Sage.X3.DS.DEMO_ORDERS", Sheet.Name);
+            Assert.Equal(openByAmount, column("Order"));
+
+            click("loginButton");
+            Table.ListColumns[1].DataBodyRange.Value = "edited";
+            workbook.OnSheetActivate(Sheet);
+            Assert.True(datasource.isPreloaded);
+            Assert.All(column("Order"), order => Assert.Equal("edited", order));
+
+            click("refreshButton");
+            Assert.Equal(openByAmount, column("Order"));
+            Assert.Equal(new[] { "Order", "Date", "Customer", "Status", "Amount", "Lines" }, Headers);
+        }
+
+        [Fact]
+        public void ClassicReportContentOpensAsATable()
+        {
+            host = start(copyOf("ClassicReport.xlsx"));
+
+            Assert.Equal("Sales", Sheet.Name);
+            Assert.Equal("Sage.X3.DS.Sales", Table.Name);
+            Assert.Equal(new[] { "Customer", "City", "Amount" }, Headers);
+            Assert.Equal(new[] { "C001", "C003", "C006" }, column("Customer"));
+            Assert.Equal(new[] { "4288.90", "2045.30", "47.50" }, column("Amount"));
+        }
+
+        [Fact]
+        public void AnEmbeddedDocumentOpensInPlaceOfItsPlaceholder()
+        {
+            string placeholder = copyOf("V6Document.xlsx");
+            host = start(placeholder);
+
+            Excel.Workbook workbook = host.Application.ActiveWorkbook;
+            Assert.Equal(1, host.Application.Workbooks.Count);
+            Assert.Equal(placeholder, workbook.FullName);
+            Assert.Equal("Embedded report", Convert.ToString(Sheet.Range["A1"].Value));
+            SageWorkbook sage = host.AddIn.GetSageWorkbook(workbook);
+            Assert.Equal(server.BaseUrl, sage.CustomData.serverUrl);
+            Assert.Equal("/sdata/syracuse/collaboration/syracuse/documents('d-v6')/content", sage.CustomData.documentUrl);
+            Assert.Equal("v6_doc", sage.CustomData.createMode);
+            Assert.False(File.Exists(Path.ChangeExtension(placeholder, ".xls")));
+        }
+    }
+}
