@@ -58,7 +58,7 @@ namespace DrataRen.Host
             }
         }
 
-        /// <summary>The document's text (cells end in a tab), its content controls, and the ribbon's shown buttons (disabled ones in brackets).</summary>
+        /// <summary>The document's text (a table row a line, hidden rows left out), its content controls, and the ribbon's shown buttons (disabled ones in brackets).</summary>
         private string Show()
         {
             var text = new StringBuilder();
@@ -66,7 +66,15 @@ namespace DrataRen.Host
             if (doc != null)
             {
                 text.AppendLine("document " + doc.Name);
-                text.AppendLine(doc.Content.Text.Replace("\r\a", "\t").Replace("\r", Environment.NewLine).TrimEnd());
+                int at = 0;
+                foreach (Word.Table table in doc.Tables)
+                {
+                    text.Append(doc.Range(at, table.Range.Start).Text.Replace("\r", Environment.NewLine));
+                    foreach (Word.Row row in table.Rows.Cast<Word.Row>().Where(r => r.Range.Font.Hidden != 1))
+                        text.AppendLine(string.Join("\t", row.Cells.Cast<Word.Cell>().Select(c => c.Range.Text.Replace("\r\a", "").Replace("\r", " "))));
+                    at = table.Range.End;
+                }
+                text.AppendLine(doc.Range(at).Text.Replace("\r", Environment.NewLine).TrimEnd());
                 foreach (Word.ContentControl control in doc.Content.ContentControls)
                     text.AppendLine("[" + control.Tag + "] " + control.Range.Text);
             }
