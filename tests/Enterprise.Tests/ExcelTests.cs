@@ -91,6 +91,7 @@ namespace Enterprise.Tests
             Excel.Worksheet reserved = workbook.Sheets["Sage.X3.ReservedSheet"];
             Assert.Equal(Excel.XlSheetVisibility.xlSheetHidden, reserved.Visible);
             Assert.Equal("Sheet1", workbook.ActiveSheet.Name);
+            Assert.Equal(server.BaseUrl, host.AddIn.GetSageWorkbook(workbook).CustomData.serverUrl);
             Assert.Equal(server.BaseUrl, reserved.Range["A2"].Value2);
             JProperty datasource = JObject.Parse(reserved.Range["A5"].Value2).Properties().Single();
             Assert.Equal("Sheet1", (string)datasource.Value["dsName"]);
