@@ -216,6 +216,11 @@ namespace Enterprise.Tests
             page("fetchMoveToPrevious", "Page 1/2: records 1 to 11 of 12", "Next Last", "Ada Moreau", "Name");
             page("fetchMoveToLast", "Page 2/2: records 12 to 12 of 12", "First Previous", "Luc Petit", "Name");
             page("fetchMoveToFirst", "Page 1/2: records 1 to 11 of 12", "Next Last", "Ada Moreau", "Name");
+
+            // Fetching all: one page, no paging.
+            click("datasourceBtn", form => find<CheckBox>(form, "fetchAllCheckBox").Checked = true);
+            page(null, "12 records", "", "Ada Moreau", "Name");
+            Assert.Equal(12, column("Name").Count);
         }
 
         [Fact]
