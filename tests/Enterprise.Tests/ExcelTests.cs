@@ -99,6 +99,29 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void LogonIsDisabledWhileTheLoginWindowIsOpenAndAvailableAfterItIsClosed()
+        {
+            host.Start(example("Blank.xlsx"));
+            Session.instance.WebServerUrl = "http://localhost:1/";
+            var login = (Microsoft.Office.Tools.Ribbon.RibbonButton)host.Control("loginButton");
+            bool? enabledDuringLogon = null;
+
+            TestEnvironment.WithForms(() => host.Execute("click loginButton"), form =>
+            {
+                if (!(form is NordeVan.User.Auth.WebView2LoginForm))
+                    return false;
+                enabledDuringLogon = login.Enabled;
+                form.Close();
+                return true;
+            });
+
+            Assert.False(enabledDuringLogon);
+            Assert.Equal(SessionState.ABORTED, Session.instance.State);
+            Assert.True(login.Visible && login.Enabled);
+            Assert.DoesNotContain(host.Application.ActiveWorkbook.Sheets, sheet => sheet.Name == "Sage.X3.ReservedSheet");
+        }
+
+        [Fact]
         public void LogoffFromTheRibbonEnablesLogonAgain()
         {
             host.Start(example("Report.xlsx"));
