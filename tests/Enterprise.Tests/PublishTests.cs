@@ -15,6 +15,7 @@ using System.Text;
 using System.Windows.Forms;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
+using MenuItem = EldeDex.MenuItem;
 
 namespace Enterprise.Tests
 {
@@ -187,6 +188,106 @@ namespace Enterprise.Tests
             publishAsDocument();
 
             Assert.Contains("Monthly sales", word.Application.ActiveDocument.CustomXMLParts.Cast<Microsoft.Office.Core.CustomXMLPart>().Single().XML);
+        }
+
+        private X3EntityLookupField lookupField(Form form, string name) => find<X3EntityLookupField>(form, name + "LookupField");
+
+        private void search(Form form, string name) => find<Button>(lookupField(form, name), "searchBtn").PerformClick();
+
+        /// <summary>
+        /// Publishes the open document as a template coded SALESTPL, for printing, on the x3 endpoint with a
+        /// company, legislation and activity code looked up there, and returns its server record.
+        /// </summary>
+        private JObject publishAsTemplate(string repository, string templateType, Action whileOpen = null)
+        {
+            string[] purposes = null, endpoints = null;
+            bool lookupsAtFirst = true, lookupsOnX3 = false;
+            click("publishAsTemplateButton", form =>
+            {
+                whileOpen?.Invoke();
+                purposes = find<ComboBox>(form, "purposeField").Items.Cast<string>().ToArray();
+                var endpoint = find<ComboBox>(form, "endpointField");
+                endpoints = endpoint.Items.Cast<EndpointEntity>().Select(e => e._id).ToArray();
+                lookupsAtFirst = lookupField(form, "company").Enabled || lookupField(form, "legislation").Enabled || lookupField(form, "activityCode").Enabled;
+                find<TextBox>(form, "codeField").Text = "SALESTPL";
+                find<TextBox>(form, "descriptionField").Text = "Sales template";
+                find<ComboBox>(form, "purposeField").SelectedItem = "Printing";
+                endpoint.SelectedIndex = Array.IndexOf(endpoints, "ep-x3");
+                lookupsOnX3 = lookupField(form, "company").Enabled && lookupField(form, "legislation").Enabled && lookupField(form, "activityCode").Enabled;
+                confirm(form, () => search(form, "company"), () => search(form, "legislation"), () => search(form, "activityCode"));
+            });
+
+            Assert.Contains("Printing", purposes);
+            Assert.Equal(new[] { "", "ep-x3", "ep-collab" }, endpoints);
+            Assert.False(lookupsAtFirst);
+            Assert.True(lookupsOnX3);
+            Assert.Equal(new[] { NordeVanStrings.Get("publishDocDone") }, messages);
+            Assert.Equal("rpt_is_tpl", CustomData.createMode);
+            Assert.Equal("Sales template", CustomData.documentTitle);
+            string url = "/sdata/syracuse/collaboration/syracuse/" + repository + "(code eq 'SALESTPL')";
+            Assert.Equal(url + "/content", CustomData.documentUrl);
+            JObject record = serverRecord(url);
+            Assert.Equal("Sales template", (string)record["description"]);
+            Assert.Equal(new[] { "C20", "FRA", "FIN", "Printing", "ep-x3", templateType },
+                new[] { record["cpy"], record["leg"], record["activ"], record["templatePurpose"], record["endpoint"]["_id"], record["templateType"] }.Select(v => (string)v));
+            Assert.Contains("rpt_is_tpl", serverContent(url + "/content"));
+            return record;
+        }
+
+        [Fact]
+        public void ExcelPublishAsTemplateSavesTheWorkbookEmptyAndFillsItAgain()
+        {
+            excel = new ExcelHost();
+            excel.Start(copyOf("Report.xlsx"));
+            TestEnvironment.WithForms(() => excel.Execute("click datasourceBtn"), form =>
+            {
+                if (!(form is ExcelDatasourceForm))
+                    return false;
+                var endpoints = find<ComboBox>(form, "endpointCombo");
+                endpoints.SelectedIndex = endpoints.Items.Cast<EndpointEntity>().ToList().FindIndex(e => e._id == "ep-x3");
+                var sources = find<ComboBox>(form, "sourceCombo");
+                sources.SelectedIndex = sources.Items.Cast<MenuItem>().ToList().FindIndex(item => item.entity == "ORDERS");
+                find<Button>(form, "okButton").PerformClick();
+                return true;
+            });
+            Excel.Range table() => ((Excel.Worksheet)excel.Application.ActiveWorkbook.ActiveSheet).ListObjects.Cast<Excel.ListObject>().Single().Range;
+            Assert.Equal("ORD0001", Convert.ToString(table().Cells[2, 1].Value));
+            string whileOpen = null;
+
+            JObject record = publishAsTemplate("msoExcelTemplateDocuments", "excelReport", () => whileOpen = Convert.ToString(table().Cells[2, 1].Value));
+
+            Assert.Equal("", whileOpen);
+            Assert.DoesNotContain("ORD0001", serverContent((string)record["url"] + "/content"));
+            Assert.Equal("ORD0001", Convert.ToString(table().Cells[2, 1].Value));
+        }
+
+        [Fact]
+        public void WordPublishAsTemplateSavesItWithItsLookups()
+        {
+            word = new WordHost();
+            word.Start(copyOf("Order.docx"));
+
+            publishAsTemplate("msoWordTemplateDocuments", "report");
+        }
+
+        [Fact]
+        public void WordPublishAsMailMergeTemplateTurnsTheDocumentIntoOne()
+        {
+            word = new WordHost();
+            word.Start(copyOf("Order.docx", "1"));
+
+            click("publishMailMergeButton", form =>
+            {
+                find<TextBox>(form, "codeField").Text = "LETTER";
+                find<TextBox>(form, "descriptionField").Text = "Customer letter";
+                confirm(form);
+            });
+
+            Assert.Equal(new[] { NordeVanStrings.Get("publishDocDone") }, messages);
+            Assert.Equal("3", CustomData.createMode);
+            JObject record = serverRecord("/sdata/syracuse/collaboration/syracuse/msoWordTemplateDocuments(code eq 'LETTER')");
+            Assert.Equal("Customer letter", (string)record["description"]);
+            Assert.Equal("mailmerge", (string)record["templateType"]);
         }
 
         [Fact]
