@@ -252,10 +252,23 @@ namespace Enterprise.Tests
 
             click("loginButton");
             Table.ListColumns[1].DataBodyRange.Value = "edited";
-            workbook.OnSheetActivate(Sheet);
-            Assert.True(datasource.isPreloaded);
-            Assert.All(column("Order"), order => Assert.Equal("edited", order));
+            // The form opens on the kept table: its columns and the saved filter, not yet fetched again.
+            bool preloaded = false;
+            List<string> kept = null, shown = null, filters = null;
+            click("datasourceBtn", form =>
+            {
+                preloaded = datasource.isPreloaded;
+                kept = column("Order");
+                shown = rows<ExcelDatasourceForm.FieldColumnItem>(form, "columnsGrid").Where(item => item.Shown).Select(item => item.title).ToList();
+                filters = rows<FilterCriteria>(form, "filterGrid").Select(f => f.name + " " + f.filterOperator + " " + f.filterValue).ToList();
+            });
+            Assert.True(preloaded);
+            Assert.All(kept, order => Assert.Equal("edited", order));
+            Assert.Equal(new[] { "Order", "Date", "Customer", "Status", "Amount", "Lines" }, shown);
+            Assert.Equal(new[] { "STATUS eq Open" }, filters);
+            Assert.Equal(openByAmount, column("Order"));
 
+            Table.ListColumns[1].DataBodyRange.Value = "edited";
             click("refreshButton");
             Assert.Equal(openByAmount, column("Order"));
             Assert.Equal(new[] { "Order", "Date", "Customer", "Status", "Amount", "Lines" }, Headers);
