@@ -28,7 +28,9 @@ namespace EldeDex.Host
             Ribbon = AddIn.CreateRibbonObjects()[0];
             AddIn.OnStartup();
             Application.RaiseWorkbookOpen(workbook);
-            Application.RaiseWorkbookActivate(workbook);
+            // The add-in may have closed it while it opened (an embedded document replaced by its content).
+            if (Application.Workbooks.Contains(workbook))
+                Application.RaiseWorkbookActivate(workbook);
         }
 
         public RibbonComponent Control(string name) => Ribbon.FindControl(name);
