@@ -1,11 +1,13 @@
 using DrataRen;
 using DrataRen.Host;
+using Newtonsoft.Json;
 using NordeVan;
 using NordeVan.User;
 using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -94,6 +96,26 @@ namespace Enterprise.Tests
             Assert.True(Session.instance.IsConnected);
             Assert.True(shown("logoutButton"));
             Assert.False(shown("loginButton"));
+        }
+
+        [Fact]
+        public void AV6EmbeddedDocumentIsReplacedByTheFileItCarries()
+        {
+            string data = "<SyracuseOfficeCustomData>{\"serverUrl\":\"" + server.BaseUrl + "\",\"createMode\":\"plain_doc\"}</SyracuseOfficeCustomData>";
+            string embedded = JsonConvert.SerializeObject(new { text = "Embedded\r", customXml = new[] { data } });
+            string placeholder = Path.Combine(settingsFolder, "V6.docx");
+            File.WriteAllText(placeholder, JsonConvert.SerializeObject(new { text = "", customXml = new[] { data.Replace("plain_doc", "v6_doc_embedded\",\"docContent\":\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes(embedded))) } }));
+
+            host.Start(placeholder);
+
+            // Not a zip, so written as V6.doc, then saved again as V6.docx and reopened.
+            var doc = host.Application.ActiveDocument;
+            Assert.Equal(placeholder, doc.FullName);
+            Assert.Equal("Embedded\r", doc.Content.Text);
+            Assert.False(File.Exists(Path.Combine(settingsFolder, "V6.doc")));
+            Assert.Equal(OfficeCustomData.MODE_V6_DOC, host.AddIn.GetWordPage(doc).CustomData.createMode);
+            Assert.Single(host.Application.Documents);
+            Assert.True(Session.instance.IsConnected);
         }
 
         [Fact]
