@@ -75,7 +75,7 @@ namespace EldeDex
                 // The datasource's own endpoint, else the one last chosen here, else the profile's.
                 EndpointEntity endpoint = profile.Endpoints.FirstOrDefault(ep => ep.dataset == Datasource.endpoint && ep.application == Datasource.application && ep.contract == Datasource.contract)
                     ?? ExcelPageDatasource.DefaultEndpoint ?? profile.selectedEndpoint;
-                endpointCombo.SelectedIndex = profile.Endpoints.FindIndex(ep => ep._id == endpoint._id);
+                endpointCombo.SelectedIndex = profile.Endpoints.FindIndex(ep => ep._id == endpoint?._id);
                 loadMenu();
 
                 fetchAllCheckBox.Checked = Datasource.fetchAll;
