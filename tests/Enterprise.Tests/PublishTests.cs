@@ -290,6 +290,56 @@ namespace Enterprise.Tests
             Assert.Equal("mailmerge", (string)record["templateType"]);
         }
 
+        /// <summary>
+        /// Fills the publish form the button opens and clicks OK; returns the error shown on the field, whether
+        /// OK is still enabled and the dialog's result, then cancels the form.
+        /// </summary>
+        private Tuple<string, bool, DialogResult> refused(string button, string field, Action<Form> fill)
+        {
+            Tuple<string, bool, DialogResult> seen = null;
+            click(button, form =>
+            {
+                fill(form);
+                form.BeginInvoke(new Action(() =>
+                {
+                    var ok = find<Button>(form, "btnOk");
+                    ok.PerformClick();
+                    seen = Tuple.Create(((IPublishFormCommon)form).ErrorProvider.GetError(find<TextBox>(form, field)), ok.Enabled, form.DialogResult);
+                    find<Button>(form, "btnCancel").PerformClick();
+                }));
+            });
+            Assert.Empty(messages);
+            Assert.Null(CustomData.documentUrl);
+            return seen;
+        }
+
+        [Fact]
+        public void AnEmptyDescriptionShowsTheMandatoryErrorAndDisablesOk()
+        {
+            word = new WordHost();
+            word.Start(copyOf("Order.docx"));
+
+            var seen = refused("publishAsDocButton", "descriptionField", form => find<TextBox>(form, "descriptionField").Text = " ");
+
+            Assert.Equal(Tuple.Create(NordeVanStrings.Get("mandatoryFieldError"), false, DialogResult.None), seen);
+        }
+
+        [Fact]
+        public void ATemplateCodeAlreadyTakenIsRefused()
+        {
+            word = new WordHost();
+            word.Start(copyOf("Order.docx"));
+
+            var seen = refused("publishAsTemplateButton", "codeField", form =>
+            {
+                find<TextBox>(form, "codeField").Text = "ordlist";
+                find<TextBox>(form, "descriptionField").Text = "Another order list";
+            });
+
+            Assert.Equal("The code ordlist is already used.", seen.Item1);
+            Assert.Equal(DialogResult.None, seen.Item3);
+        }
+
         [Fact]
         public void ExcelPublishPutsTheNewContent()
         {

@@ -36,7 +36,7 @@ namespace NordeVan.Publisher
         public ComboBox storageVolume { get { return storageVolumeField; } }
         /// <summary>
         /// The designer gives this button DialogResult.OK, so clicking it closes the dialog with
-        /// OK.
+        /// OK, unless Publisher refuses a field.
         /// </summary>
         public Button OkButton { get { return btnOk; } }
         public ErrorProvider ErrorProvider { get { return errorProvider1; } }

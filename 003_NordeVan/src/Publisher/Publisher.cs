@@ -414,7 +414,11 @@ namespace NordeVan.Publisher
             // Runs the uniqueness and mandatory checks on every enabled field again before
             // anything is sent, because focus may never have left a field.
             if (!((Form)_form).ValidateChildren(ValidationConstraints.Enabled))
+            {
+                // OK's DialogResult would close the dialog; it stays open to show the error.
+                ((Form)_form).DialogResult = DialogResult.None;
                 return;
+            }
 
             try
             {
@@ -608,6 +612,7 @@ namespace NordeVan.Publisher
             // enables it again.
             _form.OkButton.Enabled = string.IsNullOrEmpty(error);
             _form.ErrorProvider.SetError(textBox, error);
+            e.Cancel = !string.IsNullOrEmpty(error);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace NordeVan.Publisher
 
         /// <summary>
         /// The designer gives this button DialogResult.OK, so a click closes the modal dialog with
-        /// OK.
+        /// OK, unless Publisher refuses a field.
         /// </summary>
         public Button OkButton { get { return btnOk; } }
         public ErrorProvider ErrorProvider { get { return errorProvider1; } }
