@@ -80,6 +80,23 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void AnAddinDocumentWithoutAServerLeavesLoginEnabledAndOpensTheSettings()
+        {
+            string path = Path.Combine(settingsFolder, "NoServer.docx");
+            File.WriteAllText(path, JsonConvert.SerializeObject(new { text = "", customXml = new[] { "<SyracuseOfficeCustomData>{\"createMode\":\"plain_doc\"}</SyracuseOfficeCustomData>" } }));
+
+            var messages = TestEnvironment.AnswerMessageBoxes(() => host.Start(path));
+
+            Assert.Equal(new[] { NordeVanStrings.Get("NoWebServerUrl") }, messages);
+            Assert.Equal(SessionState.DISCONNECTED, Session.instance.State);
+            Assert.True(shown("loginButton") && enabled("loginButton"));
+            Assert.True(enabled("settingButton"));
+            WordAddinPanel panel = taskPane();
+            Assert.True(panel.FindForm().Visible);
+            Assert.Same(find<TabPage>(panel, "settingTabPage"), find<TabControl>(panel, "tabControl").SelectedTab);
+        }
+
+        [Fact]
         public void LogOffThenLogOnAgainFromTheRibbon()
         {
             host.Start(example("OrderList.docx"));
