@@ -29,9 +29,6 @@ namespace Microsoft.Office.Core
     {
         internal readonly List<CustomXMLPart> parts = new List<CustomXMLPart>();
 
-        public int Count => parts.Count;
-        public CustomXMLPart this[object Index] => parts[Convert.ToInt32(Index) - 1];
-
         public CustomXMLPart Add(string XML = "", object SchemaCollection = null)
         {
             var part = new CustomXMLPart(this, XML);
@@ -70,7 +67,6 @@ namespace Microsoft.Office.Core
         private readonly XmlNode node;
         internal CustomXMLNode(XmlNode node) { this.node = node; }
 
-        public string BaseName => node.LocalName;
         public string Text { get { return node.InnerText; } set { node.InnerText = value; } }
     }
 

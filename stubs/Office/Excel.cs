@@ -60,7 +60,6 @@ namespace Microsoft.Office.Interop.Excel
         internal Workbooks(Application app) { this.app = app; }
 
         public int Count => items.Count;
-        public Workbook this[object Index] => Index is string n ? items.First(w => w.Name == n) : items[Convert.ToInt32(Index) - 1];
 
         /// <summary>Reads a workbook file in the stand-in's JSON format, then opens and activates it.</summary>
         public Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null)
@@ -70,17 +69,6 @@ namespace Microsoft.Office.Interop.Excel
             wb.Attach(app, full);
             items.Add(wb);
             app.RaiseWorkbookOpen(wb);
-            wb.Activate();
-            return wb;
-        }
-
-        /// <summary>A new workbook of one empty sheet.</summary>
-        public Workbook Add(object Template = null)
-        {
-            var wb = new Workbook();
-            wb.sheets.Add(new Worksheet { name = "Sheet1" });
-            wb.Attach(app, System.IO.Path.GetFullPath("Book" + (items.Count + 1) + ".xlsx"));
-            items.Add(wb);
             wb.Activate();
             return wb;
         }
@@ -156,7 +144,6 @@ namespace Microsoft.Office.Interop.Excel
         private readonly Workbook wb;
         internal Sheets(Workbook wb) { this.wb = wb; }
 
-        public int Count => wb.sheets.Count;
         public Worksheet this[object Index] => Index is string n ? wb.sheets.First(s => s.Name == n) : wb.sheets[Convert.ToInt32(Index) - 1];
 
         /// <summary>As Excel does: new sheets go before the active one, and the last one added becomes active.</summary>
@@ -514,8 +501,6 @@ namespace Microsoft.Office.Interop.Excel
         private readonly Worksheet sheet;
         internal ListObjects(Worksheet sheet) { this.sheet = sheet; }
 
-        public int Count => sheet.tables.Count;
-
         /// <summary>A table over Source whose first row is the header; a header-only source gets one empty body row.</summary>
         public ListObject Add(XlListObjectSourceType SourceType = XlListObjectSourceType.xlSrcRange, object Source = null, object LinkSource = null,
             XlYesNoGuess XlListObjectHasHeaders = XlYesNoGuess.xlGuess, object Destination = null)
@@ -550,7 +535,6 @@ namespace Microsoft.Office.Interop.Excel
         public ListColumns ListColumns => new ListColumns(this);
         public ListRows ListRows => new ListRows(this);
         public Range Range => new CellRange(Sheet, R1, C1, R2, C2);
-        public Range HeaderRowRange => new CellRange(Sheet, R1, C1, R1, C2);
         public Range DataBodyRange => R2 > R1 ? new CellRange(Sheet, R1 + 1, C1, R2, C2) : null;
         public AutoFilter AutoFilter { get; } = new AutoFilter();
         public Sort Sort { get; } = new Sort();
@@ -578,7 +562,6 @@ namespace Microsoft.Office.Interop.Excel
         private readonly ListObject table;
         internal ListColumns(ListObject table) { this.table = table; }
 
-        public int Count => table.columns.Count;
         public ListColumn this[object Index] => table.columns[Convert.ToInt32(Index) - 1];
 
         /// <summary>Inserts a column at the 1-based Position, or at the right end when Position is missing.</summary>
