@@ -48,7 +48,7 @@ namespace EldeDex
                 logoutButton.Visible = enabled;
                 loginButton.Enabled = !enabled;
                 loginButton.Visible = !enabled;
-                // When no session has started, Login stays visible but disabled.
+                // While a logon is under way, Login stays visible but disabled.
                 if (!enabled && Session.instance.State == SessionState.CONNECTING)
                     loginButton.Enabled = false;
                 settingButton.Visible = true;

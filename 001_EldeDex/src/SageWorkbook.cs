@@ -104,8 +104,8 @@ namespace EldeDex
             {
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
                 ribbon.ActivateSageTab();
-                // Runs even after an exception, so a failed logon still moves a NotStarted session
-                // to LoggedOff and the ribbon buttons show the disconnected state.
+                // Runs even after an exception, so a failed logon still moves a CONNECTING session
+                // to DISCONNECTED and the ribbon buttons show the disconnected state.
                 if (!NordeVan.User.Session.instance.IsConnected)
                 {
                     if (NordeVan.User.Session.instance.State == NordeVan.User.SessionState.CONNECTING)
