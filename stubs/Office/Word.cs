@@ -245,7 +245,7 @@ namespace Microsoft.Office.Interop.Word
         internal int ContentEnd(int s, int e)
             => e - s >= 2 && text[e - 1] == '\a' && text[e - 2] == '\r' && tables.Any(t => t.rows.Any(r => r.cells.Any(c => c.range.end == e))) ? e - 2 : e;
 
-        internal string Visible(int s, int e)
+        internal string TextOf(int s, int e)
             => new string(text.ToString(s, e - s).Where(ch => ch != OPEN && ch != CLOSE && ch != PIC).ToArray());
 
         internal IEnumerable<Cell> Cells => tables.SelectMany(t => t.rows).SelectMany(r => r.cells);
@@ -333,7 +333,7 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>The text, markers left out; setting it replaces the content (a cell keeps its end) and the range covers the new text.</summary>
         public string Text
         {
-            get { return doc.Visible(start, end); }
+            get { return doc.TextOf(start, end); }
             set
             {
                 int ce = doc.ContentEnd(start, end), keep = end - ce, a = start;
