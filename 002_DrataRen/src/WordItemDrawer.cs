@@ -371,12 +371,13 @@ namespace DrataRen
         }
         /// <summary>
         /// Sums numeric members of the list; other types are joined with ", ". A missing list or a
-        /// non-array field gives "&lt;error&gt;".
+        /// list field that is not an array gives "&lt;error&gt;". The root list's records are under
+        /// "resources".
         /// </summary>
         private String calculateSum(WordRecordData pageData)
         {
-            Object arrayData = pageData[ListCode];
-            if (Field.type == "application/x-array" && arrayData != null)
+            Object arrayData = pageData.GetDataValue(ListCode == WordTableBuilder.QUERY_ROOT_FIELD_CODE ? WordTableBuilder.QUERY_ROOT_FIELD_DATA_CODE : ListCode);
+            if (ListField.type == "application/x-array" && arrayData != null)
             {
                 List<WordRecordData> list = WordRecordData.DeserializeList(arrayData);
                 decimal numberResult = 0;

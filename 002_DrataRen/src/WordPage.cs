@@ -342,7 +342,8 @@ namespace DrataRen
                     Datasource.SetEndpoint(endpoint, true);
                     resourceUrl = Datasource.ParseUrl(CustomData.resourceUrl);
                 }
-                Datasource.dsName = "Sage.X3.DS." + Datasource.OfficeName;
+                // ParseUrl already gave dsName its "Sage.X3.DS." prefix; it keeps the Office-safe form.
+                Datasource.dsName = Datasource.OfficeName;
                 Datasource.title = String.IsNullOrEmpty(CustomData.originalFileName) ?
                                         Datasource.dsName : CustomData.originalFileName;
                 Datasource.fetchAll = false;
@@ -543,15 +544,15 @@ namespace DrataRen
 
 
                         WordItemDrawer drawer = new WordItemDrawer(cctrl, this);
-                        if (!drawer.IsSimple || tableBuilder.Codes.Contains(drawer.ListCode))
+                        if (!drawer.IsSimple && tableBuilder.Codes.Contains(drawer.ListCode))
                             continue;
 
                         object val = Data.GetDataValue(drawer.Code);
                         // A value not found at the top level is looked up in the first record of
-                        // its list.
-                        if (val == null && !drawer.IsSimple)
+                        // its list (a sum's too), the root list's records being under "resources".
+                        if (val == null && drawer.ListCode != "")
                         {
-                            List<WordRecordData> list = WordRecordData.DeserializeList(Data.GetDataValue(drawer.ListCode));
+                            List<WordRecordData> list = WordRecordData.DeserializeList(Data.GetDataValue(drawer.ListCode == WordTableBuilder.QUERY_ROOT_FIELD_CODE ? WordTableBuilder.QUERY_ROOT_FIELD_DATA_CODE : drawer.ListCode));
                             if (list!=null && list.Count > 0)
                                 val = list[0].GetDataValue(drawer.Code);
                         }

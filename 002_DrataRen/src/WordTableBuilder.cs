@@ -47,7 +47,8 @@ namespace DrataRen
             var filteredHeaders = new List<string>();
             var deletedRows = new List<Row>();
             // Stays null until the first list control is seen; true means that row lies below the
-            // top row and the list was already rendered, so scanning stops after that row.
+            // top row and the list was already rendered, so scanning stops after the last template
+            // row, where the rows drawn last time were mapped to start.
             bool? firstRowHandled = null;
             foreach (Row tableRow in table.Rows)
             {
@@ -71,8 +72,8 @@ namespace DrataRen
                                         // if the above is null then it's the first time this list has been rendered so the single row template can be rendered
                                         firstRowHandled = rowsStart.HasValue;
                                     }
-                                    contentControls.Add(contentControl.Tag);
                                 }
+                                contentControls.Add(contentControl.Tag);
                             }
                         }
                     }
@@ -99,7 +100,7 @@ namespace DrataRen
 
                     }
                 }
-                if (firstRowHandled == true)
+                if (firstRowHandled == true && tableRow.Index >= Page.CustomData.GetMappedRowsStart(listCode))
                 {
                     break;
                 }
