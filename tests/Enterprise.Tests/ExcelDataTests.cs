@@ -208,19 +208,19 @@ namespace Enterprise.Tests
         public void PagingOnTheCollaborationEndpointMovesByStartIndex()
         {
             host = start(copyOf("Report.xlsx"));
-            // 12 contacts by 11: the 12th is on a page of its own.
-            click("datasourceBtn", choose("ep-collab", "contacts", fetchLimit: 11));
+            // 13 contacts by 6: the 13th is on a page of its own.
+            click("datasourceBtn", choose("ep-collab", "contacts", fetchLimit: 6));
 
-            page(null, "Page 1/2: records 1 to 11 of 12", "Next Last", "Ada Moreau", "Name");
-            page("fetchMoveToNext", "Page 2/2: records 12 to 12 of 12", "First Previous", "Luc Petit", "Name");
-            page("fetchMoveToPrevious", "Page 1/2: records 1 to 11 of 12", "Next Last", "Ada Moreau", "Name");
-            page("fetchMoveToLast", "Page 2/2: records 12 to 12 of 12", "First Previous", "Luc Petit", "Name");
-            page("fetchMoveToFirst", "Page 1/2: records 1 to 11 of 12", "Next Last", "Ada Moreau", "Name");
+            page(null, "Page 1/3: records 1 to 6 of 13", "Next Last", "Ada Moreau", "Name");
+            page("fetchMoveToNext", "Page 2/3: records 7 to 12 of 13", "First Previous Next Last", "Grace Kim", "Name");
+            page("fetchMoveToLast", "Page 3/3: records 13 to 13 of 13", "First Previous", "Mia Rossi", "Name");
+            page("fetchMoveToPrevious", "Page 2/3: records 7 to 12 of 13", "First Previous Next Last", "Grace Kim", "Name");
+            page("fetchMoveToFirst", "Page 1/3: records 1 to 6 of 13", "Next Last", "Ada Moreau", "Name");
 
             // Fetching all: one page, no paging.
             click("datasourceBtn", form => find<CheckBox>(form, "fetchAllCheckBox").Checked = true);
-            page(null, "12 records", "", "Ada Moreau", "Name");
-            Assert.Equal(12, column("Name").Count);
+            page(null, "13 records", "", "Ada Moreau", "Name");
+            Assert.Equal(13, column("Name").Count);
         }
 
         [Fact]

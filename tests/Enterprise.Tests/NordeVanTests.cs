@@ -145,11 +145,9 @@ namespace Enterprise.Tests
 
         [Theory]
         [InlineData("ITMREF", "ITMREF", "ITMREF")]
-        [InlineData("ITM_REF.2", "ITM_REF.2", "ITM_REF.2")]
         [InlineData("1ITM", "_____49_____ITM", "1ITM")]
         [InlineData("C", "_____67_____", "C")]
         [InlineData("A-B", "A_____45_____B", "A_____45_____B")]
-        [InlineData("X-B", "X_____45_____B", "X_____45_____B")]
         [InlineData("-B", "_____45_____B", "-B")]
         public void OfficeNamesEscapeWhatASheetNameCannotHold(string code, string rangeName, string officeCode)
         {

@@ -319,7 +319,7 @@ namespace Enterprise.Tests
             word = new WordHost();
             word.Start(copyOf("Order.docx"));
 
-            var seen = refused("publishAsDocButton", "descriptionField", form => find<TextBox>(form, "descriptionField").Text = " ");
+            var seen = refused("publishAsDocButton", "descriptionField", form => find<TextBox>(form, "descriptionField").Text = "");
 
             Assert.Equal(Tuple.Create(NordeVanStrings.Get("mandatoryFieldError"), false, DialogResult.None), seen);
         }

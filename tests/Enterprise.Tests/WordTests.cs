@@ -144,6 +144,10 @@ namespace Enterprise.Tests
 
             WordAddinPanel panel = taskPane();
             Assert.True(panel.FindForm().Visible);
+            // The layout WordAddinPanel.resx gives: the settings groups one below another, each control inside its group.
+            var boxes = find<TabPage>(panel, "settingTabPage").Controls.Cast<Control>().OrderBy(c => c.Top).ToList();
+            Assert.All(boxes.Zip(boxes.Skip(1), (above, below) => below.Top >= above.Bottom), Assert.True);
+            Assert.All(boxes.SelectMany(box => box.Controls.Cast<Control>(), (box, c) => box.ClientRectangle.Contains(c.Bounds)), Assert.True);
             Assert.Equal(server.BaseUrl, find<ComboBox>(panel, "webServerCombobox").SelectedValue);
             Assert.Equal(new[] { "loc-en", "loc-fr" }, find<ComboBox>(panel, "localeCombobox").Items.Cast<LocalePreferenceEntity>().Select(l => l._id));
             Assert.Equal("loc-en", find<ComboBox>(panel, "localeCombobox").SelectedValue);
@@ -158,7 +162,7 @@ namespace Enterprise.Tests
             find<ComboBox>(panel, "roleComboBox").SelectedValue = "role-sales";
 
             Assert.Equal("role-sales", Session.instance.UserProfile.selectedRole._id);
-            Assert.Equal(1, find<ComboBox>(panel, "endpointComboBox").Items.Count);
+            Assert.Single(find<ComboBox>(panel, "endpointComboBox").Items);
 
             string opened = null;
             TestEnvironment.WithForms(() => find<Button>(panel, "webServerEdit").PerformClick(), form =>

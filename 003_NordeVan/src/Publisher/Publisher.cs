@@ -283,6 +283,8 @@ namespace NordeVan.Publisher
                 }
 
                 //Open
+                // A refused field keeps its error but lets Cancel and the close box end the form.
+                ((Form)_form).AutoValidate = AutoValidate.EnableAllowFocusChange;
                 ((Form)_form).ShowDialog();
             }
             catch (Exception exception)

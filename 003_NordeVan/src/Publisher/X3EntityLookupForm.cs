@@ -13,7 +13,7 @@ namespace NordeVan.Publisher
 {
     /// <summary>
     /// Searches the records of an X3 entity on an endpoint and returns the chosen one (code and
-    /// description). The request is described in notes/x3lookup.md.
+    /// description).
     /// Controls: txtSearch, btnSearch, gridItems (columns code, description), btnOk, btnCancel.
     /// </summary>
     public class X3EntityLookupForm : Form

@@ -1,18 +1,36 @@
 using System;
 using System.Net;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Forms;
 
 namespace NordeVan.User.Auth
 {
     /// <summary>
     /// The login form on the WinForms WebBrowser (IE11) control, opened when the IE11Login
-    /// preference is set: the same flow as WebView2LoginForm, cookies read from Document.Cookie.
+    /// preference is set: the same flow as WebView2LoginForm, cookies read from the browser's store
+    /// (HttpOnly ones included, which Document.Cookie leaves out).
     /// </summary>
     public class IE11LoginForm : Form, ILoginForm
     {
         private bool _canceled;
         private LoginState loginState;
         private WebBrowser webBrowser;
+        private const int INTERNET_COOKIE_HTTPONLY = 0x2000;
+
+        [DllImport("wininet.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern bool InternetGetCookieEx(string url, string cookieName, StringBuilder cookieData, ref int size, int flags, IntPtr reserved);
+
+        private static string GetCookies(string url)
+        {
+            int size = 0;
+            if (!InternetGetCookieEx(url, null, null, ref size, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero) || size <= 0)
+            {
+                return "";
+            }
+            StringBuilder cookieData = new StringBuilder(size);
+            return InternetGetCookieEx(url, null, cookieData, ref size, INTERNET_COOKIE_HTTPONLY, IntPtr.Zero) ? cookieData.ToString() : "";
+        }
 
         public IE11LoginForm()
         {
@@ -37,10 +55,10 @@ namespace NordeVan.User.Auth
             }
             if (url.IndexOf("/syracuse-main/html/main.html") >= 0 && webBrowser.Document != null)
             {
-                // Document.Cookie holds "name=value; name2=value2" for the page's site.
+                // The store answers "name=value; name2=value2" for the server's site.
                 CookieContainer netCookies = new CookieContainer();
                 Uri server = Session.instance.MakeUri();
-                foreach (string pair in (webBrowser.Document.Cookie ?? "").Split(';'))
+                foreach (string pair in GetCookies(server.ToString()).Split(';'))
                 {
                     int pos = pair.IndexOf('=');
                     if (pos > 0)
