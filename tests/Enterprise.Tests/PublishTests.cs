@@ -165,29 +165,44 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ExcelPublishAsDocumentSavesTheWorkbookOnTheServer()
+        public void ExcelPublishAsDocumentThenPublishPutsTheNewContent()
         {
             excel = new ExcelHost();
             excel.Start(copyOf("Report.xlsx"));
             Assert.False(PublishEnabled);
 
-            publishAsDocument();
+            JObject record = publishAsDocument();
 
             Excel.Worksheet reserved = excel.Application.ActiveWorkbook.Sheets["Sage.X3.ReservedSheet"];
             Assert.Equal(CustomData.documentUrl, reserved.Range["A3"].Value2);
             Assert.Equal("Monthly sales", reserved.Range["A4"].Value2);
+
+            excel.Application.ActiveWorkbook.ActiveSheet.Range["B2"].Value2 = "changed after publishing";
+            publishAgain(record);
         }
 
         [Fact]
-        public void WordPublishAsDocumentSavesTheDocumentOnTheServer()
+        public void WordPublishAsDocumentThenPublishPutsTheNewContent()
         {
             word = new WordHost();
             word.Start(copyOf("Order.docx"));
             Assert.False(PublishEnabled);
 
-            publishAsDocument();
+            JObject record = publishAsDocument();
 
             Assert.Contains("Monthly sales", word.Application.ActiveDocument.CustomXMLParts.Cast<Microsoft.Office.Core.CustomXMLPart>().Single().XML);
+
+            word.Application.ActiveDocument.Content.InsertAfter("changed after publishing");
+            publishAgain(record);
+        }
+
+        /// <summary>Publishes the edited document again: the server holds the new content.</summary>
+        private void publishAgain(JObject record)
+        {
+            messages.Clear();
+            click("publishButton");
+            Assert.Equal(new[] { NordeVanStrings.Get("publishDocDone") }, messages);
+            Assert.Contains("changed after publishing", serverContent((string)record["url"] + "/content"));
         }
 
         private X3EntityLookupField lookupField(Form form, string name) => find<X3EntityLookupField>(form, name + "LookupField");
@@ -338,36 +353,6 @@ namespace Enterprise.Tests
 
             Assert.Equal("The code ordlist is already used.", seen.Item1);
             Assert.Equal(DialogResult.None, seen.Item3);
-        }
-
-        [Fact]
-        public void ExcelPublishPutsTheNewContent()
-        {
-            excel = new ExcelHost();
-            excel.Start(copyOf("Report.xlsx"));
-            JObject record = publishAsDocument();
-            excel.Application.ActiveWorkbook.ActiveSheet.Range["B2"].Value2 = "changed after publishing";
-            messages.Clear();
-
-            click("publishButton");
-
-            Assert.Equal(new[] { NordeVanStrings.Get("publishDocDone") }, messages);
-            Assert.Contains("changed after publishing", serverContent((string)record["url"] + "/content"));
-        }
-
-        [Fact]
-        public void WordPublishPutsTheNewContent()
-        {
-            word = new WordHost();
-            word.Start(copyOf("Order.docx"));
-            JObject record = publishAsDocument();
-            word.Application.ActiveDocument.Content.InsertAfter("changed after publishing");
-            messages.Clear();
-
-            click("publishButton");
-
-            Assert.Equal(new[] { NordeVanStrings.Get("publishDocDone") }, messages);
-            Assert.Contains("changed after publishing", serverContent((string)record["url"] + "/content"));
         }
     }
 }
