@@ -434,7 +434,8 @@ namespace DrataRen
             WordLayoutBuilder layoutBuilder = new WordLayoutBuilder();
 
             // A returned layout replaces the current one. If none arrives and the page has no
-            // layout items, a default layout is built from the fields.
+            // layout items, a default layout is built from the fields. The pane's field tree then
+            // shows the checked layout.
             if (answer.layout != null)
             {
                 layout.LoadNewLayout(answer.layout);
@@ -444,6 +445,7 @@ namespace DrataRen
                 layout.LoadDefaultLayout(fields);
             }
             layoutBuilder.ValidateLayout(this);
+            AddinPanel.ShowFields();
 
             // fill data
             Data = answer.result;

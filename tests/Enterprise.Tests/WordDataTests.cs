@@ -55,6 +55,29 @@ namespace Enterprise.Tests
             => doc.Tables[table].Rows.Cast<Word.Row>().Where(r => r.Range.Font.Hidden != 1)
                 .Select(r => r.Cells.Cast<Word.Cell>().Select(c => c.Range.Text.Replace("\r\a", "")).ToArray()).ToList();
 
+        private static WordAddinPanel taskPane()
+            => Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<WordAddinPanel>()).Single();
+
+        /// <summary>The field tree, its tab selected.</summary>
+        private static TreeView fieldTree()
+        {
+            var tabs = (TabControl)taskPane().Controls.Find("tabControl", true).Single();
+            tabs.SelectedTab = tabs.TabPages["fieldsTabPage"];
+            return (TreeView)tabs.SelectedTab.Controls["treeViewFields"];
+        }
+
+        private static string[] texts(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+
+        /// <summary>Puts the caret at the end of the document and double-clicks the field tree's node.</summary>
+        private void doubleClick(TreeNode node)
+        {
+            Word.Range end = doc.Content;
+            end.Collapse(Word.WdCollapseDirection.wdCollapseEnd);
+            end.Select();
+            typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(node.TreeView, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) });
+        }
+
         [Fact]
         public void RefreshFillsAListDocumentTwoRowsARecordInTheDocumentsLocale()
         {
@@ -132,6 +155,64 @@ namespace Enterprise.Tests
             Assert.False(doc.FormsDesign);
             Assert.Equal(new[] { "ORD0001" }, controls("NUM"));
             Assert.Equal(new[] { "A103", "11", "389.90" }, rows()[1]);
+        }
+
+        /// <summary>An empty add-in document on the record at that url.</summary>
+        private string detail(string resourceUrl)
+        {
+            string path = Path.Combine(settingsFolder, "Detail.docx");
+            string data = JsonConvert.SerializeObject(new { serverUrl = server.BaseUrl, resourceUrl, createMode = "plain_doc" });
+            File.WriteAllText(path, JsonConvert.SerializeObject(new { text = "", customXml = new[] { "<SyracuseOfficeCustomData>" + data + "</SyracuseOfficeCustomData>" } }));
+            return path;
+        }
+
+        [Fact]
+        public void ADoubleClickInTheFieldTreeInsertsAFieldOrATableForAnArray()
+        {
+            host.Start(detail("/sdata/x3/erp/DEMO/ORDERS('ORD0004')?representation=ORDERS.$details"));
+            host.Execute("click refreshButton");
+            host.Execute("click settingButton");
+            TreeView tree = fieldTree();
+            Assert.Equal(new[] { "Order (NUM)", "Date (DAT)", "Customer (CUSTOMER)", "Status (STATUS)", "Amount (AMOUNT)", "Lines (LINES)" }, texts(tree.Nodes));
+            Assert.Equal(new[] { "Item (LINES.ITEM)", "Quantity (LINES.QTY)", "Price (LINES.PRICE)" }, texts(tree.Nodes[5].Nodes));
+
+            doubleClick(tree.Nodes[5]);
+            doubleClick(tree.Nodes[0]);
+
+            Assert.True(doc.FormsDesign);
+            Assert.Equal(new[] { "Item", "Quantity", "Price" }, rows().Single());
+            Assert.Equal(new[] { "Order" }, controls("NUM"));
+
+            host.Execute("click designFormButton");
+
+            Assert.Equal(new[] { "ORD0004" }, controls("NUM"));
+            Assert.Equal(4, rows().Count);
+            Assert.Equal(new[] { "A101", "11", "149.00" }, rows()[3]);
+        }
+
+        [Fact]
+        public void ABoxGoesInWithItsTitleAndFieldsAndTheDefaultLayoutWithAllOfThem()
+        {
+            host.Start(detail("/sdata/x3/erp/DEMO/ITEM('A100')?representation=ITEM.$details"));
+            host.Execute("click refreshButton");
+            host.Execute("click settingButton");
+            TreeView tree = fieldTree();
+            Assert.Equal(new[] { "Item", "Details" }, texts(tree.Nodes));
+            Assert.Equal(new[] { "Picture (PICTURE)", "Note (NOTE)" }, texts(tree.Nodes[1].Nodes));
+
+            doubleClick(tree.Nodes[1]);
+            var questions = TestEnvironment.AnswerMessageBoxes(() => ((Button)taskPane().Controls.Find("drawDefaultButton", true).Single()).PerformClick(), DialogResult.Yes);
+
+            Assert.Equal(new[] { WelroDorStrings.Get("confirmDrawDefault") }, questions);
+            Assert.True(doc.FormsDesign);
+            Assert.Equal(new[] { "Description" }, controls("NAME"));
+
+            host.Execute("click designFormButton");
+
+            string note = "Desk lamp: light item, sold by the unit.\r";
+            Assert.Equal("Details\r\r" + note + "Item\rA100\rDesk lamp\rLight\r24.50\rDetails\r\r" + note, doc.Content.Text);
+            // The pictures keep their size: the design mode's placeholder is a box they fit in.
+            Assert.All(doc.Content.ContentControls.Where(c => c.Tag == "PICTURE"), c => Assert.Equal(12f, c.Range.InlineShapes[1].Width));
         }
     }
 }

@@ -42,15 +42,16 @@ namespace NordeVan.Connection
 		}
 
 		/// <summary>
-		/// Path of a 1x1 transparent PNG in the temporary folder, written again when it is missing
-		/// (the Word page deletes it after each render).
+		/// Path of a transparent 96x96 PNG in the temporary folder, written again when it is missing
+		/// (the Word page deletes it after each render). It keeps a picture's slot, and a picture drawn
+		/// in its place later is shrunk to fit it, so it is an inch wide, not a dot.
 		/// </summary>
 		public static string getTransparentImage()
 		{
 			string fileName = Path.Combine(Path.GetTempPath(), "NordeVanTransparent.png");
 			if (!File.Exists(fileName))
 			{
-				using (Bitmap bitmap = new Bitmap(1, 1, PixelFormat.Format32bppArgb))
+				using (Bitmap bitmap = new Bitmap(96, 96, PixelFormat.Format32bppArgb))
 				{
 					bitmap.SetPixel(0, 0, Color.Transparent);
 					bitmap.Save(fileName, ImageFormat.Png);
