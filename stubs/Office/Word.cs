@@ -91,9 +91,11 @@ namespace Microsoft.Office.Interop.Word
             return doc;
         }
 
-        internal Document Add()
+        /// <summary>A new document, holding the template's content when one is given (a file of this stand-in's format).</summary>
+        internal Document Add(string template = null)
         {
             var doc = new Document(app, "Document" + (list.Count + 1));
+            if (template != null) doc.Load(JsonConvert.DeserializeObject<DocFile>(File.ReadAllText(template)));
             app.Opened(doc);
             return doc;
         }
@@ -107,9 +109,11 @@ namespace Microsoft.Office.Interop.Word
         private readonly Application app;
         internal Dialogs(Application app) { this.app = app; }
         public Dialog this[WdWordDialog Index] => new Dialog(app, Index);
+        /// <summary>The template the user picks in File New; null picks the blank document.</summary>
+        public string FileNewTemplate { get; set; }
     }
 
-    /// <summary>Word's built-in dialogs; File New stands in for choosing the blank template and confirming (-1).</summary>
+    /// <summary>Word's built-in dialogs; File New stands in for choosing the template (Dialogs.FileNewTemplate) and confirming (-1).</summary>
     public class Dialog
     {
         private readonly Application app;
@@ -119,7 +123,7 @@ namespace Microsoft.Office.Interop.Word
         public int Show(ref object TimeOut)
         {
             if (type != WdWordDialog.wdDialogFileNew) return 0;
-            app.Documents.Add();
+            app.Documents.Add(app.Dialogs.FileNewTemplate);
             return -1;
         }
     }

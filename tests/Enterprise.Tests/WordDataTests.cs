@@ -157,19 +157,26 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "A103", "11", "389.90" }, rows()[1]);
         }
 
-        /// <summary>An empty add-in document on the record at that url.</summary>
-        private string detail(string resourceUrl)
+        /// <summary>An add-in document on the server's data at that url, of that create mode, with that text.</summary>
+        private string document(string resourceUrl, string createMode = "plain_doc", string text = "")
         {
-            string path = Path.Combine(settingsFolder, "Detail.docx");
-            string data = JsonConvert.SerializeObject(new { serverUrl = server.BaseUrl, resourceUrl, createMode = "plain_doc" });
-            File.WriteAllText(path, JsonConvert.SerializeObject(new { text = "", customXml = new[] { "<SyracuseOfficeCustomData>" + data + "</SyracuseOfficeCustomData>" } }));
+            string path = Path.Combine(settingsFolder, "Data.docx");
+            string data = JsonConvert.SerializeObject(new { serverUrl = server.BaseUrl, resourceUrl, createMode }).Replace("&", "&amp;");
+            File.WriteAllText(path, JsonConvert.SerializeObject(new { text, customXml = new[] { "<SyracuseOfficeCustomData>" + data + "</SyracuseOfficeCustomData>" } }));
             return path;
+        }
+
+        /// <summary>The rows of the mail merge's data source, opened in Word.</summary>
+        private List<string[]> dataSource()
+        {
+            host.Application.Documents.Open(doc.MailMerge.DataSource);
+            return rows();
         }
 
         [Fact]
         public void ADoubleClickInTheFieldTreeInsertsAFieldOrATableForAnArray()
         {
-            host.Start(detail("/sdata/x3/erp/DEMO/ORDERS('ORD0004')?representation=ORDERS.$details"));
+            host.Start(document("/sdata/x3/erp/DEMO/ORDERS('ORD0004')?representation=ORDERS.$details"));
             host.Execute("click refreshButton");
             host.Execute("click settingButton");
             TreeView tree = fieldTree();
@@ -193,7 +200,7 @@ namespace Enterprise.Tests
         [Fact]
         public void ABoxGoesInWithItsTitleAndFieldsAndTheDefaultLayoutWithAllOfThem()
         {
-            host.Start(detail("/sdata/x3/erp/DEMO/ITEM('A100')?representation=ITEM.$details"));
+            host.Start(document("/sdata/x3/erp/DEMO/ITEM('A100')?representation=ITEM.$details"));
             host.Execute("click refreshButton");
             host.Execute("click settingButton");
             TreeView tree = fieldTree();
@@ -213,6 +220,48 @@ namespace Enterprise.Tests
             Assert.Equal("Details\r\r" + note + "Item\rA100\rDesk lamp\rLight\r24.50\rDetails\r\r" + note, doc.Content.Text);
             // The pictures keep their size: the design mode's placeholder is a box they fit in.
             Assert.All(doc.Content.ContentControls.Where(c => c.Tag == "PICTURE"), c => Assert.Equal(12f, c.Range.InlineShapes[1].Width));
+        }
+
+        [Fact]
+        public void MailMergeGetsItsFieldsAndADataSourceARowPerRecord()
+        {
+            host.Start(document("/sdata/x3/erp/DEMO/ORDERS?representation=ORDERS.$query&count=5", "1"));
+
+            host.Execute("click refreshButton");
+
+            Assert.Equal(new[] { "NUM", "DAT", "CUSTOMER", "STATUS", "AMOUNT", "LINES" }, doc.Content.Fields.Select(f => f.Code.Text.Trim().Replace("MERGEFIELD ", "")));
+            Assert.Equal(Word.WdMailMergeDestination.wdSendToNewDocument, doc.MailMerge.Destination);
+            Assert.Single(doc.CustomXMLParts);
+            var source = dataSource();
+            Assert.Equal(6, source.Count);
+            Assert.Equal(new[] { "NUM", "DAT", "CUSTOMER", "STATUS", "AMOUNT" }, source[0].Take(5));
+            Assert.Equal(new[] { "ORD0005", "1/20/2026", "C003", "Cancelled", "563.50" }, source[5].Take(5));
+        }
+
+        [Fact]
+        public void MailMergeOnAWordTemplateAsksForItFirst()
+        {
+            string template = Path.Combine(settingsFolder, "Letter.dotx");
+            File.WriteAllText(template, JsonConvert.SerializeObject(new { text = "Dear customer,\r" }));
+            host.Start(document("/sdata/x3/erp/DEMO/ORDERS?representation=ORDERS.$query&count=5", "2"));
+            host.Application.Dialogs.FileNewTemplate = template;
+
+            host.Execute("click refreshButton");
+            for (int i = 0; i < 100 && host.Application.Documents.Count > 1; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+
+            // The old document is closed, the page now on the new one, in mode 3: a data source and no fields.
+            Assert.Single(host.Application.Documents);
+            Assert.Equal("Dear customer,\r", doc.Content.Text);
+            Assert.Empty(doc.Content.Fields);
+            WordPage page = host.AddIn.GetWordPage();
+            Assert.Same(doc, page.Doc);
+            Assert.Equal("3", page.CustomData.createMode);
+            Assert.Single(doc.CustomXMLParts);
+            Assert.Equal(6, dataSource().Count);
         }
     }
 }

@@ -121,7 +121,8 @@ namespace Enterprise.Tests
             string data = "<SyracuseOfficeCustomData>{\"serverUrl\":\"" + server.BaseUrl + "\",\"createMode\":\"plain_doc\"}</SyracuseOfficeCustomData>";
             string embedded = JsonConvert.SerializeObject(new { text = "Embedded\r", customXml = new[] { data } });
             string placeholder = Path.Combine(settingsFolder, "V6.docx");
-            File.WriteAllText(placeholder, JsonConvert.SerializeObject(new { text = "", customXml = new[] { data.Replace("plain_doc", "v6_doc_embedded\",\"docContent\":\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes(embedded))) } }));
+            string documentUrl = "/sdata/syracuse/collaboration/syracuse/documents('d-1')";
+            File.WriteAllText(placeholder, JsonConvert.SerializeObject(new { text = "", customXml = new[] { data.Replace("plain_doc", "v6_doc_embedded\",\"documentUrl\":\"" + documentUrl + "\",\"docContent\":\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes(embedded))) } }));
 
             host.Start(placeholder);
 
@@ -131,6 +132,9 @@ namespace Enterprise.Tests
             Assert.Equal("Embedded\r", doc.Content.Text);
             Assert.False(File.Exists(Path.Combine(settingsFolder, "V6.doc")));
             Assert.Equal(OfficeCustomData.MODE_V6_DOC, host.AddIn.GetWordPage(doc).CustomData.createMode);
+            // The server and document URLs are carried over from the placeholder, which alone had the latter.
+            Assert.Equal(server.BaseUrl, host.AddIn.GetWordPage(doc).CustomData.serverUrl);
+            Assert.Equal(documentUrl, host.AddIn.GetWordPage(doc).CustomData.documentUrl);
             Assert.Single(host.Application.Documents);
             Assert.True(Session.instance.IsConnected);
         }
