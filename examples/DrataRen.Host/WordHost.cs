@@ -78,41 +78,15 @@ namespace DrataRen.Host
                 foreach (Word.ContentControl control in doc.Content.ContentControls)
                     text.AppendLine("[" + control.Tag + "] " + control.Range.Text);
             }
-            foreach (RibbonGroup group in Ribbon.Tabs.SelectMany(t => t.Groups).Where(g => g.Visible))
-                text.AppendLine(group.Name + " (" + group.Label + "): " + string.Join(" ", group.Items.Where(b => b.Visible).Select(b => b.Enabled ? b.Name : "[" + b.Name + "]")));
+            text.AppendLine(Hosts.HostConsole.RibbonState(Ribbon));
             return text.ToString().TrimEnd();
         }
 
         [STAThread]
         public static int Main(string[] args)
         {
-            if (args.Length != 1)
-            {
-                Console.Error.WriteLine("usage: DrataRen.Host <document file>");
-                return 1;
-            }
-            var ui = new Control();
-            ui.CreateControl();
             var host = new WordHost();
-            host.Start(args[0]);
-            Console.WriteLine(host.Execute("show"));
-            new Thread(() =>
-            {
-                string line;
-                while ((line = Console.ReadLine()) != null)
-                {
-                    string command = line;
-                    ui.BeginInvoke(new Action(() =>
-                    {
-                        try { Console.WriteLine(host.Execute(command)); }
-                        catch (Exception e) { Console.WriteLine("error: " + e.Message); }
-                    }));
-                    if (command.Trim() == "quit") return;
-                }
-                ui.BeginInvoke(new Action(() => host.Execute("quit")));
-            }) { IsBackground = true }.Start();
-            System.Windows.Forms.Application.Run();
-            return 0;
+            return Hosts.HostConsole.Run(args, "DrataRen.Host <document file>", host.Start, host.Execute);
         }
     }
 }

@@ -75,41 +75,15 @@ namespace EldeDex.Host
             var cells = value as object[,] ?? new object[,] { { value } };
             for (int r = 0; r < cells.GetLength(0); r++)
                 text.AppendLine(string.Join("\t", Enumerable.Range(0, cells.GetLength(1)).Select(c => Convert.ToString(cells[r, c]))));
-            foreach (RibbonGroup group in Ribbon.Tabs.SelectMany(t => t.Groups).Where(g => g.Visible))
-                text.AppendLine(group.Name + " (" + group.Label + "): " + string.Join(" ", group.Items.Where(b => b.Visible).Select(b => b.Enabled ? b.Name : "[" + b.Name + "]")));
+            text.AppendLine(Hosts.HostConsole.RibbonState(Ribbon));
             return text.ToString().TrimEnd();
         }
 
         [STAThread]
         public static int Main(string[] args)
         {
-            if (args.Length != 1)
-            {
-                Console.Error.WriteLine("usage: EldeDex.Host <workbook file>");
-                return 1;
-            }
-            var ui = new Control();
-            ui.CreateControl();
             var host = new ExcelHost();
-            host.Start(args[0]);
-            Console.WriteLine(host.Execute("show"));
-            new Thread(() =>
-            {
-                string line;
-                while ((line = Console.ReadLine()) != null)
-                {
-                    string command = line;
-                    ui.BeginInvoke(new Action(() =>
-                    {
-                        try { Console.WriteLine(host.Execute(command)); }
-                        catch (Exception e) { Console.WriteLine("error: " + e.Message); }
-                    }));
-                    if (command.Trim() == "quit") return;
-                }
-                ui.BeginInvoke(new Action(() => host.Execute("quit")));
-            }) { IsBackground = true }.Start();
-            System.Windows.Forms.Application.Run();
-            return 0;
+            return Hosts.HostConsole.Run(args, "EldeDex.Host <workbook file>", host.Start, host.Execute);
         }
     }
 }
