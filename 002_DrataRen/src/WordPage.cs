@@ -530,8 +530,8 @@ namespace DrataRen
                 }
 
                 WordTableBuilder tableBuilder = new WordTableBuilder(this);
-                // Tables are filled first. Controls whose list code the table builder has already
-                // handled are skipped below, so they are not drawn twice.
+                // Tables are filled first. List controls whose list code the table builder has
+                // already handled are skipped below, so they are not drawn twice; sums are drawn.
                 tableBuilder.Fill(tables);
 
                 doc.ActiveWindow.View.ShowFieldCodes = true;

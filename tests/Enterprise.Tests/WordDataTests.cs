@@ -256,6 +256,7 @@ namespace Enterprise.Tests
             // The old document is closed, the page now on the new one, in mode 3: a data source and no fields.
             Assert.Single(host.Application.Documents);
             Assert.Equal("Dear customer,\r", doc.Content.Text);
+            Assert.Equal("Data.docx", (string)doc.BuiltInDocumentProperties[Word.WdBuiltInProperty.wdPropertyTitle].Value);
             Assert.Empty(doc.Content.Fields);
             WordPage page = host.AddIn.GetWordPage();
             Assert.Same(doc, page.Doc);
