@@ -1,7 +1,6 @@
 using DrataRen;
 using DrataRen.Host;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,15 +32,14 @@ namespace Enterprise.Tests
             CultureInfo.DefaultThreadCurrentCulture = null;
         }
 
-        /// <summary>A copy of an example document whose server URL points at the test's server, its custom data changed as given.</summary>
-        private string example(string name, string from = null, string to = null)
+        /// <summary>A copy of an example document whose server URL points at the test's server.</summary>
+        private string example(string name)
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(folder, "examples", name)))
                 folder = Path.GetDirectoryName(folder);
-            string text = File.ReadAllText(Path.Combine(folder, "examples", name)).Replace("http://localhost:8124/", server.BaseUrl);
             string path = Path.Combine(settingsFolder, name);
-            File.WriteAllText(path, from == null ? text : text.Replace(from, to));
+            File.WriteAllText(path, File.ReadAllText(Path.Combine(folder, "examples", name)).Replace("http://localhost:8124/", server.BaseUrl));
             return path;
         }
 
