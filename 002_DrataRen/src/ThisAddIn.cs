@@ -128,7 +128,13 @@ namespace DrataRen
             Ribbon.ChekButtonsState(page);
             if (page != null)
             {
+                bool firstActivation = !page.HasBeenActivated;
                 page.Application_onDocumentChange();
+                // A mail-merge document has no Refresh button: its first activation fetches once logged on.
+                if (firstActivation && page.HasBeenActivated && page.CustomData.IsMailMergeMode && Session.instance.IsConnected)
+                {
+                    page.RefreshPage();
+                }
             }
         }
 

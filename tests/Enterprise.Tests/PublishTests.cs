@@ -289,7 +289,7 @@ namespace Enterprise.Tests
         public void WordPublishAsMailMergeTemplateTurnsTheDocumentIntoOne()
         {
             word = new WordHost();
-            word.Start(copyOf("Order.docx", "1"));
+            word.Start(copyOf("ItemList.docx", "1"));
 
             click("publishMailMergeButton", form =>
             {

@@ -225,8 +225,6 @@ namespace Enterprise.Tests
         {
             host.Start(document("/sdata/x3/erp/DEMO/ORDERS?representation=ORDERS.$query&count=5", "1"));
 
-            host.Execute("click refreshButton");
-
             Assert.Equal(new[] { "NUM", "DAT", "CUSTOMER", "STATUS", "AMOUNT", "LINES" }, doc.Content.Fields.Select(f => f.Code.Text.Trim().Replace("MERGEFIELD ", "")));
             Assert.Equal(Word.WdMailMergeDestination.wdSendToNewDocument, doc.MailMerge.Destination);
             Assert.Single(doc.CustomXMLParts);
@@ -241,10 +239,12 @@ namespace Enterprise.Tests
         {
             string template = Path.Combine(settingsFolder, "Letter.dotx");
             File.WriteAllText(template, JsonConvert.SerializeObject(new { text = "Dear customer,\r" }));
-            host.Start(document("/sdata/x3/erp/DEMO/ORDERS?representation=ORDERS.$query&count=5", "2"));
+            // Word is open on another document when the user opens the mail merge, and the template is the one picked in File New.
+            host.Start(template);
             host.Application.Dialogs.FileNewTemplate = template;
+            doc.Close();
 
-            host.Execute("click refreshButton");
+            host.Application.Documents.Open(document("/sdata/x3/erp/DEMO/ORDERS?representation=ORDERS.$query&count=5", "2"));
             for (int i = 0; i < 100 && host.Application.Documents.Count > 1; i++)
             {
                 Application.DoEvents();
