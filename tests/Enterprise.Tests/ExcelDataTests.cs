@@ -29,21 +29,8 @@ namespace Enterprise.Tests
             server.Dispose();
         }
 
-        private static string examples()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "examples")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            return Path.Combine(dir, "examples");
-        }
-
         /// <summary>A copy of an example workbook in the test's folder, its server being the stand-in.</summary>
-        private string copyOf(string example)
-        {
-            string file = Path.Combine(folder, example);
-            File.WriteAllText(file, File.ReadAllText(Path.Combine(examples(), example)).Replace("http://localhost:8124/", server.BaseUrl));
-            return file;
-        }
+        private string copyOf(string example) => TestEnvironment.CopyOfExample(example, folder, server.BaseUrl);
 
         /// <summary>Runs the action as the user would, filling the data source form it opens and answering no message box.</summary>
         private void run(Action action, Action<ExcelDatasourceForm> fill = null)
@@ -61,7 +48,7 @@ namespace Enterprise.Tests
                 if (!(form is ExcelDatasourceForm) || fill == null || !filled.Add(form))
                     return false;
                 fill((ExcelDatasourceForm)form);
-                find<Button>(form, "okButton").PerformClick();
+                TestEnvironment.Find<Button>(form, "okButton").PerformClick();
                 return true;
             });
             Assert.Empty(messages);
@@ -81,20 +68,15 @@ namespace Enterprise.Tests
             Assert.Equal("clicked " + button, said);
         }
 
-        private static T find<T>(Control form, string name) where T : Control
-        {
-            return (T)form.Controls.Find(name, true).Single();
-        }
-
         private static void select<T>(Control form, string combo, Func<T, bool> match)
         {
-            ComboBox box = find<ComboBox>(form, combo);
+            ComboBox box = TestEnvironment.Find<ComboBox>(form, combo);
             box.SelectedIndex = box.Items.Cast<T>().ToList().FindIndex(item => match(item));
         }
 
         private static IList<T> rows<T>(Control form, string grid)
         {
-            return (IList<T>)((BindingSource)find<DataGridView>(form, grid).DataSource).List;
+            return (IList<T>)((BindingSource)TestEnvironment.Find<DataGridView>(form, grid).DataSource).List;
         }
 
         /// <summary>The source, with one filter and one sort, and the fetch limit (0: fetch all).</summary>
@@ -108,9 +90,9 @@ namespace Enterprise.Tests
                     rows<FilterCriteria>(form, "filterGrid").Add(filter);
                 if (sort != null)
                     rows<SortCriteria>(form, "sortGrid").Add(sort);
-                find<CheckBox>(form, "fetchAllCheckBox").Checked = fetchLimit == 0;
+                TestEnvironment.Find<CheckBox>(form, "fetchAllCheckBox").Checked = fetchLimit == 0;
                 if (fetchLimit > 0)
-                    find<NumericUpDown>(form, "fetchLimitUpDown").Value = fetchLimit;
+                    TestEnvironment.Find<NumericUpDown>(form, "fetchLimitUpDown").Value = fetchLimit;
             };
         }
 
@@ -179,8 +161,8 @@ namespace Enterprise.Tests
                 items.Single(item => item.code == "LINES").Shown = false;
                 items.Single(item => item.code == "DAT").Shown = false;
                 // Amount up to the top: four moves up.
-                ((BindingSource)find<DataGridView>(form, "columnsGrid").DataSource).Position = items.IndexOf(items.Single(item => item.code == "AMOUNT"));
-                ToolStripItem up = find<ToolStrip>(form, "columnsToolStrip").Items["upButton"];
+                ((BindingSource)TestEnvironment.Find<DataGridView>(form, "columnsGrid").DataSource).Position = items.IndexOf(items.Single(item => item.code == "AMOUNT"));
+                ToolStripItem up = TestEnvironment.Find<ToolStrip>(form, "columnsToolStrip").Items["upButton"];
                 for (int i = 0; i < 4; i++)
                     up.PerformClick();
             });
@@ -218,7 +200,7 @@ namespace Enterprise.Tests
             page("fetchMoveToFirst", "Page 1/3: records 1 to 6 of 13", "Next Last", "Ada Moreau", "Name");
 
             // Fetching all: one page, no paging.
-            click("datasourceBtn", form => find<CheckBox>(form, "fetchAllCheckBox").Checked = true);
+            click("datasourceBtn", form => TestEnvironment.Find<CheckBox>(form, "fetchAllCheckBox").Checked = true);
             page(null, "13 records", "", "Ada Moreau", "Name");
             Assert.Equal(13, column("Name").Count);
         }

@@ -5,10 +5,8 @@ using NordeVan.Administration;
 using NordeVan.Connection.Server;
 using NordeVan.User;
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
@@ -20,27 +18,17 @@ namespace Enterprise.Tests
     {
         private X3Server.Server server = TestEnvironment.StartServer();
         private readonly string settingsFolder = TestEnvironment.NewSettingsFolder();
-        private readonly CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
+        private readonly Action restoreCulture = TestEnvironment.KeepCulture();
         private readonly ExcelHost host = new ExcelHost();
 
         public void Dispose()
         {
             server.Dispose();
-            Thread.CurrentThread.CurrentCulture = culture;
-            Thread.CurrentThread.CurrentUICulture = uiCulture;
-            CultureInfo.DefaultThreadCurrentCulture = null;
+            restoreCulture();
         }
 
         /// <summary>A copy of an example workbook whose server URL points at the test's server.</summary>
-        private string example(string name)
-        {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(folder, "examples", name)))
-                folder = Path.GetDirectoryName(folder);
-            string path = Path.Combine(settingsFolder, name);
-            File.WriteAllText(path, File.ReadAllText(Path.Combine(folder, "examples", name)).Replace("http://localhost:8124/", server.BaseUrl));
-            return path;
-        }
+        private string example(string name) => TestEnvironment.CopyOfExample(name, settingsFolder, server.BaseUrl);
 
         /// <summary>A server whose add-in version differs from the installed one.</summary>
         private void newVersionOnServer()
@@ -59,8 +47,6 @@ namespace Enterprise.Tests
         private string installer => Path.Combine(settingsFolder, "Sage", Session.SageX3OfficeAddInMsi);
 
         private bool shown(string name) => host.Control(name).Visible;
-
-        private static T find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
 
         [Fact]
         public void OpeningAWorkbookThatCarriesAServerLogsOn()
@@ -150,24 +136,24 @@ namespace Enterprise.Tests
             {
                 if (form is WebServersForm)
                 {
-                    find<TextBox>(form, "txtUrl").Text = added;
-                    find<Button>(form, "btnAdd").PerformClick();
-                    find<Button>(form, "btnOk").PerformClick();
+                    TestEnvironment.Find<TextBox>(form, "txtUrl").Text = added;
+                    TestEnvironment.Find<Button>(form, "btnAdd").PerformClick();
+                    TestEnvironment.Find<Button>(form, "btnOk").PerformClick();
                     return true;
                 }
                 if (form.GetType().Name != "SettingsForm" || settingsSeen)
                     return false;
                 settingsSeen = true;
-                var roleBox = find<ComboBox>(form, "profileRoleComboBox");
-                locales = find<ComboBox>(form, "profileLocaleCombobox").Items.Cast<LocalePreferenceEntity>().Select(l => l.code).ToArray();
+                var roleBox = TestEnvironment.Find<ComboBox>(form, "profileRoleComboBox");
+                locales = TestEnvironment.Find<ComboBox>(form, "profileLocaleCombobox").Items.Cast<LocalePreferenceEntity>().Select(l => l.code).ToArray();
                 roles = roleBox.Items.Cast<RoleEntity>().Select(r => r.code).ToArray();
-                installed = find<Label>(form, "addinInstalledLabel").Text;
+                installed = TestEnvironment.Find<Label>(form, "addinInstalledLabel").Text;
                 roleBox.SelectedValue = "role-sales";
                 // Clicked from the form's own loop, so that the timer goes on to answer the window it opens.
                 form.BeginInvoke(new Action(() =>
                 {
-                    find<Button>(form, "webServerEdit").PerformClick();
-                    servers = find<ComboBox>(form, "webServerCombobox").Items.Cast<WebServer>().Select(s => s.url).ToArray();
+                    TestEnvironment.Find<Button>(form, "webServerEdit").PerformClick();
+                    servers = TestEnvironment.Find<ComboBox>(form, "webServerCombobox").Items.Cast<WebServer>().Select(s => s.url).ToArray();
                     form.Close();
                 }));
                 return true;
@@ -211,7 +197,7 @@ namespace Enterprise.Tests
                 }
                 if (form.GetType().Name != "SettingsForm")
                     return false;
-                var update = find<Button>(form, "updateAddinButton");
+                var update = TestEnvironment.Find<Button>(form, "updateAddinButton");
                 enabled = update.Enabled;
                 form.BeginInvoke(new Action(() =>
                 {

@@ -17,21 +17,16 @@ namespace Enterprise.Tests
 {
     public class NordeVanTests
     {
-        private static Control find(Form form, string name)
-        {
-            return form.Controls.Find(name, true)[0];
-        }
-
         [Fact]
         public void ServersAddedAndMovedUpInTheServersFormAreSaved()
         {
             Session session = TestEnvironment.NewSession(AddinType.Excel, "http://localhost:8124/");
             TestEnvironment.WithForms(() => Assert.Equal(DialogResult.OK, new WebServersForm().ShowDialog()), form =>
             {
-                find(form, "txtUrl").Text = "http://127.0.0.1:9000/any/path";
-                ((Button)find(form, "btnAdd")).PerformClick();
+                TestEnvironment.Find<TextBox>(form, "txtUrl").Text = "http://127.0.0.1:9000/any/path";
+                TestEnvironment.Find<Button>(form, "btnAdd").PerformClick();
                 ((ToolStripButton)((ToolStrip)form.Controls[0]).Items["btnUp"]).PerformClick();
-                ((Button)find(form, "btnOk")).PerformClick();
+                TestEnvironment.Find<Button>(form, "btnOk").PerformClick();
                 return true;
             });
 
@@ -55,12 +50,12 @@ namespace Enterprise.Tests
                 int listed = 0;
                 TestEnvironment.WithForms(() => ((Button)field.Controls["searchBtn"]).PerformClick(), form =>
                 {
-                    DataGridView grid = (DataGridView)find(form, "gridItems");
+                    DataGridView grid = TestEnvironment.Find<DataGridView>(form, "gridItems");
                     listed = grid.Rows.Count;
-                    find(form, "txtSearch").Text = "hold";
-                    ((Button)find(form, "btnSearch")).PerformClick();
+                    TestEnvironment.Find<TextBox>(form, "txtSearch").Text = "hold";
+                    TestEnvironment.Find<Button>(form, "btnSearch").PerformClick();
                     Assert.Equal("C30", ((X3EntityItem)Assert.Single(grid.Rows.Cast<DataGridViewRow>()).DataBoundItem).code);
-                    ((Button)find(form, "btnOk")).PerformClick();
+                    TestEnvironment.Find<Button>(form, "btnOk").PerformClick();
                     return true;
                 });
 

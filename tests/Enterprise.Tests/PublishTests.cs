@@ -9,7 +9,6 @@ using NordeVan.Publisher;
 using NordeVan.User;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -40,26 +39,12 @@ namespace Enterprise.Tests
 
         public void Dispose()
         {
-            foreach (var doc in word?.Application?.Documents.ToList() ?? Enumerable.Empty<Microsoft.Office.Interop.Word.Document>())
-                doc.Close();
+            TestEnvironment.CloseDocuments(word?.Application);
             Environment.CurrentDirectory = directory;
             server.Dispose();
         }
 
-        private string copyOf(string example, string createMode = null)
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "examples")))
-                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            string text = File.ReadAllText(Path.Combine(dir, "examples", example)).Replace("http://localhost:8124/", server.BaseUrl);
-            if (createMode != null)
-                text = text.Replace("\\\"createMode\\\":\\\"plain_doc\\\"", "\\\"createMode\\\":\\\"" + createMode + "\\\"");
-            string file = Path.Combine(folder, example);
-            File.WriteAllText(file, text);
-            return file;
-        }
-
-        private static T find<T>(Control form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+        private string copyOf(string example, string createMode = null) => TestEnvironment.CopyOfExample(example, folder, server.BaseUrl, createMode);
 
         private Func<string, string> execute => line => excel != null ? excel.Execute(line) : word.Execute(line);
 
@@ -88,9 +73,9 @@ namespace Enterprise.Tests
                 }
                 if (form is X3EntityLookupForm lookup)
                 {
-                    var items = (BindingSource)find<DataGridView>(form, "gridItems").DataSource;
+                    var items = (BindingSource)TestEnvironment.Find<DataGridView>(form, "gridItems").DataSource;
                     items.Position = items.List.Cast<X3EntityItem>().ToList().FindIndex(item => item.code == picks[lookup.X3Entity]);
-                    find<Button>(form, "btnOk").PerformClick();
+                    TestEnvironment.Find<Button>(form, "btnOk").PerformClick();
                     return true;
                 }
                 if (!(form is DocumentForm || form is TemplateForm) || fill == null)
@@ -108,7 +93,7 @@ namespace Enterprise.Tests
             {
                 foreach (Action action in actions)
                     action();
-                find<Button>(form, "btnOk").PerformClick();
+                TestEnvironment.Find<Button>(form, "btnOk").PerformClick();
             }));
         }
 
@@ -124,7 +109,7 @@ namespace Enterprise.Tests
                 return Encoding.UTF8.GetString(client.DownloadImage(Session.instance.MakeUrl(url)));
         }
 
-        private string[] listed(Form form, string name) => find<ListBox>(form, name).Items.Cast<AdminEntity>().Select(e => e.description).ToArray();
+        private string[] listed(Form form, string name) => TestEnvironment.Find<ListBox>(form, name).Items.Cast<AdminEntity>().Select(e => e.description).ToArray();
 
         /// <summary>Publishes the open document as a new document described "Monthly sales", tagged Monthly, and returns its server record.</summary>
         private JObject publishAsDocument()
@@ -133,14 +118,14 @@ namespace Enterprise.Tests
             string[] tags = null, teams = null, storages = null;
             click("publishAsDocButton", form =>
             {
-                owner = find<ComboBox>(form, "ownerField").Text;
+                owner = TestEnvironment.Find<ComboBox>(form, "ownerField").Text;
                 tags = listed(form, "tagsField");
                 teams = listed(form, "teamsField");
-                var storageBox = find<ComboBox>(form, "storageVolumeField");
+                var storageBox = TestEnvironment.Find<ComboBox>(form, "storageVolumeField");
                 storages = storageBox.Items.Cast<AdminEntity>().Select(e => e.description).ToArray();
                 storage = storageBox.Text;
-                find<TextBox>(form, "descriptionField").Text = "Monthly sales";
-                find<CheckedListBox>(form, "tagsField").SetItemChecked(0, true);
+                TestEnvironment.Find<TextBox>(form, "descriptionField").Text = "Monthly sales";
+                TestEnvironment.Find<CheckedListBox>(form, "tagsField").SetItemChecked(0, true);
                 confirm(form);
             });
 
@@ -205,9 +190,9 @@ namespace Enterprise.Tests
             Assert.Contains("changed after publishing", serverContent((string)record["url"] + "/content"));
         }
 
-        private X3EntityLookupField lookupField(Form form, string name) => find<X3EntityLookupField>(form, name + "LookupField");
+        private X3EntityLookupField lookupField(Form form, string name) => TestEnvironment.Find<X3EntityLookupField>(form, name + "LookupField");
 
-        private void search(Form form, string name) => find<Button>(lookupField(form, name), "searchBtn").PerformClick();
+        private void search(Form form, string name) => TestEnvironment.Find<Button>(lookupField(form, name), "searchBtn").PerformClick();
 
         /// <summary>
         /// Publishes the open document as a template coded SALESTPL, for printing, on the x3 endpoint with a
@@ -220,13 +205,13 @@ namespace Enterprise.Tests
             click("publishAsTemplateButton", form =>
             {
                 whileOpen?.Invoke();
-                purposes = find<ComboBox>(form, "purposeField").Items.Cast<string>().ToArray();
-                var endpoint = find<ComboBox>(form, "endpointField");
+                purposes = TestEnvironment.Find<ComboBox>(form, "purposeField").Items.Cast<string>().ToArray();
+                var endpoint = TestEnvironment.Find<ComboBox>(form, "endpointField");
                 endpoints = endpoint.Items.Cast<EndpointEntity>().Select(e => e._id).ToArray();
                 lookupsAtFirst = lookupField(form, "company").Enabled || lookupField(form, "legislation").Enabled || lookupField(form, "activityCode").Enabled;
-                find<TextBox>(form, "codeField").Text = "SALESTPL";
-                find<TextBox>(form, "descriptionField").Text = "Sales template";
-                find<ComboBox>(form, "purposeField").SelectedItem = "Printing";
+                TestEnvironment.Find<TextBox>(form, "codeField").Text = "SALESTPL";
+                TestEnvironment.Find<TextBox>(form, "descriptionField").Text = "Sales template";
+                TestEnvironment.Find<ComboBox>(form, "purposeField").SelectedItem = "Printing";
                 endpoint.SelectedIndex = Array.IndexOf(endpoints, "ep-x3");
                 lookupsOnX3 = lookupField(form, "company").Enabled && lookupField(form, "legislation").Enabled && lookupField(form, "activityCode").Enabled;
                 confirm(form, () => search(form, "company"), () => search(form, "legislation"), () => search(form, "activityCode"));
@@ -258,11 +243,11 @@ namespace Enterprise.Tests
             {
                 if (!(form is ExcelDatasourceForm))
                     return false;
-                var endpoints = find<ComboBox>(form, "endpointCombo");
+                var endpoints = TestEnvironment.Find<ComboBox>(form, "endpointCombo");
                 endpoints.SelectedIndex = endpoints.Items.Cast<EndpointEntity>().ToList().FindIndex(e => e._id == "ep-x3");
-                var sources = find<ComboBox>(form, "sourceCombo");
+                var sources = TestEnvironment.Find<ComboBox>(form, "sourceCombo");
                 sources.SelectedIndex = sources.Items.Cast<MenuItem>().ToList().FindIndex(item => item.entity == "ORDERS");
-                find<Button>(form, "okButton").PerformClick();
+                TestEnvironment.Find<Button>(form, "okButton").PerformClick();
                 return true;
             });
             Excel.Range table() => ((Excel.Worksheet)excel.Application.ActiveWorkbook.ActiveSheet).ListObjects.Cast<Excel.ListObject>().Single().Range;
@@ -293,8 +278,8 @@ namespace Enterprise.Tests
 
             click("publishMailMergeButton", form =>
             {
-                find<TextBox>(form, "codeField").Text = "LETTER";
-                find<TextBox>(form, "descriptionField").Text = "Customer letter";
+                TestEnvironment.Find<TextBox>(form, "codeField").Text = "LETTER";
+                TestEnvironment.Find<TextBox>(form, "descriptionField").Text = "Customer letter";
                 confirm(form);
             });
 
@@ -317,10 +302,10 @@ namespace Enterprise.Tests
                 fill(form);
                 form.BeginInvoke(new Action(() =>
                 {
-                    var ok = find<Button>(form, "btnOk");
+                    var ok = TestEnvironment.Find<Button>(form, "btnOk");
                     ok.PerformClick();
-                    seen = Tuple.Create(((IPublishFormCommon)form).ErrorProvider.GetError(find<TextBox>(form, field)), ok.Enabled, form.DialogResult);
-                    find<Button>(form, "btnCancel").PerformClick();
+                    seen = Tuple.Create(((IPublishFormCommon)form).ErrorProvider.GetError(TestEnvironment.Find<TextBox>(form, field)), ok.Enabled, form.DialogResult);
+                    TestEnvironment.Find<Button>(form, "btnCancel").PerformClick();
                 }));
             });
             Assert.Empty(messages);
@@ -334,7 +319,7 @@ namespace Enterprise.Tests
             word = new WordHost();
             word.Start(copyOf("Order.docx"));
 
-            var seen = refused("publishAsDocButton", "descriptionField", form => find<TextBox>(form, "descriptionField").Text = "");
+            var seen = refused("publishAsDocButton", "descriptionField", form => TestEnvironment.Find<TextBox>(form, "descriptionField").Text = "");
 
             Assert.Equal(Tuple.Create(NordeVanStrings.Get("mandatoryFieldError"), false, DialogResult.None), seen);
         }
@@ -347,8 +332,8 @@ namespace Enterprise.Tests
 
             var seen = refused("publishAsTemplateButton", "codeField", form =>
             {
-                find<TextBox>(form, "codeField").Text = "ordlist";
-                find<TextBox>(form, "descriptionField").Text = "Another order list";
+                TestEnvironment.Find<TextBox>(form, "codeField").Text = "ordlist";
+                TestEnvironment.Find<TextBox>(form, "descriptionField").Text = "Another order list";
             });
 
             Assert.Equal("The code ordlist is already used.", seen.Item1);

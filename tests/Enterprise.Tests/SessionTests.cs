@@ -2,7 +2,6 @@ using NordeVan;
 using NordeVan.Sdata;
 using NordeVan.User;
 using System;
-using System.Globalization;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
@@ -14,14 +13,12 @@ namespace Enterprise.Tests
     public class SessionTests : IDisposable
     {
         private readonly X3Server.Server server = TestEnvironment.StartServer();
-        private readonly CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
+        private readonly Action restoreCulture = TestEnvironment.KeepCulture();
 
         public void Dispose()
         {
             server.Dispose();
-            Thread.CurrentThread.CurrentCulture = culture;
-            Thread.CurrentThread.CurrentUICulture = uiCulture;
-            CultureInfo.DefaultThreadCurrentCulture = null;
+            restoreCulture();
         }
 
         private static HttpStatusCode? statusOf(Action action)

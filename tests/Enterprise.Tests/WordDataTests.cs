@@ -3,7 +3,6 @@ using DrataRen.Host;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,29 +18,18 @@ namespace Enterprise.Tests
     {
         private readonly X3Server.Server server = TestEnvironment.StartServer();
         private readonly string settingsFolder = TestEnvironment.NewSettingsFolder();
-        private readonly CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
+        private readonly Action restoreCulture = TestEnvironment.KeepCulture();
         private readonly WordHost host = new WordHost();
 
         public void Dispose()
         {
-            foreach (var doc in host.Application?.Documents.ToList() ?? Enumerable.Empty<Word.Document>())
-                doc.Close();
+            TestEnvironment.CloseDocuments(host.Application);
             server.Dispose();
-            Thread.CurrentThread.CurrentCulture = culture;
-            Thread.CurrentThread.CurrentUICulture = uiCulture;
-            CultureInfo.DefaultThreadCurrentCulture = null;
+            restoreCulture();
         }
 
         /// <summary>A copy of an example document whose server URL points at the test's server.</summary>
-        private string example(string name)
-        {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(folder, "examples", name)))
-                folder = Path.GetDirectoryName(folder);
-            string path = Path.Combine(settingsFolder, name);
-            File.WriteAllText(path, File.ReadAllText(Path.Combine(folder, "examples", name)).Replace("http://localhost:8124/", server.BaseUrl));
-            return path;
-        }
+        private string example(string name) => TestEnvironment.CopyOfExample(name, settingsFolder, server.BaseUrl);
 
         private Word.Document doc => host.Application.ActiveDocument;
 
@@ -53,13 +41,10 @@ namespace Enterprise.Tests
             => doc.Tables[table].Rows.Cast<Word.Row>().Where(r => r.Range.Font.Hidden != 1)
                 .Select(r => r.Cells.Cast<Word.Cell>().Select(c => c.Range.Text.Replace("\r\a", "")).ToArray()).ToList();
 
-        private static WordAddinPanel taskPane()
-            => Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<WordAddinPanel>()).Single();
-
         /// <summary>The field tree, its tab selected.</summary>
         private static TreeView fieldTree()
         {
-            var tabs = (TabControl)taskPane().Controls.Find("tabControl", true).Single();
+            var tabs = TestEnvironment.Find<TabControl>(TestEnvironment.WordTaskPane(), "tabControl");
             tabs.SelectedTab = tabs.TabPages["fieldsTabPage"];
             return (TreeView)tabs.SelectedTab.Controls["treeViewFields"];
         }
@@ -206,7 +191,7 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "Picture (PICTURE)", "Note (NOTE)" }, texts(tree.Nodes[1].Nodes));
 
             doubleClick(tree.Nodes[1]);
-            var questions = TestEnvironment.AnswerMessageBoxes(() => ((Button)taskPane().Controls.Find("drawDefaultButton", true).Single()).PerformClick(), DialogResult.Yes);
+            var questions = TestEnvironment.AnswerMessageBoxes(() => TestEnvironment.Find<Button>(TestEnvironment.WordTaskPane(), "drawDefaultButton").PerformClick(), DialogResult.Yes);
 
             Assert.Equal(new[] { WelroDorStrings.Get("confirmDrawDefault") }, questions);
             Assert.True(doc.FormsDesign);

@@ -4,11 +4,9 @@ using Newtonsoft.Json;
 using NordeVan;
 using NordeVan.User;
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -19,38 +17,22 @@ namespace Enterprise.Tests
     {
         private readonly X3Server.Server server = TestEnvironment.StartServer();
         private readonly string settingsFolder = TestEnvironment.NewSettingsFolder();
-        private readonly CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
+        private readonly Action restoreCulture = TestEnvironment.KeepCulture();
         private readonly WordHost host = new WordHost();
 
         public void Dispose()
         {
-            foreach (var doc in host.Application?.Documents.ToList() ?? Enumerable.Empty<Microsoft.Office.Interop.Word.Document>())
-                doc.Close();
+            TestEnvironment.CloseDocuments(host.Application);
             server.Dispose();
-            Thread.CurrentThread.CurrentCulture = culture;
-            Thread.CurrentThread.CurrentUICulture = uiCulture;
-            CultureInfo.DefaultThreadCurrentCulture = null;
+            restoreCulture();
         }
 
         /// <summary>A copy of an example document whose server URL points at the test's server.</summary>
-        private string example(string name)
-        {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(folder, "examples", name)))
-                folder = Path.GetDirectoryName(folder);
-            string path = Path.Combine(settingsFolder, name);
-            File.WriteAllText(path, File.ReadAllText(Path.Combine(folder, "examples", name)).Replace("http://localhost:8124/", server.BaseUrl));
-            return path;
-        }
+        private string example(string name) => TestEnvironment.CopyOfExample(name, settingsFolder, server.BaseUrl);
 
         private bool shown(string name) => host.Control(name).Visible;
 
         private bool enabled(string name) => ((Microsoft.Office.Tools.Ribbon.RibbonControl)host.Control(name)).Enabled;
-
-        private static T find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
-
-        private static WordAddinPanel taskPane()
-            => Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<WordAddinPanel>()).Single();
 
         [Fact]
         public void OpeningAnAddinDocumentLogsOnByItself()
@@ -91,9 +73,9 @@ namespace Enterprise.Tests
             Assert.Equal(SessionState.DISCONNECTED, Session.instance.State);
             Assert.True(shown("loginButton") && enabled("loginButton"));
             Assert.True(enabled("settingButton"));
-            WordAddinPanel panel = taskPane();
+            WordAddinPanel panel = TestEnvironment.WordTaskPane();
             Assert.True(panel.FindForm().Visible);
-            Assert.Same(find<TabPage>(panel, "settingTabPage"), find<TabControl>(panel, "tabControl").SelectedTab);
+            Assert.Same(TestEnvironment.Find<TabPage>(panel, "settingTabPage"), TestEnvironment.Find<TabControl>(panel, "tabControl").SelectedTab);
         }
 
         [Fact]
@@ -146,30 +128,30 @@ namespace Enterprise.Tests
 
             host.Execute("click settingButton");
 
-            WordAddinPanel panel = taskPane();
+            WordAddinPanel panel = TestEnvironment.WordTaskPane();
             Assert.True(panel.FindForm().Visible);
             // The layout WordAddinPanel.resx gives: the settings groups one below another, each control inside its group.
-            var boxes = find<TabPage>(panel, "settingTabPage").Controls.Cast<Control>().OrderBy(c => c.Top).ToList();
+            var boxes = TestEnvironment.Find<TabPage>(panel, "settingTabPage").Controls.Cast<Control>().OrderBy(c => c.Top).ToList();
             Assert.All(boxes.Zip(boxes.Skip(1), (above, below) => below.Top >= above.Bottom), Assert.True);
             Assert.All(boxes.SelectMany(box => box.Controls.Cast<Control>(), (box, c) => box.ClientRectangle.Contains(c.Bounds)), Assert.True);
-            Assert.Equal(server.BaseUrl, find<ComboBox>(panel, "webServerCombobox").SelectedValue);
-            Assert.Equal(new[] { "loc-en", "loc-fr" }, find<ComboBox>(panel, "localeCombobox").Items.Cast<LocalePreferenceEntity>().Select(l => l._id));
-            Assert.Equal("loc-en", find<ComboBox>(panel, "localeCombobox").SelectedValue);
-            Assert.Equal("role-admin", find<ComboBox>(panel, "roleComboBox").SelectedValue);
-            Assert.Equal(2, find<ComboBox>(panel, "endpointComboBox").Items.Count);
-            Assert.Contains(AddinVersion.Office, find<Label>(panel, "addinInstalledLabel").Text);
-            Assert.Equal("Mode: document", find<Label>(panel, "modeLabel").Text);
-            Assert.Equal("Template: Order.docx", find<LinkLabel>(panel, "templateLinkLabel").Text);
-            Assert.Equal("Order ORD0001", find<LinkLabel>(panel, "documentLinkLabel").Text);
+            Assert.Equal(server.BaseUrl, TestEnvironment.Find<ComboBox>(panel, "webServerCombobox").SelectedValue);
+            Assert.Equal(new[] { "loc-en", "loc-fr" }, TestEnvironment.Find<ComboBox>(panel, "localeCombobox").Items.Cast<LocalePreferenceEntity>().Select(l => l._id));
+            Assert.Equal("loc-en", TestEnvironment.Find<ComboBox>(panel, "localeCombobox").SelectedValue);
+            Assert.Equal("role-admin", TestEnvironment.Find<ComboBox>(panel, "roleComboBox").SelectedValue);
+            Assert.Equal(2, TestEnvironment.Find<ComboBox>(panel, "endpointComboBox").Items.Count);
+            Assert.Contains(AddinVersion.Office, TestEnvironment.Find<Label>(panel, "addinInstalledLabel").Text);
+            Assert.Equal("Mode: document", TestEnvironment.Find<Label>(panel, "modeLabel").Text);
+            Assert.Equal("Template: Order.docx", TestEnvironment.Find<LinkLabel>(panel, "templateLinkLabel").Text);
+            Assert.Equal("Order ORD0001", TestEnvironment.Find<LinkLabel>(panel, "documentLinkLabel").Text);
 
             // The sales role reaches one endpoint only: the profile is fetched again and the lists follow it.
-            find<ComboBox>(panel, "roleComboBox").SelectedValue = "role-sales";
+            TestEnvironment.Find<ComboBox>(panel, "roleComboBox").SelectedValue = "role-sales";
 
             Assert.Equal("role-sales", Session.instance.UserProfile.selectedRole._id);
-            Assert.Single(find<ComboBox>(panel, "endpointComboBox").Items);
+            Assert.Single(TestEnvironment.Find<ComboBox>(panel, "endpointComboBox").Items);
 
             string opened = null;
-            TestEnvironment.WithForms(() => find<Button>(panel, "webServerEdit").PerformClick(), form =>
+            TestEnvironment.WithForms(() => TestEnvironment.Find<Button>(panel, "webServerEdit").PerformClick(), form =>
             {
                 opened = form.GetType().Name;
                 form.DialogResult = DialogResult.Cancel;
