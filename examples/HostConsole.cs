@@ -16,6 +16,12 @@ namespace Hosts
                 group.Name + " (" + group.Label + "): " + string.Join(" ", group.Items.Where(b => b.Visible).Select(b => b.Enabled ? b.Name : "[" + b.Name + "]"))));
         }
 
+        /// <summary>A button the user can click: enabled and shown, in a shown group.</summary>
+        public static bool Clickable(RibbonBase ribbon, RibbonButton button)
+        {
+            return button.Enabled && button.Visible && ribbon.Tabs.SelectMany(t => t.Groups).Any(g => g.Visible && g.Items.Contains(button));
+        }
+
         /// <summary>Starts the host on the file named by the only argument, then runs the message loop while a second thread reads the commands.</summary>
         public static int Run(string[] args, string usage, Action<string> start, Func<string, string> execute)
         {

@@ -45,7 +45,7 @@ namespace EldeDex.Host
                 case "click":
                     var button = Control(arg) as RibbonButton;
                     if (button == null) return "no button " + arg;
-                    if (!button.Enabled || !button.Visible) return arg + " is not available";
+                    if (!Hosts.HostConsole.Clickable(Ribbon, button)) return arg + " is not available";
                     button.PerformClick();
                     return "clicked " + arg;
                 case "activate":
