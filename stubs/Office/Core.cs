@@ -7,9 +7,9 @@ using System.Xml;
 
 namespace Microsoft.Office.Core
 {
-    public enum RibbonControlSize { RibbonControlSizeRegular = 0, RibbonControlSizeLarge = 1 }
+    public enum RibbonControlSize { RibbonControlSizeLarge = 1 }
 
-    public enum MsoDocProperties { msoPropertyTypeNumber = 1, msoPropertyTypeBoolean = 2, msoPropertyTypeDate = 3, msoPropertyTypeString = 4, msoPropertyTypeFloat = 5 }
+    public enum MsoDocProperties { msoPropertyTypeString = 4 }
 
     public partial interface IRibbonUI
     {
@@ -29,7 +29,7 @@ namespace Microsoft.Office.Core
     {
         internal readonly List<CustomXMLPart> parts = new List<CustomXMLPart>();
 
-        public CustomXMLPart Add(string XML = "", object SchemaCollection = null)
+        public CustomXMLPart Add(string XML)
         {
             var part = new CustomXMLPart(this, XML);
             parts.Add(part);
@@ -73,14 +73,13 @@ namespace Microsoft.Office.Core
     public partial class DocumentProperty
     {
         public string Name { get; set; }
-        public MsoDocProperties Type { get; set; }
         public dynamic Value { get; set; }
     }
 
     /// <summary>A document's properties by name; reading an absent one throws, as Office does.</summary>
     public partial class DocumentProperties : IEnumerable<DocumentProperty>
     {
-        public readonly List<DocumentProperty> Items = new List<DocumentProperty>();
+        private readonly List<DocumentProperty> Items = new List<DocumentProperty>();
 
         public object this[object Index]
         {
@@ -92,14 +91,14 @@ namespace Microsoft.Office.Core
             set
             {
                 var prop = Items.FirstOrDefault(p => p.Name == Index.ToString());
-                if (prop == null) Items.Add(prop = new DocumentProperty { Name = Index.ToString(), Type = MsoDocProperties.msoPropertyTypeString });
-                prop.Value = value is DocumentProperty other ? other.Value : value;
+                if (prop == null) Items.Add(prop = new DocumentProperty { Name = Index.ToString() });
+                prop.Value = value;
             }
         }
 
-        public DocumentProperty Add(string Name, bool LinkToContent, object Type = null, object Value = null, object LinkSource = null)
+        public DocumentProperty Add(string Name, bool LinkToContent, object Type, object Value)
         {
-            var prop = new DocumentProperty { Name = Name, Type = Type is MsoDocProperties t ? t : MsoDocProperties.msoPropertyTypeString, Value = Value };
+            var prop = new DocumentProperty { Name = Name, Value = Value };
             Items.RemoveAll(p => p.Name == Name);
             Items.Add(prop);
             return prop;

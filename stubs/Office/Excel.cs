@@ -9,13 +9,13 @@ using Newtonsoft.Json;
 
 namespace Microsoft.Office.Interop.Excel
 {
-    public enum XlListObjectSourceType { xlSrcExternal = 0, xlSrcRange = 1 }
-    public enum XlYesNoGuess { xlGuess = 0, xlYes = 1, xlNo = 2 }
+    public enum XlListObjectSourceType { xlSrcRange = 1 }
+    public enum XlYesNoGuess { xlYes = 1 }
     public enum XlDeleteShiftDirection { xlShiftToLeft = -4159, xlShiftUp = -4162 }
-    public enum XlInsertShiftDirection { xlShiftToRight = -4161, xlShiftDown = -4121 }
+    public enum XlInsertShiftDirection { xlShiftDown = -4121 }
     public enum XlSheetType { xlWorksheet = -4167 }
-    public enum XlSheetVisibility { xlSheetVisible = -1, xlSheetHidden = 0, xlSheetVeryHidden = 2 }
-    public enum XlSaveAction { xlSaveChanges = 1, xlDoNotSaveChanges = 2 }
+    public enum XlSheetVisibility { xlSheetVisible = -1, xlSheetHidden = 0 }
+    public enum XlSaveAction { xlDoNotSaveChanges = 2 }
     public enum XlFileFormat { xlOpenXMLWorkbook = 51 }
 
     public delegate void WorkbookEventHandler(Workbook Wb);
@@ -62,7 +62,7 @@ namespace Microsoft.Office.Interop.Excel
         public int Count => items.Count;
 
         /// <summary>Reads a workbook file in the stand-in's JSON format, then opens and activates it.</summary>
-        public Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null)
+        public Workbook Open(string Filename)
         {
             string full = System.IO.Path.GetFullPath(Filename);
             var wb = JsonConvert.DeserializeObject<Workbook>(System.IO.File.ReadAllText(full)) ?? new Workbook();
@@ -95,15 +95,14 @@ namespace Microsoft.Office.Interop.Excel
             ActiveSheet = sheets.Count == 0 ? null : sheets[Math.Min(activeIndex, sheets.Count - 1)];
         }
 
-        public Application Application { get; private set; }
+        internal Application Application { get; private set; }
         public string FullName { get; private set; }
-        public string Name => System.IO.Path.GetFileName(FullName);
         public Sheets Sheets { get; private set; }
         public Sheets Worksheets => Sheets;
         public Worksheet ActiveSheet { get; internal set; }
         public CustomXMLParts CustomXMLParts { get; private set; }
 
-        public void Activate()
+        internal void Activate()
         {
             Workbook old = Application.ActiveWorkbook;
             if (old == this) return;
@@ -114,7 +113,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public void Save() { SaveCopyAs(FullName); }
 
-        public void SaveAs(object Filename, object FileFormat = null, object Password = null)
+        public void SaveAs(object Filename, object FileFormat = null)
         {
             FullName = System.IO.Path.GetFullPath((string)Filename);
             Save();
@@ -127,10 +126,9 @@ namespace Microsoft.Office.Interop.Excel
             System.IO.File.WriteAllText(System.IO.Path.GetFullPath((string)Filename), JsonConvert.SerializeObject(this, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
         }
 
-        public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
+        public void Close(object SaveChanges = null)
         {
             if (Application.RaiseWorkbookBeforeClose(this)) return;
-            if (SaveChanges is bool save && save || SaveChanges is XlSaveAction a && a == XlSaveAction.xlSaveChanges) Save();
             Application.Workbooks.items.Remove(this);
             if (Application.ActiveWorkbook != this) return;
             Application.ActiveWorkbook = null;
@@ -146,19 +144,14 @@ namespace Microsoft.Office.Interop.Excel
 
         public Worksheet this[object Index] => Index is string n ? wb.sheets.First(s => s.Name == n) : wb.sheets[Convert.ToInt32(Index) - 1];
 
-        /// <summary>As Excel does: new sheets go before the active one, and the last one added becomes active.</summary>
-        public Worksheet Add(object Before = null, object After = null, object Count = null, object Type = null)
+        /// <summary>As Excel does: a new sheet goes before the active one and becomes active.</summary>
+        public Worksheet Add(object Before, object After, object Count, object Type)
         {
-            Worksheet sheet = null;
-            for (int i = 0, n = Count is int c ? c : 1; i < n; i++)
-            {
-                int number = 1;
-                while (wb.sheets.Any(s => s.Name == "Sheet" + number)) number++;
-                sheet = new Worksheet { name = "Sheet" + number };
-                sheet.Attach(wb);
-                int at = Before is Worksheet b ? wb.sheets.IndexOf(b) : After is Worksheet a ? wb.sheets.IndexOf(a) + 1 : Math.Max(0, wb.sheets.IndexOf(wb.ActiveSheet));
-                wb.sheets.Insert(at, sheet);
-            }
+            int number = 1;
+            while (wb.sheets.Any(s => s.Name == "Sheet" + number)) number++;
+            var sheet = new Worksheet { name = "Sheet" + number };
+            sheet.Attach(wb);
+            wb.sheets.Insert(Math.Max(0, wb.sheets.IndexOf(wb.ActiveSheet)), sheet);
             sheet.Activate();
             return sheet;
         }
@@ -309,14 +302,12 @@ namespace Microsoft.Office.Interop.Excel
         RangeProperty Range { get; }
         RangeProperty Resize { get; }
         Range EntireColumn { get; }
-        Worksheet Worksheet { get; }
-        int Row { get; }
         int Column { get; }
         object NumberFormat { get; set; }
         object Value { get; set; }
         string Value2 { get; set; }
         object Delete(object Shift = null);
-        object Insert(object Shift = null, object CopyOrigin = null);
+        object Insert(object Shift);
         object AutoFit();
     }
 
@@ -367,8 +358,6 @@ namespace Microsoft.Office.Interop.Excel
         public RangeProperty Resize => new RangeProperty((rows, cols) =>
             new CellRange(sheet, R1, C1, R1 + Convert.ToInt32(rows) - 1, Given(cols) ? C1 + Convert.ToInt32(cols) - 1 : C2));
         public Range EntireColumn => new CellRange(sheet, 1, C1, Worksheet.MaxRow, C2);
-        public Worksheet Worksheet => sheet;
-        public int Row => R1;
         public int Column => C1;
         private IEnumerable<(int, int)> Addresses => Enumerable.Range(R1, R2 - R1 + 1).SelectMany(r => Enumerable.Range(C1, C2 - C1 + 1).Select(c => (r, c)));
 
@@ -413,10 +402,9 @@ namespace Microsoft.Office.Interop.Excel
             return true;
         }
 
-        public object Insert(object Shift = null, object CopyOrigin = null)
+        public object Insert(object Shift)
         {
-            bool down = Shift is XlInsertShiftDirection d ? d == XlInsertShiftDirection.xlShiftDown : C2 - C1 >= R2 - R1;
-            if (down) sheet.Shift(true, R1, C1, C2, R2 - R1 + 1); else sheet.Shift(false, C1, R1, R2, C2 - C1 + 1);
+            sheet.Shift(true, R1, C1, C2, R2 - R1 + 1);
             return true;
         }
 
@@ -449,7 +437,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public int Count => sheet.names.Count;
 
-        public Name Add(object Name = null, object RefersTo = null, object Visible = null)
+        public Name Add(object Name, object RefersTo, object Visible)
         {
             sheet.names.FirstOrDefault(n => n.Local == (string)Name)?.Delete();
             var range = (CellRange)RefersTo;
@@ -466,7 +454,6 @@ namespace Microsoft.Office.Interop.Excel
     public partial class Hyperlink
     {
         public string Address { get; internal set; }
-        public Range Range { get; internal set; }
     }
 
     public partial class Hyperlinks
@@ -482,17 +469,17 @@ namespace Microsoft.Office.Interop.Excel
             get
             {
                 Cell cell = Linked[Convert.ToInt32(Index) - 1];
-                return new Hyperlink { Address = cell.Hyperlink, Range = new CellRange(sheet, cell.Row, cell.Col, cell.Row, cell.Col) };
+                return new Hyperlink { Address = cell.Hyperlink };
             }
         }
 
-        public object Add(object Anchor, string Address, object SubAddress = null, object ScreenTip = null, object TextToDisplay = null)
+        public object Add(object Anchor, string Address, object SubAddress, object ScreenTip, object TextToDisplay)
         {
             var anchor = (CellRange)Anchor;
             Cell cell = sheet.CellAt(anchor.R1, anchor.C1, true);
             cell.Hyperlink = Address;
             if (CellRange.Given(TextToDisplay)) cell.Value = TextToDisplay;
-            return new Hyperlink { Address = Address, Range = anchor };
+            return new Hyperlink { Address = Address };
         }
     }
 
@@ -502,8 +489,7 @@ namespace Microsoft.Office.Interop.Excel
         internal ListObjects(Worksheet sheet) { this.sheet = sheet; }
 
         /// <summary>A table over Source whose first row is the header; a header-only source gets one empty body row.</summary>
-        public ListObject Add(XlListObjectSourceType SourceType = XlListObjectSourceType.xlSrcRange, object Source = null, object LinkSource = null,
-            XlYesNoGuess XlListObjectHasHeaders = XlYesNoGuess.xlGuess, object Destination = null)
+        public ListObject Add(XlListObjectSourceType SourceType, object Source, object LinkSource, XlYesNoGuess XlListObjectHasHeaders, object Destination)
         {
             var range = (CellRange)Source;
             int number = 1;
@@ -565,7 +551,7 @@ namespace Microsoft.Office.Interop.Excel
         public ListColumn this[object Index] => table.columns[Convert.ToInt32(Index) - 1];
 
         /// <summary>Inserts a column at the 1-based Position, or at the right end when Position is missing.</summary>
-        public ListColumn Add(object Position = null)
+        public ListColumn Add(object Position)
         {
             int index = CellRange.Given(Position) ? Convert.ToInt32(Position) : table.columns.Count + 1;
             int col = table.C1 + index - 1;
@@ -605,14 +591,6 @@ namespace Microsoft.Office.Interop.Excel
         public void Delete() { table.Sheet.Shift(false, SheetColumn, table.R1, table.R2, -1); }
     }
 
-    public partial class ListRow : Area
-    {
-        private ListObject table;
-        internal ListRow(ListObject table, int row) { this.table = table; Track(table.Sheet, row, table.C1, row, table.C2); }
-        public int Index => Deleted || table.Deleted ? 0 : R1 - table.R1;
-        public Range Range => new CellRange(Sheet, R1, table.C1, R1, table.C2);
-    }
-
     public partial class ListRows
     {
         private readonly ListObject table;
@@ -620,13 +598,12 @@ namespace Microsoft.Office.Interop.Excel
 
         public int Count => table.R2 - table.R1;
 
-        /// <summary>Inserts an empty row at the 1-based Position, or at the bottom when Position is missing.</summary>
-        public ListRow Add(object Position = null, object AlwaysInsert = null)
+        /// <summary>Inserts an empty row at the bottom.</summary>
+        public void Add(object Position)
         {
-            int row = table.R1 + (CellRange.Given(Position) ? Convert.ToInt32(Position) : Count + 1);
+            int row = table.R1 + Count + 1;
             table.Sheet.Shift(true, row, table.C1, table.C2, 1, table);
             table.R2++;
-            return new ListRow(table, row);
         }
     }
 

@@ -12,8 +12,6 @@ namespace Microsoft.Office.Tools.Ribbon
 
     public partial class RibbonControlEventArgs : EventArgs
     {
-        public RibbonControlEventArgs(RibbonControl control) { Control = control; }
-        public RibbonControl Control { get; }
     }
 
     /// <summary>Creates the ribbon's controls and keeps the ribbons built with it.</summary>
@@ -35,7 +33,6 @@ namespace Microsoft.Office.Tools.Ribbon
         public void SuspendLayout() { }
         public void ResumeLayout(bool performLayout) { }
         public void PerformLayout() { }
-        public override string ToString() => Name;
     }
 
     public partial class RibbonControl : RibbonComponent
@@ -63,7 +60,7 @@ namespace Microsoft.Office.Tools.Ribbon
         /// <summary>Clicks the button as the user would; a disabled or hidden button does nothing.</summary>
         public virtual void PerformClick()
         {
-            if (Enabled && Visible) Click?.Invoke(this, new RibbonControlEventArgs(this));
+            if (Enabled && Visible) Click?.Invoke(this, new RibbonControlEventArgs());
         }
     }
 

@@ -15,7 +15,6 @@ namespace Microsoft.Office.Tools
         internal CustomTaskPane(UserControl control, string title)
         {
             Control = control;
-            Title = title;
             Window = new Form { Text = title, ClientSize = new Size(Math.Max(control.Width, 300), Math.Max(control.Height, 500)), ShowInTaskbar = false };
             control.Dock = DockStyle.Fill;
             Window.Controls.Add(control);
@@ -23,7 +22,6 @@ namespace Microsoft.Office.Tools
         }
 
         public UserControl Control { get; }
-        public string Title { get; }
         public event EventHandler VisibleChanged;
 
         public bool Visible
@@ -42,7 +40,7 @@ namespace Microsoft.Office.Tools
 
     public partial class CustomTaskPaneCollection
     {
-        public readonly List<CustomTaskPane> Panes = new List<CustomTaskPane>();
+        internal readonly List<CustomTaskPane> Panes = new List<CustomTaskPane>();
 
         public CustomTaskPane Add(UserControl control, string title)
         {

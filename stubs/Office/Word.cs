@@ -13,20 +13,20 @@ using Newtonsoft.Json.Converters;
 
 namespace Microsoft.Office.Interop.Word
 {
-    public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdPromptToSaveChanges = -2, wdSaveChanges = -1 }
-    public enum WdSaveFormat { wdFormatDocument = 0, wdFormatDocumentDefault = 16 }
+    public enum WdSaveOptions { wdDoNotSaveChanges = 0 }
+    public enum WdSaveFormat { wdFormatDocumentDefault = 16 }
     public enum WdContentControlType { wdContentControlRichText = 0, wdContentControlText = 1, wdContentControlPicture = 2 }
-    public enum WdCollapseDirection { wdCollapseEnd = 0, wdCollapseStart = 1 }
+    public enum WdCollapseDirection { wdCollapseEnd = 0 }
     public enum WdInformation { wdWithInTable = 12 }
-    public enum WdDefaultTableBehavior { wdWord8TableBehavior = 0, wdWord9TableBehavior = 1 }
-    public enum WdAutoFitBehavior { wdAutoFitFixed = 0, wdAutoFitContent = 1, wdAutoFitWindow = 2 }
+    public enum WdDefaultTableBehavior { wdWord9TableBehavior = 1 }
+    public enum WdAutoFitBehavior { wdAutoFitWindow = 2 }
     public enum WdMailMergeMainDocType { wdNotAMergeDocument = -1, wdFormLetters = 0 }
-    public enum WdMailMergeDestination { wdSendToNewDocument = 0, wdSendToPrinter = 1 }
+    public enum WdMailMergeDestination { wdSendToNewDocument = 0 }
     public enum WdWordDialog { wdDialogFileNew = 79 }
     public enum WdBuiltInProperty { wdPropertyTitle = 1 }
     public enum WdInternationalIndex { wdListSeparator = 17 }
-    public enum WdWindowState { wdWindowStateNormal = 0, wdWindowStateMaximize = 1, wdWindowStateMinimize = 2 }
-    public enum WdLanguageID { wdEnglishUS = 1033 }
+    public enum WdWindowState { wdWindowStateMaximize = 1, wdWindowStateMinimize = 2 }
+    public enum WdLanguageID { }
 
     public delegate void ApplicationEvents4_DocumentChangeEventHandler();
     public delegate void ApplicationEvents4_DocumentOpenEventHandler(Document Doc);
@@ -62,14 +62,13 @@ namespace Microsoft.Office.Interop.Word
         internal void Activated(Document doc) { ActiveDocument = doc; DocumentChange?.Invoke(); }
         internal void SelectionChanged(Document doc) { if (doc == ActiveDocument) WindowSelectionChange?.Invoke(doc.Selection); }
 
-        internal bool Closing(Document doc)
+        internal void Closing(Document doc)
         {
             bool cancel = false;
             DocumentBeforeClose?.Invoke(doc, ref cancel);
-            if (cancel) return false;
+            if (cancel) return;
             Documents.list.Remove(doc);
             if (ActiveDocument == doc) Activated(Documents.list.LastOrDefault());
-            return true;
         }
     }
 
@@ -135,7 +134,7 @@ namespace Microsoft.Office.Interop.Word
 
     public interface _Document
     {
-        void Close(object SaveChanges = null, object OriginalFormat = null, object RouteDocument = null);
+        void Close(object SaveChanges = null);
     }
 
     public class Window { public View View { get; } = new View(); }
@@ -176,7 +175,7 @@ namespace Microsoft.Office.Interop.Word
         public dynamic BuiltInDocumentProperties => builtIn;
         public bool FormsDesign { get; private set; }
         public MailMerge MailMerge { get; }
-        public Selection Selection { get; }
+        internal Selection Selection { get; }
         public Range Content => Range();
         public IEnumerable<Range> StoryRanges => new[] { Content };
         public Tables Tables => Content.Tables;
@@ -187,7 +186,7 @@ namespace Microsoft.Office.Interop.Word
 
         public void ToggleFormsDesign() { FormsDesign = !FormsDesign; }
 
-        public void Activate() { Application.Activated(this); }
+        internal void Activate() { Application.Activated(this); }
 
         public void Save() { File.WriteAllText(FullName, JsonConvert.SerializeObject(ToFile(), Formatting.Indented)); }
 
@@ -199,10 +198,9 @@ namespace Microsoft.Office.Interop.Word
             Save();
         }
 
-        public void Close(object SaveChanges = null, object OriginalFormat = null, object RouteDocument = null)
+        public void Close(object SaveChanges = null)
         {
-            if (!Application.Closing(this)) return;
-            if (SaveChanges is true || SaveChanges is WdSaveOptions o && o == WdSaveOptions.wdSaveChanges) Save();
+            Application.Closing(this);
         }
 
         internal Range Track(Range r) { ranges.Add(new WeakReference<Range>(r)); return r; }
@@ -361,9 +359,9 @@ namespace Microsoft.Office.Interop.Word
 
         internal bool Touches(Cell c) => c.range.start < Math.Max(end, start + 1) && c.range.end > start;
 
-        public void Collapse(object Direction = null)
+        public void Collapse(object Direction)
         {
-            if (Direction is WdCollapseDirection d && d == WdCollapseDirection.wdCollapseEnd) start = end; else end = start;
+            start = end;
         }
 
         public void InsertAfter(string Text)
@@ -462,10 +460,10 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>Adds rows below the last selected table row, with as many cells as it.</summary>
-        public void InsertRowsBelow(object NumRows = null)
+        public void InsertRowsBelow(object NumRows)
         {
             Row row = doc.tables.SelectMany(t => t.rows).Where(r => r.cells.Any(at.Touches)).LastOrDefault();
-            row?.Table.InsertRows(row.Index, Convert.ToInt32(NumRows ?? 1), row.cells.Count);
+            row?.Table.InsertRows(row.Index, Convert.ToInt32(NumRows), row.cells.Count);
         }
     }
 
@@ -476,11 +474,11 @@ namespace Microsoft.Office.Interop.Word
 
         public string Tag { get; set; }
         public string Title { get; set; }
-        public WdContentControlType Type { get; internal set; }
-        public string PlaceholderText { get; internal set; }
+        internal WdContentControlType Type { get; set; }
+        internal string PlaceholderText { get; set; }
         public Range Range => new Range(inner.doc, inner.start, inner.end);
 
-        public void SetPlaceholderText(object BuildingBlock = null, object Range = null, object Text = null) { PlaceholderText = Text?.ToString(); }
+        public void SetPlaceholderText(object BuildingBlock, object Range, object Text) { PlaceholderText = Text?.ToString(); }
     }
 
     public class ContentControls : IEnumerable<ContentControl>
@@ -518,7 +516,6 @@ namespace Microsoft.Office.Interop.Word
         private List<Table> Items
             => range.doc.tables.Where(t => t.Start < Math.Max(range.end, range.start + 1) && t.End > range.start).OrderBy(t => t.Start).ToList();
 
-        public int Count => Items.Count;
         public Table this[int Index] => Items[Index - 1];
 
         /// <summary>A table of empty cells in place of the range.</summary>
@@ -607,7 +604,6 @@ namespace Microsoft.Office.Interop.Word
     {
         private readonly List<Cell> items;
         internal Cells(List<Cell> items) { this.items = items; }
-        public int Count => items.Count;
         public Cell this[int Index] => items[Index - 1];
         public IEnumerator<Cell> GetEnumerator() => items.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -643,7 +639,7 @@ namespace Microsoft.Office.Interop.Word
         public InlineShape this[int Index] => Items[Index - 1];
 
         /// <summary>Puts the picture file in place of the range (its content, in a cell).</summary>
-        public InlineShape AddPicture(string FileName, object LinkToFile = null, object SaveWithDocument = null, object Range = null)
+        public InlineShape AddPicture(string FileName, object LinkToFile, object SaveWithDocument, object Range)
         {
             Range r = Range as Range ?? range;
             Document doc = r.doc;
@@ -674,7 +670,6 @@ namespace Microsoft.Office.Interop.Word
     {
         private readonly List<Field> items;
         internal Fields(List<Field> items) { this.items = items; }
-        public int Count => items.Count;
         public Field this[int Index] => items[Index - 1];
         /// <summary>Field results are not computed by this stand-in; merge fields show their name.</summary>
         public int Update() => 0;
@@ -695,10 +690,10 @@ namespace Microsoft.Office.Interop.Word
         public WdMailMergeDestination Destination { get; set; }
         public MailMergeFields Fields { get; }
         public string DataSource { get; internal set; }
-        public string HeaderRecord { get; internal set; }
+        internal string HeaderRecord { get; set; }
 
         /// <summary>Writes a data source document holding a table of the header row and one empty row, and attaches it.</summary>
-        public void CreateDataSource(object Name = null, object HeaderRecord = null)
+        public void CreateDataSource(object Name, object HeaderRecord)
         {
             string[] header = HeaderRecord.ToString().Split(new[] { doc.Application.International[WdInternationalIndex.wdListSeparator].ToString() }, StringSplitOptions.None);
             var source = new Document(doc.Application, Path.GetFullPath(Name.ToString()));

@@ -26,7 +26,7 @@ namespace Microsoft.Web.WebView2.WinForms
         public void BeginInit() { }
         public void EndInit() { }
 
-        public Task EnsureCoreWebView2Async(CoreWebView2Environment environment = null)
+        public Task EnsureCoreWebView2Async(CoreWebView2Environment environment)
         {
             if (CoreWebView2 == null)
             {
@@ -47,7 +47,7 @@ namespace Microsoft.Web.WebView2.WinForms
             set
             {
                 source = value;
-                NavigationStarting?.Invoke(this, new CoreWebView2NavigationStartingEventArgs { Uri = value.ToString() });
+                NavigationStarting?.Invoke(this, new CoreWebView2NavigationStartingEventArgs());
                 CookieContainer cookies = cookieManager.Container;
                 Task<Uri> load = Task.Run(() => Load(value, cookies));
                 Timer timer = new Timer { Interval = 10 };

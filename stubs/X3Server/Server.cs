@@ -64,7 +64,7 @@ namespace X3Server
         readonly JObject profile, publish;
         readonly List<Entity> entities = new List<Entity>();
 
-        public int Port { get; private set; }
+        int Port { get; set; }
         public string BaseUrl { get { return "http://localhost:" + Port + "/"; } }
 
         public Server(int port, string dataFolder = null)
@@ -253,7 +253,7 @@ namespace X3Server
                     write(response, fetch(readJson(request), query["addin"], query["mode"], host));
                     break;
                 case "GET menu":
-                    write(response, menu(query["endpoint"] ?? signIns[sid].Endpoint ?? (string)profile["defaults"]["endpoint"]));
+                    write(response, menu(query["endpoint"]));
                     break;
                 case "GET initializeDocumentForm":
                 case "GET initializeTemplateForm":
@@ -459,7 +459,7 @@ namespace X3Server
             string prefix = "/" + string.Join("/", segments.Take(4)) + "/" + e.Name;
             if (!match.Groups["key"].Success)
             {
-                List<JObject> records = e.Query(query["sdataWhere"] ?? query["where"], orderBy(query["sdataOrderBy"] ?? query["orderBy"]));
+                List<JObject> records = e.Query(query["sdataWhere"], orderBy(query["sdataOrderBy"]));
                 int start = Math.Max(1, int.TryParse(query["startIndex"], out int s) ? s : 1);
                 int count = int.TryParse(query["count"], out int c) && c > 0 ? c : 1000;
                 write(response, new JObject
@@ -604,7 +604,7 @@ namespace X3Server
         {
             Dataset = (string)data["endpoint"];
             Name = (string)data["name"];
-            Title = (string)data["title"] ?? Name;
+            Title = (string)data["title"];
             Key = (string)data["key"];
             InMenu = (bool?)data["menu"] ?? true;
             Fields = (JObject)data["fields"];
@@ -645,7 +645,6 @@ namespace X3Server
             if (value == null || value.Type == JTokenType.Null) return "";
             if (value.Type == JTokenType.Float || value.Type == JTokenType.Integer) return ((decimal)value).ToString(CultureInfo.InvariantCulture);
             if (value.Type == JTokenType.Boolean) return (bool)value ? "true" : "false";
-            if (value.Type == JTokenType.Date) return ((DateTime)value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             return value.ToString();
         }
 
@@ -656,7 +655,7 @@ namespace X3Server
             if (x == "" || y == "") return (x == "" ? 0 : 1) - (y == "" ? 0 : 1);
             if (decimal.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal dx)
                 && decimal.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal dy)
-                && (fieldType.EndsWith("integer") || fieldType.EndsWith("decimal") || fieldType.EndsWith("quantity") || fieldType.EndsWith("choice")))
+                && (fieldType.EndsWith("integer") || fieldType.EndsWith("decimal") || fieldType.EndsWith("choice")))
                 return dx.CompareTo(dy);
             return string.CompareOrdinal(x, y);
         }
