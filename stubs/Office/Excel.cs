@@ -297,7 +297,7 @@ namespace Microsoft.Office.Interop.Excel
 
     public partial interface Range : IEnumerable
     {
-        Range this[object RowIndex, object ColumnIndex = null] { get; }
+        Range this[object RowIndex, object ColumnIndex] { get; }
         Range Cells { get; }
         RangeProperty Range { get; }
         RangeProperty Resize { get; }
@@ -344,11 +344,11 @@ namespace Microsoft.Office.Interop.Excel
             return new CellRange(sheet, row - 1 + rc[0], col - 1 + rc[1], row - 1 + rc[rc.Length - 2], col - 1 + rc[rc.Length - 1]);
         }
 
-        public Range this[object RowIndex, object ColumnIndex = null]
+        public Range this[object RowIndex, object ColumnIndex]
         {
             get
             {
-                int r = Convert.ToInt32(RowIndex), c = Given(ColumnIndex) ? Convert.ToInt32(ColumnIndex) : 1;
+                int r = Convert.ToInt32(RowIndex), c = Convert.ToInt32(ColumnIndex);
                 return new CellRange(sheet, R1 + r - 1, C1 + c - 1, R1 + r - 1, C1 + c - 1);
             }
         }
@@ -356,7 +356,7 @@ namespace Microsoft.Office.Interop.Excel
         public Range Cells => this;
         RangeProperty Range.Range => new RangeProperty((a, b) => Span(sheet, a, b, R1, C1));
         public RangeProperty Resize => new RangeProperty((rows, cols) =>
-            new CellRange(sheet, R1, C1, R1 + Convert.ToInt32(rows) - 1, Given(cols) ? C1 + Convert.ToInt32(cols) - 1 : C2));
+            new CellRange(sheet, R1, C1, R1 + Convert.ToInt32(rows) - 1, C2));
         public Range EntireColumn => new CellRange(sheet, 1, C1, Worksheet.MaxRow, C2);
         public int Column => C1;
         private IEnumerable<(int, int)> Addresses => Enumerable.Range(R1, R2 - R1 + 1).SelectMany(r => Enumerable.Range(C1, C2 - C1 + 1).Select(c => (r, c)));

@@ -272,7 +272,7 @@ namespace X3Server
                     break;
                 case "GET checkPublishInput":
                     string problem = checkPublishInput(query["template"] == "true" ? templateRepository(query["addin"]) : "documents",
-                        unquote(query["code"]), unquote(query["description"]), null);
+                        unquote(query["code"]), unquote(query["description"]));
                     write(response, new JObject { ["success"] = problem == null, ["message"] = problem });
                     break;
                 case "POST saveDocument":
@@ -519,9 +519,9 @@ namespace X3Server
             return publish["documents"][name] as JArray ?? throw new HttpError(400, "No document entity " + name);
         }
 
-        string checkPublishInput(string repositoryName, string code, string description, string exceptId)
+        string checkPublishInput(string repositoryName, string code, string description)
         {
-            var saved = repository(repositoryName).Children<JObject>().Where(d => (string)d["_id"] != exceptId).ToList();
+            var saved = repository(repositoryName).Children<JObject>().ToList();
             if (code != null)
             {
                 if (!Regex.IsMatch(code, "^[A-Za-z0-9_]{1,20}$"))
@@ -543,7 +543,7 @@ namespace X3Server
         {
             string repositoryName = docEntity + "s";
             JArray saved = repository(repositoryName);
-            string problem = checkPublishInput(repositoryName, repositoryName == "documents" ? null : (string)doc["code"] ?? "", (string)doc["description"] ?? "", null);
+            string problem = checkPublishInput(repositoryName, repositoryName == "documents" ? null : (string)doc["code"] ?? "", (string)doc["description"] ?? "");
             if (problem != null)
                 throw new HttpError(400, problem);
             string id = Guid.NewGuid().ToString("N");
