@@ -374,25 +374,10 @@ namespace Microsoft.Office.Interop.Word
 
         public void InsertParagraph() { Text = "\r"; }
 
-        /// <summary>Inserts a file's text in place of the range: a document of this stand-in's format, or the text of an HTML or RTF file with its markup left out.</summary>
+        /// <summary>Inserts an HTML file's text in place of the range, its markup left out.</summary>
         public void InsertFile(string FileName)
         {
-            string content = File.ReadAllText(FileName);
-            if (content.TrimStart().StartsWith("{\\rtf"))
-                content = Regex.Replace(content, @"\\[a-z]+-?\d* ?|[{}]", "");
-            else if (content.TrimStart().StartsWith("<"))
-                content = System.Net.WebUtility.HtmlDecode(Regex.Replace(content, "<[^>]*>", ""));
-            else if (content.TrimStart().StartsWith("{"))
-            {
-                var part = JsonConvert.DeserializeObject<DocFile>(content);
-                int a = start, e = doc.ContentEnd(start, end), keep = end - e;
-                doc.Edit(a, e, "");
-                doc.Insert(a, part);
-                start = a;
-                end = a + part.text.Length + keep;
-                return;
-            }
-            Text = content;
+            Text = System.Net.WebUtility.HtmlDecode(Regex.Replace(File.ReadAllText(FileName), "<[^>]*>", ""));
         }
 
         public void Copy() { doc.Application.Clipboard = doc.Extract(start, doc.ContentEnd(start, end)); }
@@ -494,7 +479,7 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>Wraps the range (a cell's content only) in a new control.</summary>
         public ContentControl Add(WdContentControlType Type, ref object Range)
         {
-            Range r = Range as Range ?? range;
+            Range r = range;
             Document doc = r.doc;
             int s = r.start, e = doc.ContentEnd(r.start, r.end);
             doc.Edit(e, e, Document.CLOSE.ToString());
