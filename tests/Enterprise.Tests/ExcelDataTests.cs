@@ -1,7 +1,6 @@
 using EldeDex;
 using EldeDex.Host;
 using NordeVan.Administration;
-using NordeVan.Sdata.SortFilter;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,17 +78,46 @@ namespace Enterprise.Tests
             return (IList<T>)((BindingSource)TestEnvironment.Find<DataGridView>(form, grid).DataSource).List;
         }
 
-        /// <summary>The source, with one filter and one sort, and the fetch limit (0: fetch all).</summary>
-        private static Action<ExcelDatasourceForm> choose(string endpoint, string entity, FilterCriteria filter = null, SortCriteria sort = null, int fetchLimit = 1000)
+        /// <summary>
+        /// As the user fills a row of a sort or filter grid (on its tab), cell by cell from the first: each cell is
+        /// clicked into edit, then a combo cell gets the item of that title picked in its drop-down, a text cell the
+        /// text typed, and a cell given null is left as it is. The last cell is left in edit, as when the user then clicks OK.
+        /// </summary>
+        private static void enter(Control form, string grid, int row, params string[] shown)
+        {
+            DataGridView view = TestEnvironment.Find<DataGridView>(form, grid);
+            ((TabControl)view.Parent.Parent).SelectedTab = (TabPage)view.Parent;
+            for (int column = 0; column < shown.Length; column++)
+            {
+                view.CurrentCell = view[column, row];
+                view.BeginEdit(true);
+                if (shown[column] == null)
+                    continue;
+                if (view.EditingControl is ComboBox combo)
+                    combo.SelectedIndex = combo.FindStringExact(shown[column]);
+                else
+                    view.EditingControl.Text = shown[column];
+            }
+        }
+
+        /// <summary>The grid's rows as the user reads them, their cells' shown values separated by spaces, the empty last row left out.</summary>
+        private static List<string> shownRows(Control form, string grid)
+        {
+            return TestEnvironment.Find<DataGridView>(form, grid).Rows.Cast<DataGridViewRow>().Where(row => !row.IsNewRow)
+                .Select(row => string.Join(" ", row.Cells.Cast<DataGridViewCell>().Select(cell => cell.FormattedValue))).ToList();
+        }
+
+        /// <summary>The source, with a filter and sorts (field and order each) added from the grids' empty last rows, and the fetch limit (0: fetch all).</summary>
+        private static Action<ExcelDatasourceForm> choose(string endpoint, string entity, string[] filter = null, string[] sort = null, int fetchLimit = 1000)
         {
             return form =>
             {
                 select<EndpointEntity>(form, "endpointCombo", ep => ep._id == endpoint);
                 select<MenuItem>(form, "sourceCombo", item => item.entity == entity);
                 if (filter != null)
-                    rows<FilterCriteria>(form, "filterGrid").Add(filter);
-                if (sort != null)
-                    rows<SortCriteria>(form, "sortGrid").Add(sort);
+                    enter(form, "filterGrid", TestEnvironment.Find<DataGridView>(form, "filterGrid").NewRowIndex, filter);
+                for (int i = 0; sort != null && i < sort.Length; i += 2)
+                    enter(form, "sortGrid", TestEnvironment.Find<DataGridView>(form, "sortGrid").NewRowIndex, sort[i], sort[i + 1]);
                 TestEnvironment.Find<CheckBox>(form, "fetchAllCheckBox").Checked = fetchLimit == 0;
                 if (fetchLimit > 0)
                     TestEnvironment.Find<NumericUpDown>(form, "fetchLimitUpDown").Value = fetchLimit;
@@ -121,7 +149,7 @@ namespace Enterprise.Tests
         private void chooseOpenOrdersByAmount()
         {
             host = start(copyOf("Report.xlsx"));
-            click("datasourceBtn", choose("ep-x3", "ORDERS", new FilterCriteria { name = "STATUS", filterOperator = "eq", filterValue = "Open" }, new SortCriteria { name = "AMOUNT", sort = "desc" }));
+            click("datasourceBtn", choose("ep-x3", "ORDERS", new[] { "Status", "equal to", "Open" }, new[] { "Amount", "Descending", "Order", "Ascending" }));
         }
 
         [Fact]
@@ -146,7 +174,13 @@ namespace Enterprise.Tests
             click("refreshButton");
             Assert.Equal(openByAmount, column("Order"));
 
-            click("datasourceBtn", form => rows<FilterCriteria>(form, "filterGrid").Single().filterValue = "Delivered");
+            List<string> criteria = null;
+            click("datasourceBtn", form =>
+            {
+                criteria = shownRows(form, "filterGrid").Concat(shownRows(form, "sortGrid")).ToList();
+                enter(form, "filterGrid", 0, null, null, "Delivered");
+            });
+            Assert.Equal(new[] { "Status equal to Open", "Amount Descending", "Order Ascending" }, criteria);
             Assert.Equal(new[] { "ORD0022", "ORD0035", "ORD0029", "ORD0018", "ORD0031", "ORD0026", "ORD0044", "ORD0032" }, column("Order"));
         }
 
@@ -242,12 +276,12 @@ namespace Enterprise.Tests
                 preloaded = datasource.isPreloaded;
                 kept = column("Order");
                 shown = rows<ExcelDatasourceForm.FieldColumnItem>(form, "columnsGrid").Where(item => item.Shown).Select(item => item.title).ToList();
-                filters = rows<FilterCriteria>(form, "filterGrid").Select(f => f.name + " " + f.filterOperator + " " + f.filterValue).ToList();
+                filters = shownRows(form, "filterGrid");
             });
             Assert.True(preloaded);
             Assert.All(kept, order => Assert.Equal("edited", order));
             Assert.Equal(new[] { "Order", "Date", "Customer", "Status", "Amount", "Lines" }, shown);
-            Assert.Equal(new[] { "STATUS eq Open" }, filters);
+            Assert.Equal(new[] { "Status equal to Open" }, filters);
             Assert.Equal(openByAmount, column("Order"));
 
             Table.ListColumns[1].DataBodyRange.Value = "edited";

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -15,6 +16,67 @@ namespace NordeVan.Sdata.SortFilter
         public SortFilterTabControl()
         {
             InitializeComponent();
+            // Mono's grids do by these handlers what .NET's do themselves (on .NET they are not added).
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                return;
+            }
+            foreach (DataGridView grid in new[] { filterGrid, sortGrid })
+            {
+                BindingSource source = (BindingSource)grid.DataSource;
+                // A row added from the empty last row keeps an empty row below it, so Mono adds it once.
+                source.ListChanged += (s, e) => { if (e.ListChangedType == ListChangedType.ItemAdded) { grid.AllowUserToAddRows = false; grid.AllowUserToAddRows = true; } };
+                // The added criteria is kept, so the next added row does not cancel it.
+                grid.UserAddedRow += (s, e) => source.EndEdit();
+                grid.CellFormatting += criteriaGrid_CellFormatting;
+                grid.CellValueChanged += criteriaGrid_CellValueChanged;
+                grid.EditingControlShowing += criteriaGrid_EditingControlShowing;
+            }
+        }
+
+        /// <summary>A combo cell shows the title of the item its code stands for.</summary>
+        private void criteriaGrid_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            DataGridViewComboBoxColumn column = ((DataGridView)sender).Columns[e.ColumnIndex] as DataGridViewComboBoxColumn;
+            if (column?.DataSource != null)
+            {
+                e.Value = lookUp(column, e.Value, column.ValueMember, column.DisplayMember) ?? e.Value;
+            }
+        }
+
+        /// <summary>A combo cell stores the code of the item whose title was picked.</summary>
+        private void criteriaGrid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            DataGridView grid = (DataGridView)sender;
+            DataGridViewComboBoxColumn column = e.RowIndex < 0 ? null : grid.Columns[e.ColumnIndex] as DataGridViewComboBoxColumn;
+            object code = column?.DataSource == null ? null : lookUp(column, grid[e.ColumnIndex, e.RowIndex].Value, column.DisplayMember, column.ValueMember);
+            if (code != null)
+            {
+                grid[e.ColumnIndex, e.RowIndex].Value = code;
+            }
+        }
+
+        /// <summary>A combo cell's drop-down opens on the cell's own item, not on the first.</summary>
+        private void criteriaGrid_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            if (e.Control is ComboBox combo)
+            {
+                combo.SelectedIndex = combo.FindStringExact(Convert.ToString(((DataGridView)sender).CurrentCell.FormattedValue));
+            }
+        }
+
+        /// <summary>The member "to" of the column's item whose member "from" equals the value; null if none.</summary>
+        private static object lookUp(DataGridViewComboBoxColumn column, object value, string from, string to)
+        {
+            foreach (object item in (IList)column.DataSource)
+            {
+                PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(item);
+                if (Equals(properties[from].GetValue(item), value))
+                {
+                    return properties[to].GetValue(item);
+                }
+            }
+            return null;
         }
 
         /// <summary>
