@@ -181,6 +181,8 @@ namespace EldeDex
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
+                // The new source empties the criteria lists that the grids are bound to: they are unbound first.
+                sortFilterTabControl.SetPage(null);
                 Datasource.SetEndpoint(SelectedEndpoint);
                 Datasource.server = Session.instance.WebServerUrl;
                 Datasource.ParseUrl(item.url);

@@ -107,6 +107,15 @@ namespace Enterprise.Tests
                 .Select(row => string.Join(" ", row.Cells.Cast<DataGridViewCell>().Select(cell => cell.FormattedValue))).ToList();
         }
 
+        /// <summary>The fields that the field drop-down of the grid's empty last row offers, opened and left with none picked.</summary>
+        private static List<string> offered(Control form, string grid)
+        {
+            DataGridView view = TestEnvironment.Find<DataGridView>(form, grid);
+            enter(form, grid, view.NewRowIndex, (string)null);
+            ComboBox combo = (ComboBox)view.EditingControl;
+            return combo.Items.Cast<object>().Select(combo.GetItemText).ToList();
+        }
+
         /// <summary>The source, with a filter and sorts (field and order each) added from the grids' empty last rows, and the fetch limit (0: fetch all).</summary>
         private static Action<ExcelDatasourceForm> choose(string endpoint, string entity, string[] filter = null, string[] sort = null, int fetchLimit = 1000)
         {
@@ -223,9 +232,18 @@ namespace Enterprise.Tests
         [Fact]
         public void PagingOnTheCollaborationEndpointMovesByStartIndex()
         {
-            host = start(copyOf("Report.xlsx"));
+            // From the orders, with their filter and sorts, to the contacts: the grids keep none of them and offer the contacts' fields.
+            chooseOpenOrdersByAmount();
+            List<string> criteria = null, fields = null;
             // 13 contacts by 6: the 13th is on a page of its own.
-            click("datasourceBtn", choose("ep-collab", "contacts", fetchLimit: 6));
+            click("datasourceBtn", form =>
+            {
+                choose("ep-collab", "contacts", fetchLimit: 6)(form);
+                criteria = shownRows(form, "filterGrid").Concat(shownRows(form, "sortGrid")).ToList();
+                fields = offered(form, "filterGrid").Concat(offered(form, "sortGrid")).ToList();
+            });
+            Assert.Empty(criteria);
+            Assert.Equal(new[] { "Name", "Email", "City", "Since", "Active", "Name", "Email", "City", "Since", "Active" }, fields);
 
             page(null, "Page 1/3: records 1 to 6 of 13", "Next Last", "Ada Moreau", "Name");
             page("fetchMoveToNext", "Page 2/3: records 7 to 12 of 13", "First Previous Next Last", "Grace Kim", "Name");

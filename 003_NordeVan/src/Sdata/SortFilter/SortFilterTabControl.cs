@@ -109,6 +109,9 @@ namespace NordeVan.Sdata.SortFilter
             // grids drop their rows.
             if (sdataPage == null)
             {
+                // Each grid lets go of its source first: Mono's would otherwise move to a row of the emptied list.
+                filterGrid.DataSource = null;
+                sortGrid.DataSource = null;
                 filterGridSource.DataSource = null;
                 filterGridFieldCbCol.DataSource = null;
                 filterGridSource.ResetBindings(true);
