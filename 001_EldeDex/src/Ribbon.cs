@@ -114,6 +114,8 @@ namespace EldeDex
             if (Sage == null)
                 return;
             Sage.Logon();
+            // As at an activation: the active sheet's datasource is set up once logged on, and the pager follows it.
+            Sage.OnSheetActivate(Sage.Workbook.ActiveSheet);
         }
 
         private void settingButton_Click(object sender, RibbonControlEventArgs e)
@@ -230,9 +232,9 @@ namespace EldeDex
                     if (!datasource.fetchAll)
                     {
                         int totalPages = (datasource.pager.totalResult + datasource.fetchLimit - 1) / datasource.fetchLimit;
-                        // Integer division of the one-based start index; e.g. startIndex 41 and
+                        // Integer division of the zero-based start index; e.g. startIndex 41 and
                         // limit 20 give 1 + 2 = 3, and Max keeps the page at 1 or more.
-                        int currentPage = Math.Max(1, 1 + pager.startIndex / datasource.fetchLimit);
+                        int currentPage = Math.Max(1, 1 + (pager.startIndex - 1) / datasource.fetchLimit);
                         if (pager.startIndex > 1)
                         {
                             fetchMoveToFirst.Enabled = true;

@@ -255,6 +255,14 @@ namespace Enterprise.Tests
             click("datasourceBtn", form => TestEnvironment.Find<CheckBox>(form, "fetchAllCheckBox").Checked = true);
             page(null, "13 records", "", "Ada Moreau", "Name");
             Assert.Equal(13, column("Name").Count);
+
+            // One record a page.
+            click("datasourceBtn", form =>
+            {
+                TestEnvironment.Find<CheckBox>(form, "fetchAllCheckBox").Checked = false;
+                TestEnvironment.Find<NumericUpDown>(form, "fetchLimitUpDown").Value = 1;
+            });
+            page(null, "Page 1/13: records 1 to 1 of 13", "Next Last", "Ada Moreau", "Name");
         }
 
         [Fact]
@@ -306,6 +314,20 @@ namespace Enterprise.Tests
             click("refreshButton");
             Assert.Equal(openByAmount, column("Order"));
             Assert.Equal(new[] { "Order", "Date", "Customer", "Status", "Amount", "Lines" }, Headers);
+        }
+
+        [Fact]
+        public void AReopenedWorkbookPagesAfterLoginAndRefresh()
+        {
+            host = start(copyOf("Report.xlsx"));
+            click("datasourceBtn", choose("ep-x3", "ORDERS", fetchLimit: 10));
+            string saved = Path.Combine(folder, "Saved.xlsx");
+            host.Execute("save " + saved);
+
+            host = start(saved);
+            click("loginButton");
+            click("refreshButton");
+            page(null, "10 records", "Next Last", "ORD0001", "Order");
         }
 
         [Fact]
