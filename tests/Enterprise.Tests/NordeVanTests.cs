@@ -48,18 +48,21 @@ namespace Enterprise.Tests
                     X3Entity = "COMPANY", X3EntityCode = "CPY", X3EntityDescription = "CPYNAM", LookupFormTitle = "Company",
                 };
                 int listed = 0;
+                string[][] shown = null;
                 TestEnvironment.WithForms(() => ((Button)field.Controls["searchBtn"]).PerformClick(), form =>
                 {
                     DataGridView grid = TestEnvironment.Find<DataGridView>(form, "gridItems");
                     listed = grid.Rows.Count;
                     TestEnvironment.Find<TextBox>(form, "txtSearch").Text = "hold";
                     TestEnvironment.Find<Button>(form, "btnSearch").PerformClick();
-                    Assert.Equal("C30", ((X3EntityItem)Assert.Single(grid.Rows.Cast<DataGridViewRow>()).DataBoundItem).code);
+                    // The rows as the grid shows them: each row's code and description cells.
+                    shown = grid.Rows.Cast<DataGridViewRow>().Select(row => new[] { (string)row.Cells["code"].FormattedValue, (string)row.Cells["description"].FormattedValue }).ToArray();
                     TestEnvironment.Find<Button>(form, "btnOk").PerformClick();
                     return true;
                 });
 
                 Assert.Equal(3, listed);
+                Assert.Equal(new[] { new[] { "C30", "Demo Holding" } }, shown);
                 Assert.Equal("C30 Demo Holding", field.SelectedItem.code + " " + field.SelectedItem.description);
                 Assert.Equal("C30: Demo Holding", field.Controls["seachField"].Text);
             }

@@ -52,12 +52,12 @@ namespace Enterprise.Tests
 
         private bool PublishEnabled => ((Microsoft.Office.Tools.Ribbon.RibbonButton)(excel != null ? excel.Control("publishButton") : word.Control("publishButton"))).Enabled;
 
-        /// <summary>The lookups' choices: the code the user picks in each X3 entity's list.</summary>
-        private static readonly Dictionary<string, string> picks = new Dictionary<string, string> { { "COMPANY", "C20" }, { "ATABDIV", "FRA" }, { "ACTIV", "FIN" } };
+        /// <summary>The lookups' choices: the row the user picks in each X3 entity's list, as its code and description cells show it.</summary>
+        private static readonly Dictionary<string, string> picks = new Dictionary<string, string> { { "COMPANY", "C20 Demo Trading FR" }, { "ATABDIV", "FRA France" }, { "ACTIV", "FIN Finance" } };
 
         /// <summary>
         /// Clicks the ribbon button; the publish form it opens is filled (the fill may confirm it), each X3 lookup
-        /// it opens takes the code in <see cref="picks"/>, and each message box is answered and kept.
+        /// it opens takes the row shown as in <see cref="picks"/> (cancelled if none is), and each message box is answered and kept.
         /// </summary>
         private void click(string button, Action<Form> fill = null)
         {
@@ -73,9 +73,11 @@ namespace Enterprise.Tests
                 }
                 if (form is X3EntityLookupForm lookup)
                 {
-                    var items = (BindingSource)TestEnvironment.Find<DataGridView>(form, "gridItems").DataSource;
-                    items.Position = items.List.Cast<X3EntityItem>().ToList().FindIndex(item => item.code == picks[lookup.X3Entity]);
-                    TestEnvironment.Find<Button>(form, "btnOk").PerformClick();
+                    var grid = TestEnvironment.Find<DataGridView>(form, "gridItems");
+                    var row = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells["code"].FormattedValue + " " + r.Cells["description"].FormattedValue == picks[lookup.X3Entity]);
+                    if (row != null)
+                        grid.CurrentCell = row.Cells["code"];
+                    TestEnvironment.Find<Button>(form, row != null ? "btnOk" : "btnCancel").PerformClick();
                     return true;
                 }
                 if (!(form is DocumentForm || form is TemplateForm) || fill == null)

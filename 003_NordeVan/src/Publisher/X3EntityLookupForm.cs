@@ -19,7 +19,8 @@ namespace NordeVan.Publisher
     public class X3EntityLookupForm : Form
     {
         private const int MaxCount = 100;
-        private readonly BindingSource bindingSource = new BindingSource();
+        // Typed from the start: Mono's grid binds its columns only then; .NET binds them either way.
+        private readonly BindingSource bindingSource = new BindingSource { DataSource = typeof(X3EntityItem) };
         private TextBox txtSearch;
         private Button btnSearch;
         private DataGridView gridItems;
