@@ -198,11 +198,13 @@ namespace Enterprise.Tests
 
         /// <summary>
         /// Publishes the open document as a template coded SALESTPL, for printing, on the x3 endpoint with a
-        /// company, legislation and activity code looked up there, and returns its server record.
+        /// company, legislation and activity code looked up there (the company once more after a switch of endpoint
+        /// cleared it), and returns its server record.
         /// </summary>
         private JObject publishAsTemplate(string repository, string templateType, Action whileOpen = null)
         {
             string[] purposes = null, endpoints = null;
+            string cleared = null;
             bool lookupsAtFirst = true, lookupsOnX3 = false;
             click("publishAsTemplateButton", form =>
             {
@@ -216,13 +218,19 @@ namespace Enterprise.Tests
                 TestEnvironment.Find<ComboBox>(form, "purposeField").SelectedItem = "Printing";
                 endpoint.SelectedIndex = Array.IndexOf(endpoints, "ep-x3");
                 lookupsOnX3 = lookupField(form, "company").Enabled && lookupField(form, "legislation").Enabled && lookupField(form, "activityCode").Enabled;
-                confirm(form, () => search(form, "company"), () => search(form, "legislation"), () => search(form, "activityCode"));
+                confirm(form, () => search(form, "company"), () =>
+                {
+                    endpoint.SelectedIndex = Array.IndexOf(endpoints, "ep-collab");
+                    endpoint.SelectedIndex = Array.IndexOf(endpoints, "ep-x3");
+                    cleared = TestEnvironment.Find<TextBox>(lookupField(form, "company"), "seachField").Text;
+                }, () => search(form, "company"), () => search(form, "legislation"), () => search(form, "activityCode"));
             });
 
             Assert.Contains("Printing", purposes);
             Assert.Equal(new[] { "", "ep-x3", "ep-collab" }, endpoints);
             Assert.False(lookupsAtFirst);
             Assert.True(lookupsOnX3);
+            Assert.Equal("", cleared);
             Assert.Equal(new[] { NordeVanStrings.Get("publishDocDone") }, messages);
             Assert.Equal("rpt_is_tpl", CustomData.createMode);
             Assert.Equal("Sales template", CustomData.documentTitle);

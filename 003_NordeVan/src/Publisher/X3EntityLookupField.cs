@@ -33,6 +33,8 @@ namespace NordeVan.Publisher
                 {
                     seachField.Text = (string.IsNullOrEmpty(_selectedItem.code) ? "" : _selectedItem.code + ": ") + _selectedItem.description;
                 }
+                else
+                    seachField.Text = "";
             }
         }
 
