@@ -301,23 +301,32 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
-        /// Fills the publish form the button opens and clicks OK; returns the error shown on the field, whether
-        /// OK is still enabled and the dialog's result, then cancels the form.
+        /// Fills the publish form the button opens, the field being typed in, and clicks OK; returns the error shown on
+        /// the field, whether OK is still enabled and the dialog's result. Then the user's click on Cancel closes the form.
         /// </summary>
         private Tuple<string, bool, DialogResult> refused(string button, string field, Action<Form> fill)
         {
             Tuple<string, bool, DialogResult> seen = null;
+            bool cancelled = false;
             click(button, form =>
             {
                 fill(form);
                 form.BeginInvoke(new Action(() =>
                 {
+                    var box = TestEnvironment.Find<TextBox>(form, field);
+                    box.Focus();
                     var ok = TestEnvironment.Find<Button>(form, "btnOk");
                     ok.PerformClick();
-                    seen = Tuple.Create(((IPublishFormCommon)form).ErrorProvider.GetError(TestEnvironment.Find<TextBox>(form, field)), ok.Enabled, form.DialogResult);
-                    TestEnvironment.Find<Button>(form, "btnCancel").PerformClick();
+                    seen = Tuple.Create(((IPublishFormCommon)form).ErrorProvider.GetError(box), ok.Enabled, form.DialogResult);
+                    var cancel = TestEnvironment.Find<Button>(form, "btnCancel");
+                    TestEnvironment.Click(cancel);
+                    // A click that closes the dialog leaves its result Cancel; a lost click or a refused close leaves None.
+                    cancelled = form.DialogResult == DialogResult.Cancel;
+                    if (!cancelled)
+                        cancel.PerformClick();
                 }));
             });
+            Assert.True(cancelled);
             Assert.Empty(messages);
             Assert.Null(CustomData.documentUrl);
             return seen;

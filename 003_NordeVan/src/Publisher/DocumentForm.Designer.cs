@@ -175,6 +175,8 @@ namespace NordeVan.Publisher
             // 
             // btnCancel
             // 
+            // Mono validates the field left even under AutoValidate.EnableAllowFocusChange and drops the click; .NET lets it through either way.
+            this.btnCancel.CausesValidation = false;
             this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.btnCancel.Location = new System.Drawing.Point(393, 317);
             this.btnCancel.Name = "btnCancel";
