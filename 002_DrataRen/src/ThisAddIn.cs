@@ -94,7 +94,7 @@ namespace DrataRen
 
         /// <summary>
         /// Closes the document, without saving, once the current call has returned. A page that
-        /// moved to another document meanwhile stays, under that document.
+        /// moved to another document meanwhile stays, under that document, and the ribbon shows it.
         /// </summary>
         public void DelayCloseDoc(Document doc)
         {
@@ -103,6 +103,7 @@ namespace DrataRen
             {
                 pages.Remove(doc);
                 pages[page.Doc] = page;
+                Ribbon.ChekButtonsState(page);
             }
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>

@@ -245,6 +245,8 @@ namespace Enterprise.Tests
             Assert.Same(doc, page.Doc);
             Assert.Equal("3", page.CustomData.createMode);
             Assert.Single(doc.CustomXMLParts);
+            // Its ribbon is the logged-on one of a mail merge document: no data group, publishing as a mail merge template.
+            Assert.EndsWith("mainGroup (Connection): logoutButton settingButton" + Environment.NewLine + "publishGroup (Publish): [publishButton] publishMailMergeButton", host.Execute("show"));
             Assert.Equal(6, dataSource().Count);
         }
     }
