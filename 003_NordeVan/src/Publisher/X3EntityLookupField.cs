@@ -34,7 +34,9 @@ namespace NordeVan.Publisher
                     seachField.Text = (string.IsNullOrEmpty(_selectedItem.code) ? "" : _selectedItem.code + ": ") + _selectedItem.description;
                 }
                 else
+                {
                     seachField.Text = "";
+                }
             }
         }
 
