@@ -107,7 +107,7 @@ namespace EldeDex
 
         public bool FindTableListObject()
         {
-            foreach(Excel.Worksheet workSheet in this.SageWorkbook.Workbook.Sheets)
+            foreach(Excel.Worksheet workSheet in this.SageWorkbook.Workbook.Worksheets)
             {
                 foreach (Excel.ListObject tableListObject in workSheet.ListObjects)
                 {

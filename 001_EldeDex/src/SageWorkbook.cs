@@ -188,7 +188,7 @@ namespace EldeDex
             {
                 return false;
             }
-            foreach (Microsoft.Office.Interop.Excel.Worksheet sheet in WB.Sheets)
+            foreach (Microsoft.Office.Interop.Excel.Worksheet sheet in WB.Worksheets)
             {
                 if (IsSheetFilled(sheet))
                 {

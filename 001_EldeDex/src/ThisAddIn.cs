@@ -118,7 +118,12 @@ namespace EldeDex
 
         private void Application_SheetActivate(object sheet)
         {
-            Excel.Worksheet worksheet = (Excel.Worksheet)sheet;
+            // A chart sheet is no worksheet and holds no datasource.
+            Excel.Worksheet worksheet = sheet as Excel.Worksheet;
+            if (worksheet == null)
+            {
+                return;
+            }
             SageWorkbook sageWorkbook = GetSageWorkbook(worksheet.Parent);
             if (sageWorkbook.ReservedSheet.IsLoaded && !sageWorkbook.IsRendering && worksheet.Name != ReservedSheet.SAGE_X3_SHEET_NAME)
             {

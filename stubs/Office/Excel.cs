@@ -83,12 +83,13 @@ namespace Microsoft.Office.Interop.Excel
         [JsonProperty("sheets")] internal List<Worksheet> sheets = new List<Worksheet>();
         [JsonProperty("activeSheet")] internal int activeIndex;
         [JsonProperty("customXMLParts")] internal List<string> xmlParts = new List<string>();
+        [JsonProperty("charts")] internal List<Chart> charts = new List<Chart>();
 
         internal void Attach(Application app, string fullName)
         {
             Application = app;
             FullName = fullName;
-            Sheets = new Sheets(this);
+            Sheets = new Sheets(this, true);
             CustomXMLParts = new CustomXMLParts();
             foreach (string xml in xmlParts) CustomXMLParts.Add(xml);
             foreach (Worksheet sheet in sheets) sheet.Attach(this);
@@ -98,7 +99,7 @@ namespace Microsoft.Office.Interop.Excel
         internal Application Application { get; private set; }
         public string FullName { get; private set; }
         public Sheets Sheets { get; private set; }
-        public Sheets Worksheets => Sheets;
+        public Sheets Worksheets => new Sheets(this, false);
         public Worksheet ActiveSheet { get; internal set; }
         public CustomXMLParts CustomXMLParts { get; private set; }
 
@@ -137,10 +138,18 @@ namespace Microsoft.Office.Interop.Excel
         }
     }
 
-    public partial class Sheets : IEnumerable<Worksheet>
+    /// <summary>A chart sheet: it holds no cells, only its name.</summary>
+    public partial class Chart
+    {
+        [JsonProperty("name")] public string Name { get; set; }
+    }
+
+    /// <summary>As Excel's: Workbook.Sheets holds the worksheets and the chart sheets, Workbook.Worksheets the worksheets; an index or name finds a worksheet.</summary>
+    public partial class Sheets : IEnumerable
     {
         private readonly Workbook wb;
-        internal Sheets(Workbook wb) { this.wb = wb; }
+        private readonly bool withCharts;
+        internal Sheets(Workbook wb, bool withCharts) { this.wb = wb; this.withCharts = withCharts; }
 
         public Worksheet this[object Index] => Index is string n ? wb.sheets.First(s => s.Name == n) : wb.sheets[Convert.ToInt32(Index) - 1];
 
@@ -156,8 +165,7 @@ namespace Microsoft.Office.Interop.Excel
             return sheet;
         }
 
-        public IEnumerator<Worksheet> GetEnumerator() => wb.sheets.ToList().GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        public IEnumerator GetEnumerator() => wb.sheets.Concat<object>(withCharts ? wb.charts : new List<Chart>()).ToList().GetEnumerator();
     }
 
     /// <summary>One cell: its value, number format and hyperlink move with it when cells shift.</summary>

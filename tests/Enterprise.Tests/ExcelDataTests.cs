@@ -175,6 +175,19 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void AWorkbookWithAChartSheetOpensAndTakesADatasource()
+        {
+            string file = copyOf("Report.xlsx");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("\"activeSheet\"", "\"charts\": [ { \"name\": \"Chart1\" } ], \"activeSheet\""));
+            host = start(file);
+
+            click("datasourceBtn", choose("ep-x3", "ORDERS"));
+
+            Assert.Equal("Sage.X3.DS.DEMO_ORDERS", Table.Name);
+            Assert.Equal(45, column("Order").Count);
+        }
+
+        [Fact]
         public void RefreshFetchesAgainAndFollowsTheChangedFilter()
         {
             chooseOpenOrdersByAmount();

@@ -104,7 +104,7 @@ namespace Enterprise.Tests
             Assert.False(enabledDuringLogon);
             Assert.Equal(SessionState.ABORTED, Session.instance.State);
             Assert.True(login.Visible && login.Enabled);
-            Assert.DoesNotContain(host.Application.ActiveWorkbook.Sheets, sheet => sheet.Name == "Sage.X3.ReservedSheet");
+            Assert.DoesNotContain(host.Application.ActiveWorkbook.Worksheets.Cast<Excel.Worksheet>(), sheet => sheet.Name == "Sage.X3.ReservedSheet");
         }
 
         [Fact]
