@@ -52,6 +52,7 @@ namespace EldeDex
                 if (!enabled && Session.instance.State == SessionState.CONNECTING)
                     loginButton.Enabled = false;
                 settingButton.Visible = true;
+                settingButton.Enabled = true;
 
                 dataGroup.Visible = enabled;
                 recordsGroup.Visible = enabled;

@@ -124,6 +124,21 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void SettingsAreAvailableAgainInAWorkbookOpenedAfterAllWereClosed()
+        {
+            host.Start(example("Report.xlsx"));
+            var settings = (Microsoft.Office.Tools.Ribbon.RibbonButton)host.Control("settingButton");
+            host.Application.ActiveWorkbook.Close();
+            host.Execute("click logoutButton");
+            Assert.False(settings.Enabled);
+
+            host.Application.Workbooks.Open(example("Blank.xlsx"));
+
+            Assert.True(settings.Visible && settings.Enabled);
+            Assert.True(((Microsoft.Office.Tools.Ribbon.RibbonButton)host.Control("loginButton")).Enabled);
+        }
+
+        [Fact]
         public void SettingsShowTheProfileChangeTheRoleAndKeepAnAddedServer()
         {
             host.Start(example("Report.xlsx"));
