@@ -439,6 +439,11 @@ namespace EldeDex
                 foreach (var datasourceRecord in DatasourcesDict)
                 {
                     ExcelPageDatasource ds = datasourceRecord.Value;
+                    // One matched to its sheet above keeps it.
+                    if (ds.Page != null)
+                    {
+                        continue;
+                    }
                     foreach (Microsoft.Office.Interop.Excel.Worksheet sheet in Workbook.Worksheets)
                     {
 

@@ -330,6 +330,28 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void AReopenedWorkbookKeepsEachDatasourceOnItsSheetThoughOneSheetWasRenamed()
+        {
+            host = start(copyOf("Report.xlsx"));
+            click("datasourceBtn", choose("ep-x3", "ORDERS"));
+            // A sheet inserted as the user does takes the contacts, then the user renames it.
+            run(() => host.Application.ActiveWorkbook.Worksheets.Add(Type.Missing, Type.Missing, 1, Excel.XlSheetType.xlWorksheet));
+            click("datasourceBtn", choose("ep-collab", "contacts", fetchLimit: 6));
+            Sheet.Name = "My contacts";
+            string saved = Path.Combine(folder, "Saved.xlsx");
+            host.Execute("save " + saved);
+
+            host = start(saved);
+            SageWorkbook workbook = host.AddIn.GetSageWorkbook(null);
+            Assert.Equal("My contacts", Sheet.Name);
+            Assert.Equal("contacts", workbook.GetDatasourceSheet(Sheet).entity);
+            Assert.Equal("Ada Moreau", column("Name")[0]);
+            host.Execute("activate Sage.X3.DS.DEMO_ORDERS");
+            Assert.Equal("ORDERS", workbook.GetDatasourceSheet(Sheet).entity);
+            Assert.Equal(45, column("Order").Count);
+        }
+
+        [Fact]
         public void AReopenedWorkbookPagesAfterLoginAndRefresh()
         {
             host = start(copyOf("Report.xlsx"));
