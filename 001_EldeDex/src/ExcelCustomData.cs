@@ -85,13 +85,14 @@ namespace EldeDex
             }
             try
             {
-                // If saving the copy fails, the error is shown but the file is still read, so an
-                // older copy or a missing-file exception may follow.
+                // If saving the copy fails, the error is shown and no content is returned, as with
+                // no workbook, rather than reading an older copy or a missing file.
                 this.SageWorkbook.Workbook.SaveCopyAs(this.documentTitle); 
             }
             catch (Exception exp)
             {
                 MessageHelper.ShowException(exp);
+                return null;
             }
             return System.IO.File.ReadAllBytes(this.documentTitle);
         }
