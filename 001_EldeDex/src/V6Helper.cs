@@ -37,7 +37,7 @@ namespace EldeDex
             // seek the file format from the first bytes
             string format = ".xls";
             // zip archive? OpenXml format 
-            if (bytes[0] == 'P' && bytes[1] == 'K' && bytes[2] == 0x03 && bytes[3] == 0x04) format = ".xlsx";
+            if (bytes.Length >= 4 && bytes[0] == 'P' && bytes[1] == 'K' && bytes[2] == 0x03 && bytes[3] == 0x04) format = ".xlsx";
 
 
             var nf = fullName;
