@@ -240,9 +240,10 @@ namespace EldeDex
                 {
                     foreach(Excel.Name name in excelWorkbookNames)
                     {
-                        // Substring match: any name containing the key is deleted, including names
-                        // of other datasources whose key contains this one.
-                        if (name.Name.IndexOf(rangeKey) >=0)
+                        // The key is a column's name or a datasource's, whose column names are
+                        // "<key>.<code>"; Excel shows a sheet's name after "<sheet>!".
+                        string localName = name.Name.Substring(name.Name.LastIndexOf('!') + 1);
+                        if (localName == rangeKey || localName.StartsWith(rangeKey + "."))
                         {
                             name.Delete();
                         }
@@ -250,10 +251,10 @@ namespace EldeDex
                 }
                 foreach (Excel.ListObject tableListObject in Sheet.ListObjects)
                 {
-                    if (tableListObject.Name.IndexOf(rangeKey)>=0)
+                    if (tableListObject.Name == rangeKey)
                     {
                         tableListObject.Delete();
-                        // Only the first list object matching the key is deleted.
+                        // Only the list object named by the key is deleted.
                         break;
                     }
                 }
