@@ -54,18 +54,16 @@ namespace EldeDex
                 while (File.Exists(nf))
                 {
                     nLoop++;
-                    // For example "Report.xlsx" becomes "Report.xlsx (1).xlsx", because fi.Name
-                    // already holds the extension.
-                    nf = fi.Directory.FullName + "\\" + fi.Name + " (" + nLoop.ToString() + ")" + fi.Extension;
+                    // For example "Report.xlsx" becomes "Report (1).xlsx".
+                    nf = fi.Directory.FullName + "\\" + Path.GetFileNameWithoutExtension(fi.Name) + " (" + nLoop.ToString() + ")" + fi.Extension;
                 }
 
                 n++;
                 try
                 {
 
-                    // Replace changes every ".xlsx" in the path, directories included, not only
-                    // the extension.
-                    nf = nf.Replace(".xlsx", format);
+                    // Only the extension changes, not a directory name holding ".xlsx".
+                    nf = Path.ChangeExtension(nf, format);
 
                     using (var f = new System.IO.FileStream(nf, System.IO.FileMode.Create))
                     {
@@ -79,7 +77,7 @@ namespace EldeDex
                 }
                 catch (Exception e)
                 {
-                    fullName = Path.GetTempPath() + "\\" + fi.Name + fi.Extension;
+                    fullName = Path.GetTempPath() + "\\" + fi.Name;
 
                 }
             }
@@ -105,7 +103,7 @@ namespace EldeDex
             }
 
             fullName = nf;
-            nf = nf.Replace(format, ".xlsx");
+            nf = Path.ChangeExtension(nf, ".xlsx");
             // Prefixing underscores avoids overwriting an existing file of the same name.
             while (File.Exists(nf))
             {
