@@ -261,6 +261,7 @@ namespace EldeDex
             }
             catch (Exception exp)
             {
+                AddinLog.instance.LogError("DeleteRangeFromNames failed " + exp.Message);
             }
         }
 

@@ -151,7 +151,7 @@ namespace EldeDex
             int count = 1;
             String newTitle = title;
             // The check is a prefix match, so a title is rejected when any other sheet's name
-            // merely starts with it.
+            // merely starts with it, in any letter case, as Excel compares sheet names.
             while (!this.isTitleUnique(title))
             {
                 title = newTitle + "_" + count++;
@@ -165,7 +165,7 @@ namespace EldeDex
             {
                 // Page must already be set, since Page.Sheet is read here; AttachWorksheet creates
                 // the page before calling this.
-                if (worksheet != Page.Sheet && worksheet.Name.IndexOf(title) == 0)
+                if (worksheet != Page.Sheet && worksheet.Name.IndexOf(title, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     return false;
                 }

@@ -97,11 +97,13 @@ namespace EldeDex
 
         private void webServerEdit_Click(object sender, EventArgs e)
         {
-            var webServersForm = new WebServersForm();
-            // The list is reloaded only when the editor closes with OK.
-            if(webServersForm.ShowDialog() == DialogResult.OK)
+            using (var webServersForm = new WebServersForm())
             {
-                RefreshWebServerList();
+                // The list is reloaded only when the editor closes with OK.
+                if(webServersForm.ShowDialog() == DialogResult.OK)
+                {
+                    RefreshWebServerList();
+                }
             }
         }
 
