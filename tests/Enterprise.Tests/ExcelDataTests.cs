@@ -247,6 +247,8 @@ namespace Enterprise.Tests
         {
             // From the orders, with their filter and sorts, to the contacts: the grids keep none of them and offer the contacts' fields.
             chooseOpenOrdersByAmount();
+            // A name of the user's own on the sheet is no datasource's: it stays.
+            Sheet.Names.Add("Totals", Sheet.Range["J1"], true);
             List<string> criteria = null, fields = null;
             // 13 contacts by 6: the 13th is on a page of its own.
             click("datasourceBtn", form =>
@@ -256,6 +258,7 @@ namespace Enterprise.Tests
                 fields = offered(form, "filterGrid").Concat(offered(form, "sortGrid")).ToList();
             });
             Assert.Empty(criteria);
+            Assert.Contains(Sheet.Names.Cast<Excel.Name>(), name => name.Name.EndsWith("!Totals"));
             Assert.Equal(new[] { "Name", "Email", "City", "Since", "Active", "Name", "Email", "City", "Since", "Active" }, fields);
 
             page(null, "Page 1/3: records 1 to 6 of 13", "Next Last", "Ada Moreau", "Name");
