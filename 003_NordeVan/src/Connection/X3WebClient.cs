@@ -330,14 +330,13 @@ namespace NordeVan.Connection
 				if (applicationName.StartsWith("DrataRen"))
 				{
 					contentType = "application/vnd.openxmlformats-officedocument.wordprocessingml.document";
-					// A null fileName throws here when the host is Word or Excel.
-					if (!fileName.EndsWith(".docx"))
+					if (fileName != null && !fileName.EndsWith(".docx"))
 						fileName += ".docx";
 				}
 				else if (applicationName.StartsWith("EldeDex"))
 				{
 					contentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
-					if (!fileName.EndsWith(".xlsx"))
+					if (fileName != null && !fileName.EndsWith(".xlsx"))
 						fileName += ".xlsx";
 				}
 
