@@ -323,7 +323,7 @@ namespace X3Server
                 ["AddinVersion"] = profile["AddinVersion"],
                 ["selectedRole"] = roleEntity(roleObject),
                 ["selectedEndpoint"] = find(endpoints, signIn.Endpoint).DeepClone(),
-                ["selectedLocale"] = find(profile["locales"], signIn.Locale).DeepClone(),
+                ["selectedLocale"] = find(profile["locales"], signIn.Locale)?.DeepClone(),
                 ["user"] = profile["user"].DeepClone(),
                 ["endpoints"] = new JArray(endpoints.Select(e => e.DeepClone())),
                 ["roles"] = new JArray(profile["roles"].Select(roleEntity)),

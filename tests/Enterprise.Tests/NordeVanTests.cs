@@ -6,9 +6,12 @@ using NordeVan.Sdata;
 using NordeVan.Sdata.SortFilter;
 using NordeVan.Tools;
 using NordeVan.User;
+using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -18,20 +21,71 @@ namespace Enterprise.Tests
     public class NordeVanTests
     {
         [Fact]
-        public void ServersAddedAndMovedUpInTheServersFormAreSaved()
+        public void ServersAddedAndMovedInTheServersFormAreSaved()
         {
-            Session session = TestEnvironment.NewSession(AddinType.Excel, "http://localhost:8124/");
+            Session session = TestEnvironment.NewSession(AddinType.Excel);
+            List<string> movedUp = null;
             TestEnvironment.WithForms(() => Assert.Equal(DialogResult.OK, new WebServersForm().ShowDialog()), form =>
             {
-                TestEnvironment.Find<TextBox>(form, "txtUrl").Text = "http://127.0.0.1:9000/any/path";
-                TestEnvironment.Find<Button>(form, "btnAdd").PerformClick();
-                ((ToolStripButton)((ToolStrip)form.Controls[0]).Items["btnUp"]).PerformClick();
+                ToolStripItemCollection buttons = ((ToolStrip)form.Controls[0]).Items;
+                DataGridView grid = TestEnvironment.Find<DataGridView>(form, "gridServers");
+                // With no server yet, Up and Down have nothing to move.
+                buttons["btnUp"].PerformClick();
+                buttons["btnDown"].PerformClick();
+                foreach (string url in new[] { "http://localhost:8124/", "http://127.0.0.1:9000/any/path" })
+                {
+                    TestEnvironment.Find<TextBox>(form, "txtUrl").Text = url;
+                    TestEnvironment.Find<Button>(form, "btnAdd").PerformClick();
+                }
+                buttons["btnUp"].PerformClick();
+                movedUp = grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[0].FormattedValue).ToList();
+                // The first row dragged and dropped on the row below it: the drop the grid gets at the end of the drag.
+                Rectangle below = grid.GetRowDisplayRectangle(1, false);
+                Point drop = grid.PointToScreen(new Point(below.X + below.Width / 2, below.Y + below.Height / 2));
+                typeof(Control).GetMethod("OnDragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid,
+                    new object[] { new DragEventArgs(new DataObject(grid.Rows[0]), 0, drop.X, drop.Y, DragDropEffects.Move, DragDropEffects.Move) });
                 TestEnvironment.Find<Button>(form, "btnOk").PerformClick();
                 return true;
             });
 
+            Assert.Equal(new[] { "http://127.0.0.1:9000/", "http://localhost:8124/" }, movedUp);
             Session reread = new Session(AddinType.Word, NordeVanStrings.instance);
-            Assert.Equal(new[] { "http://127.0.0.1:9000/", "http://localhost:8124/" }, reread.WebServerUrls.ConvertAll(w => w.url));
+            Assert.Equal(new[] { "http://localhost:8124/", "http://127.0.0.1:9000/" }, reread.WebServerUrls.ConvertAll(w => w.url));
+        }
+
+        [Fact]
+        public void TheSortAndFilterMenusStayShutWhileTheFormHasNoFields()
+        {
+            Action restoreCulture = TestEnvironment.KeepCulture();
+            var host = new EldeDex.Host.ExcelHost();
+            using (X3Server.Server server = TestEnvironment.StartServer())
+                host.Start(TestEnvironment.CopyOfExample("Report.xlsx", TestEnvironment.NewSettingsFolder(), server.BaseUrl));
+            // The server is gone: the data source form shows the error and opens without fields; the user right-clicks each grid.
+            var messages = new List<string>();
+            var shown = new List<bool>();
+            TestEnvironment.WithForms(() => host.Execute("click datasourceBtn"), form =>
+            {
+                if (TestEnvironment.MessageBoxText(form) != null)
+                {
+                    messages.Add(TestEnvironment.MessageBoxText(form));
+                    form.DialogResult = DialogResult.OK;
+                    return true;
+                }
+                foreach (DataGridView grid in new[] { "filterGrid", "sortGrid" }.Select(name => TestEnvironment.Find<DataGridView>(form, name)))
+                {
+                    Point middle = grid.PointToScreen(new Point(grid.Width / 2, grid.Height / 2));
+                    typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid,
+                        new object[] { Message.Create(grid.Handle, 0x7B, grid.Handle, (IntPtr)(middle.Y << 16 | middle.X)) }); // WM_CONTEXTMENU
+                    shown.Add(grid.ContextMenuStrip.Visible);
+                    grid.ContextMenuStrip.Close();
+                }
+                form.Close();
+                return true;
+            });
+
+            restoreCulture();
+            Assert.Single(messages);
+            Assert.Equal(new[] { false, false }, shown);
         }
 
         [Fact]
@@ -89,6 +143,7 @@ namespace Enterprise.Tests
         [InlineData("NAM", "notempty", "", "(NAM ne '')", "notempty", "")]
         [InlineData("NAM", "eq", "O'BRIEN", "(NAM eq 'O''BRIEN')", "eq", "O'BRIEN")]
         [InlineData("NAM", "like", "O'B", "(NAM like '%O''B%')", "like", "O'B")]
+        [InlineData("NAM", "like", "A and B", "(NAM like '%A and B%')", "like", "A and B")]
         [InlineData("UNAM", "like_s", "ab", "(upper(UNAM) like 'AB%')", "like_s", "AB")]
         [InlineData("DAT", "ge", "9/23/2017", "(DAT ge @2017-09-23@)", "ge", "9/23/2017")]
         [InlineData("DAT", "like", "9/23/2017", "(DAT ge @2017-09-23@)", "ge", "9/23/2017")]
@@ -106,6 +161,26 @@ namespace Enterprise.Tests
             Assert.Equal(code, read.name);
             Assert.Equal(readOp, read.filterOperator);
             Assert.Equal(readValue, read.filterValue);
+        }
+
+        [Fact]
+        public void FilterDatesAreReadAndShownInTheLocalFormatWhateverTheThreadCulture()
+        {
+            SdataPage page = newPage();
+            Action restoreCulture = TestEnvironment.KeepCulture();
+            Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture("de-DE");
+            try
+            {
+                page.filterCriterias.Add(new FilterCriteria { field = page.fields["DAT"], filterOperator = "ge", filterValue = "9/23/2017" });
+                Assert.Equal("(DAT ge @2017-09-23@)", page.BuildQueryCriteria().filter);
+
+                page.ParseFilter("(DAT ge @2017-09-23@)");
+                Assert.Equal("9/23/2017", Assert.Single(page.filterCriterias).filterValue);
+            }
+            finally
+            {
+                restoreCulture();
+            }
         }
 
         [Fact]
@@ -139,6 +214,21 @@ namespace Enterprise.Tests
             SdataUrl sdataUrl = new SdataUrl(url, server);
             Assert.Equal(parts, string.Join(" ", sdataUrl.Prefix, sdataUrl.Application, sdataUrl.Contract, sdataUrl.Dataset, sdataUrl.Entity, sdataUrl.RepresentationName, sdataUrl.Facet));
             Assert.Equal(absolute, sdataUrl.AbsoluteUrl);
+        }
+
+        [Fact]
+        public void AParsedUrlNamesTheSourceAfterItsEntity()
+        {
+            SdataDataSource source = new SdataDataSource { endpoint = "SEED", server = "http://host:8124/" };
+            source.ParseUrl("/sdata/x3/erp/SEED/ORDERS?representation=ORDERS.$query");
+            Assert.Equal(OfficeCodeChecker.EncodeRangePrefix("Sage.X3.DS.SEED_ORDERS"), source.OfficeName);
+
+            source.ParseUrl("/sdata/x3/erp/SEED/ITEM?representation=ITEM.$query");
+            Assert.Equal(OfficeCodeChecker.EncodeRangePrefix("Sage.X3.DS.SEED_ITEM"), source.OfficeName);
+            // A source kept without its representation parses its own URL again and keeps its name.
+            source.representation = null;
+            Assert.Equal("ITEM", source.ParseUrl().Entity);
+            Assert.Equal("Sage.X3.DS.SEED_ITEM", source.dsName);
         }
 
         [Theory]

@@ -2,6 +2,7 @@ using NordeVan;
 using NordeVan.Sdata;
 using NordeVan.User;
 using System;
+using System.IO;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
@@ -81,6 +82,31 @@ namespace Enterprise.Tests
             Assert.Equal("SALES", session.UserProfile.selectedRole.code);
             Assert.Equal("ep-x3", session.UserProfile.selectedEndpoint._id);
             Assert.Equal("fr-FR", session.SelectedLocaleCode);
+        }
+
+        [Fact]
+        public void AProfileWithoutALocaleLoadsInEnglish()
+        {
+            // A server whose user has no locale: the profile comes back without one.
+            string data = Path.Combine(TestEnvironment.NewSettingsFolder(), "data");
+            Directory.CreateDirectory(data);
+            string original = Path.Combine(Path.GetDirectoryName(new Uri(typeof(X3Server.Server).Assembly.CodeBase).LocalPath), "data");
+            foreach (string file in Directory.GetFiles(original))
+                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            string profile = Path.Combine(data, "profile.json");
+            File.WriteAllText(profile, File.ReadAllText(profile).Replace("\"locale\": \"loc-en\", ", ""));
+            using (X3Server.Server noLocale = TestEnvironment.StartServer(data))
+            {
+                Session session = TestEnvironment.NewSession(AddinType.Excel, noLocale.BaseUrl);
+                bool done = false;
+
+                var texts = TestEnvironment.AnswerMessageBoxes(() => done = session.Logon());
+
+                Assert.Empty(texts);
+                Assert.True(done);
+                Assert.Null(session.UserProfile.selectedLocale);
+                Assert.Equal("en-US", session.SelectedLocaleCode);
+            }
         }
 
         /// <summary>A cookie the server gave and then ended: signed in, then logged out through the session.</summary>

@@ -124,7 +124,8 @@ namespace NordeVan.Sdata
         {
             get
             {
-                // Computed once from dsName and cached; OnEntityChanged clears the cache.
+                // Computed once from dsName and cached; OnEntityChanged and a new dsName in
+                // ParseUrl clear the cache.
                 if (string.IsNullOrEmpty(_officeName) && !string.IsNullOrEmpty(dsName))
                     _officeName = OfficeCodeChecker.EncodeRangePrefix(this.dsName);
                 return _officeName;
@@ -183,12 +184,13 @@ namespace NordeVan.Sdata
             {
                 this.url = instance.Uri.PathAndQuery;
                 // dsName is rebuilt only when the entity or representation changed, so an
-                // unchanged source keeps its name. IndexOf throws if representation is null.
-                if (entity != instance.Entity || instance.Representation.IndexOf(representation) < 0)
+                // unchanged source keeps its name; a missing representation counts as unchanged.
+                if (entity != instance.Entity || instance.Representation.IndexOf(representation ?? "") < 0)
                 {
                     entity = instance.Entity;
                     representation = instance.RepresentationName;
                     dsName = "Sage.X3.DS."+ endpoint + "_" + entity;
+                    this._officeName = "";
                     this.validateDSName();
                 }
             }

@@ -88,7 +88,7 @@ namespace NordeVan.Sdata
                 // Turns a server date into the local display format; for example "2017-09-23"
                 // becomes "9/23/2017" in en-US. A value that fails to parse is returned unwrapped
                 // but otherwise unchanged.
-                value = DateTime.ParseExact(value, SdataCulture.SERVER_DATE_FORMAT, serverCulture).ToString(GetLocalFormat(fieldType));
+                value = DateTime.ParseExact(value, SdataCulture.SERVER_DATE_FORMAT, serverCulture).ToString(GetLocalFormat(fieldType), formatLocalCulture);
             }
             catch
             { }
@@ -97,10 +97,10 @@ namespace NordeVan.Sdata
 
         public string BuildFilterDate(string value)
         {
-            // Parsing uses the current thread culture; text that cannot be parsed is still wrapped
-            // in @ as it is.
-            if (DateTime.TryParse(value, out DateTime dateValue))
-                value = dateValue.ToString(SdataCulture.SERVER_DATE_FORMAT);
+            // Parsing uses the local display culture, as ParseFilterDate shows it; text that cannot
+            // be parsed is still wrapped in @ as it is.
+            if (DateTime.TryParse(value, formatLocalCulture, DateTimeStyles.None, out DateTime dateValue))
+                value = dateValue.ToString(SdataCulture.SERVER_DATE_FORMAT, serverCulture);
             return "@" + value + "@";
         }
     }

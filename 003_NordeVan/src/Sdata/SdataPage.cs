@@ -138,9 +138,9 @@ namespace NordeVan.Sdata {
         public void ParseFilter(string filter)
         {
             filterCriterias.Clear();
-            // Splits on " and " with its spaces, so a quoted value containing " and " is split
-            // too.
-            string[] filterCriteriaList = Regex.Split(filter, " and ");
+            // Splits on " and " with its spaces, outside quotes only (an even number of quotes
+            // follows it), so a quoted value containing " and " stays whole.
+            string[] filterCriteriaList = Regex.Split(filter, " and (?=(?:[^']*'[^']*')*[^']*$)");
             foreach (string filterCriteria in filterCriteriaList)
             {
                 // Removes the outer parentheses of a clause, for example "(upper(NAM) like

@@ -68,9 +68,9 @@ namespace NordeVan.Tools
                         var underData = list[rowIndexOfItemUnderMouseToDrop];
                         list.Remove(movedData);
                         // Index of the target is read again after removal, because removing an
-                        // earlier item shifts it down by one.
+                        // earlier item shifts it down by one; a row moved down goes after it.
                         rowIndexOfItemUnderMouseToDrop = list.IndexOf(underData);
-                        list.Insert(rowIndexOfItemUnderMouseToDrop, movedData);
+                        list.Insert(oldIndex > rowIndexOfItemUnderMouseToDrop ? rowIndexOfItemUnderMouseToDrop : rowIndexOfItemUnderMouseToDrop + 1, movedData);
                     }
                     // Sync list
                     DataSource.ResetBindings(false);
@@ -132,8 +132,10 @@ namespace NordeVan.Tools
             if (DataGrid.IsCurrentCellDirty)
                 DataGrid.CommitEdit(DataGridViewDataErrorContexts.Commit);
             var index = DataSource.Position;
+            // An empty list has no current row (-1): there is nothing to move.
+            if (index < 0)
+                return;
             System.Collections.Generic.List<T> list = (System.Collections.Generic.List<T>)DataSource.List;
-            // Position must be a valid index; an empty list makes this throw.
             var item = list[index];
             if (up)
             {

@@ -112,6 +112,7 @@ namespace NordeVan.Sdata.SortFilter
                 // Each grid lets go of its source first: Mono's would otherwise move to a row of the emptied list.
                 filterGrid.DataSource = null;
                 sortGrid.DataSource = null;
+                this.page = null;
                 filterGridSource.DataSource = null;
                 filterGridFieldCbCol.DataSource = null;
                 filterGridSource.ResetBindings(true);
@@ -206,9 +207,9 @@ namespace NordeVan.Sdata.SortFilter
 
         private void filterGridMenu_Opening(object sender, CancelEventArgs e)
         {
-            // The menu opens only if at least one criteria passes validation. With an empty list
-            // it never opens.
-            foreach (FilterCriteria fc in page.filterCriterias)
+            // The menu opens only if at least one criteria passes validation. With no page or an
+            // empty list it never opens.
+            foreach (FilterCriteria fc in page?.filterCriterias ?? new List<FilterCriteria>())
             {
                 if (page.ValidateFilterCriteria(fc))
                 {
@@ -237,7 +238,7 @@ namespace NordeVan.Sdata.SortFilter
 
         private void sortGridMenu_Opening(object sender, CancelEventArgs e)
         {
-            foreach (SortCriteria sc in page.sortCriterias)
+            foreach (SortCriteria sc in page?.sortCriterias ?? new List<SortCriteria>())
             {
                 if (page.ValidateSortCriteria(sc))
                 {
