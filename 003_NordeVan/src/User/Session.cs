@@ -278,6 +278,10 @@ namespace NordeVan.User
                     // Cancel loging
                     openLoginForm();
                 }
+                else
+                {
+                    throw e;
+                }
             }
             catch (Exception e)
             {
@@ -368,7 +372,7 @@ namespace NordeVan.User
                     userProfile = webClient.PostAdministrationJson<UserProfile>("officeAddins/$service/getProfile" + suffix.ToString(), null);
                 }
 
-                if (oldLocale != userProfile.selectedLocale._id && SelectedLocaleCode != null)
+                if (oldLocale != userProfile.selectedLocale?._id && SelectedLocaleCode != null)
                 {
                     try
                     {
