@@ -583,17 +583,17 @@ namespace NordeVan.Publisher
                             // since both share this handler.
                             if (((TemplateForm)_form).code == textBox)
                             {
-                                query = query + "&code='" + value + "'";
+                                query = query + "&code='" + Uri.EscapeDataString(value) + "'";
                             }
                             else
                             {
-                                query = query + "&description='" + value + "'";
+                                query = query + "&description='" + Uri.EscapeDataString(value) + "'";
                             }
                             query += "&template=true";
                         }
                         else
                         {
-                            query = query + "&description='" + value + "'";
+                            query = query + "&description='" + Uri.EscapeDataString(value) + "'";
                         }
 
                         PublishDocumentValidity valid = client.GetAdministrationJson<PublishDocumentValidity>("officeAddins/$service/checkPublishInput" + query);

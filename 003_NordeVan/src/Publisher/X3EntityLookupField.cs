@@ -63,6 +63,7 @@ namespace NordeVan.Publisher
             if(lookup.DialogResult == DialogResult.OK){
                 SelectedItem = lookup.SelectedItem;
             }
+            lookup.Dispose();
         }
     }
 }

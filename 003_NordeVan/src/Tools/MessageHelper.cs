@@ -14,6 +14,7 @@ namespace NordeVan.Tools
             DialogResult dlgRes = MessageBox.Show(form, message, 
                 string.IsNullOrEmpty(title) ? NordeVanStrings.Get("addinTitle") : title, 
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+            form.Dispose();
             return dlgRes == DialogResult.Yes;
         }
 

@@ -83,6 +83,7 @@ namespace NordeVan.User.Auth
             catch (Exception excep)
             {
                 Tools.AddinLog.instance.LogError("OpenLoginForm failed " + excep.Message);
+                throw;
             }
             loginState = LoginState.loginPageLoading;
             while (loginState != LoginState.mainPageLoaded)

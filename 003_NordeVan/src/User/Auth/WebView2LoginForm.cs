@@ -96,6 +96,7 @@ namespace NordeVan.User.Auth
             catch (Exception excep) {
                 Tools.AddinLog.instance.LogError("OpenLoginForm failed " + excep.Message);
                 Console.WriteLine(excep.Message);
+                throw;
             }
             loginState = LoginState.loginPageLoading;
             // Blocks the caller while pumping window messages, so navigation and close events run
