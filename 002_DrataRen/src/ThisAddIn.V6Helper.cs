@@ -32,7 +32,7 @@ namespace DrataRen
             string extension = ".doc";
             // Bytes 50 4B 03 04 are the ZIP signature, so the content is treated as a .docx;
             // anything else is kept as a legacy .doc.
-            if (binaryData[0] == 0x50 && binaryData[1] == 0x4b && binaryData[2] == 0x03 && binaryData[3] == 0x04)
+            if (binaryData.Length >= 4 && binaryData[0] == 0x50 && binaryData[1] == 0x4b && binaryData[2] == 0x03 && binaryData[3] == 0x04)
                 extension = ".docx";
             // binary data extraction
             string binaryFilePath = storedBinaryPath;
@@ -41,19 +41,18 @@ namespace DrataRen
             for (int tries = 0; tries < 2; )
             {
                 FileInfo info = new FileInfo(storedBinaryPath);
-                binaryFilePath = storedBinaryPath;
+                binaryFilePath = storedBinaryPath.Replace(".docx", extension);
                 int index = 0;
-                // Appends " (1)", " (2)" and so on until the name is unused, so an existing file
-                // is never overwritten.
+                // Appends " (1)", " (2)" and so on until the name, with the content's extension, is
+                // unused, so an existing file is never overwritten.
                 while (File.Exists(binaryFilePath))
                 {
                     index++;
-                    binaryFilePath = info.Directory.FullName + "\\" + info.Name + " (" + index.ToString() + ")" + info.Extension;
+                    binaryFilePath = (info.Directory.FullName + "\\" + Path.GetFileNameWithoutExtension(info.Name) + " (" + index.ToString() + ")" + info.Extension).Replace(".docx", extension);
                 }
                 tries++;
                 try
                 {
-                    binaryFilePath = binaryFilePath.Replace(".docx", extension);
                     using (FileStream stream = new FileStream(binaryFilePath, FileMode.Create))
                     {
                         using (BinaryWriter writer = new BinaryWriter(stream))
@@ -65,10 +64,16 @@ namespace DrataRen
                         }
                     }
                 }
-                // Permissions exception
+                // Permissions exception: after the temp folder also failed, the user is told and
+                // no file is opened.
                 catch(Exception ex)
                 {
-                    storedBinaryPath = Path.GetTempPath() + "\\" + info.Name + info.Extension;
+                    if (tries == 2)
+                    {
+                        MessageHelper.ShowError(ex.Message);
+                        return;
+                    }
+                    storedBinaryPath = Path.Combine(Path.GetTempPath(), info.Name);
                 }
             }
             Document doc = Globals.ThisAddIn.Application.Documents.Open(binaryFilePath);

@@ -102,9 +102,14 @@ namespace Enterprise.Tests
         {
             string data = "<SyracuseOfficeCustomData>{\"serverUrl\":\"" + server.BaseUrl + "\",\"createMode\":\"plain_doc\"}</SyracuseOfficeCustomData>";
             string embedded = JsonConvert.SerializeObject(new { text = "Embedded\r", customXml = new[] { data } });
-            string placeholder = Path.Combine(settingsFolder, "V6.docx");
             string documentUrl = "/sdata/syracuse/collaboration/syracuse/documents('d-1')";
-            File.WriteAllText(placeholder, JsonConvert.SerializeObject(new { text = "", customXml = new[] { data.Replace("plain_doc", "v6_doc_embedded\",\"documentUrl\":\"" + documentUrl + "\",\"docContent\":\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes(embedded))) } }));
+            Func<string, string> write = name =>
+            {
+                string path = Path.Combine(settingsFolder, name);
+                File.WriteAllText(path, JsonConvert.SerializeObject(new { text = "", customXml = new[] { data.Replace("plain_doc", "v6_doc_embedded\",\"documentUrl\":\"" + documentUrl + "\",\"docContent\":\"" + Convert.ToBase64String(Encoding.UTF8.GetBytes(embedded))) } }));
+                return path;
+            };
+            string placeholder = write("V6.docx");
 
             host.Start(placeholder);
 
@@ -119,6 +124,30 @@ namespace Enterprise.Tests
             Assert.Equal(documentUrl, host.AddIn.GetWordPage(doc).CustomData.documentUrl);
             Assert.Single(host.Application.Documents);
             Assert.True(Session.instance.IsConnected);
+
+            // A legacy file of the name it would take is kept: the content goes to "Old (1).doc", saved again as "Old (1).docx".
+            File.WriteAllText(Path.Combine(settingsFolder, "Old.doc"), "kept");
+            host.Application.Documents.Open(write("Old.docx"));
+
+            Assert.Equal("kept", File.ReadAllText(Path.Combine(settingsFolder, "Old.doc")));
+            Assert.Equal(Path.Combine(settingsFolder, "Old (1).docx"), host.Application.ActiveDocument.FullName);
+            Assert.Equal("Embedded\r", host.Application.ActiveDocument.Content.Text);
+
+            // Neither its folder nor the temp folder takes the file (a folder holds its name there): the user is told, nothing is opened.
+            string name = Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(Path.Combine(settingsFolder, name + ".doc"));
+            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), name + ".doc"));
+            try
+            {
+                var messages = TestEnvironment.AnswerMessageBoxes(() => host.Application.Documents.Open(write(name + ".docx")));
+
+                Assert.Contains(name, messages.Single());
+                Assert.Equal(2, host.Application.Documents.Count);
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(Path.GetTempPath(), name + ".doc"));
+            }
         }
 
         [Fact]
