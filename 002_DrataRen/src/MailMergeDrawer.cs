@@ -22,12 +22,11 @@ namespace DrataRen
         {
             Document centerDoc = null;
 
-            // Mode "2" means the merge goes into a new document chosen by the user; the current
-            // document is kept aside and closed later.
+            // Mode "2" means the merge goes into a new document chosen by the user; once it is
+            // chosen, the current document is kept aside and closed later.
             if (Page.CustomData.createMode == "2")
             {
                 var docName = Page.Doc.Name;
-                centerDoc = Page.Doc;
                 Page.ShowProgressForm(false);
                 var dialog = Globals.ThisAddIn.Application.Dialogs[WdWordDialog.wdDialogFileNew];
                 object dummy = System.Reflection.Missing.Value;
@@ -35,6 +34,7 @@ namespace DrataRen
                 // page keeps its current document but the mode still moves to "3".
                 if (dialog.Show(ref dummy) == -1)
                 {
+                    centerDoc = Page.Doc;
                     Page.Doc = Globals.ThisAddIn.Application.ActiveDocument;
                     Page.Doc.BuiltInDocumentProperties[WdBuiltInProperty.wdPropertyTitle] = docName;
                     Page.CustomData.WordDoc = Page.Doc;

@@ -110,9 +110,11 @@ namespace Microsoft.Office.Interop.Word
         public Dialog this[WdWordDialog Index] => new Dialog(app, Index);
         /// <summary>The template the user picks in File New; null picks the blank document.</summary>
         public string FileNewTemplate { get; set; }
+        /// <summary>Whether the user cancels File New.</summary>
+        public bool FileNewCancelled { get; set; }
     }
 
-    /// <summary>Word's built-in dialogs; File New stands in for choosing the template (Dialogs.FileNewTemplate) and confirming (-1).</summary>
+    /// <summary>Word's built-in dialogs; File New stands in for choosing the template (Dialogs.FileNewTemplate) and confirming (-1) or cancelling (0).</summary>
     public class Dialog
     {
         private readonly Application app;
@@ -121,7 +123,7 @@ namespace Microsoft.Office.Interop.Word
 
         public int Show(ref object TimeOut)
         {
-            if (type != WdWordDialog.wdDialogFileNew) return 0;
+            if (type != WdWordDialog.wdDialogFileNew || app.Dialogs.FileNewCancelled) return 0;
             app.Documents.Add(app.Dialogs.FileNewTemplate);
             return -1;
         }

@@ -248,6 +248,19 @@ namespace Enterprise.Tests
             // Its ribbon is the logged-on one of a mail merge document: no data group, publishing as a mail merge template.
             Assert.EndsWith("mainGroup (Connection): logoutButton settingButton" + Environment.NewLine + "publishGroup (Publish): [publishButton] publishMailMergeButton", host.Execute("show"));
             Assert.Equal(6, dataSource().Count);
+
+            // File New cancelled: the page stays on its document, which stays open, in mode 3.
+            host.Application.Dialogs.FileNewCancelled = true;
+            Word.Document kept = host.Application.Documents.Open(document("/sdata/x3/erp/DEMO/ORDERS?representation=ORDERS.$query&count=5", "2"));
+            for (int i = 0; i < 20; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+
+            Assert.Contains(kept, host.Application.Documents);
+            Assert.Same(kept, host.AddIn.GetWordPage(kept).Doc);
+            Assert.Equal("3", host.AddIn.GetWordPage(kept).CustomData.createMode);
         }
     }
 }
