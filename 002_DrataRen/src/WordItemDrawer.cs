@@ -234,8 +234,9 @@ namespace DrataRen
         }
 
         /// <summary>
-        /// An empty value shows the field title while form design is on or started; otherwise it
-        /// writes a single space, so the range is never emptied.
+        /// An empty value shows the field title while form design is on or started (a single space
+        /// for a tag that names no field); otherwise it writes a single space, so the range is never
+        /// emptied.
         /// </summary>
         private void setRangeText(String value)
         {
@@ -245,7 +246,7 @@ namespace DrataRen
                 {
                     case FormsDesignStatus.Entered:
                     case FormsDesignStatus.Enabling:
-                        value = Field.title;
+                        value = Field != null ? Field.title : " ";
                         break;
                     default:
                         value = " ";

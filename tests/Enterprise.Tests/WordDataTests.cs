@@ -105,10 +105,14 @@ namespace Enterprise.Tests
         public void PreviewOnATemplateDrawsThePrototypeThenTheRecords()
         {
             host.Start(example("OrderList.docx"));
+            // The heading in a control whose tag names no field: the prototype has no title for it.
+            object missing = Type.Missing;
+            doc.Range(0, 6).ContentControls.Add(Word.WdContentControlType.wdContentControlText, ref missing).Tag = "NOPE";
 
             host.Execute("click previewButton");
 
             Assert.True(doc.FormsDesign);
+            Assert.Equal(new[] { " " }, controls("NOPE"));
             Assert.Equal(new[] { "Amount" }, controls("$sum($resources.AMOUNT)"));
             Assert.Single(rows());
 
