@@ -99,6 +99,15 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "Open" }, controls("STATUS"));
             Assert.Equal(new[] { "4288.90" }, controls("AMOUNT"));
             Assert.Equal(new[] { new[] { "Item", "Quantity", "Price" }, new[] { "A103", "11", "389.90" } }, rows());
+
+            // A list's control outside any table shows the list's first record.
+            host.Application.Documents.Open(document("/sdata/x3/erp/DEMO/ORDERS('ORD0004')?representation=ORDERS.$details", text: "First item\r"));
+            object missing = Type.Missing;
+            doc.Range(0, 10).ContentControls.Add(Word.WdContentControlType.wdContentControlText, ref missing).Tag = "LINES.ITEM";
+
+            host.Execute("click refreshButton");
+
+            Assert.Equal(new[] { "A103" }, controls("LINES.ITEM"));
         }
 
         [Fact]
