@@ -301,7 +301,7 @@ namespace DrataRen
                 {
                     // document en cours de création ou associé à un gabarit qui n'existe pas encore
                     string fileName = _page.CustomData.originalFileName;
-                    documentUrl = "sdata/syracuse/collaboration/syracuse/msoWordTemplateDocuments(fileName eq '" + fileName + "')";
+                    documentUrl = "sdata/syracuse/collaboration/syracuse/msoWordTemplateDocuments(fileName eq '" + fileName?.Replace("'", "''") + "')";
                 }
 
                 documentUrl = NordeVan.User.Session.instance.MakeUrl(documentUrl);
@@ -399,17 +399,16 @@ namespace DrataRen
 
         public void ReportingTemplatePane_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
         {
+            // Nothing is inserted in mail-merge mode, matching the disabled default-template
+            // button, and form design is left as it is.
+            if (_page.CustomData.IsMailMergeMode) return;
             try
             {
-                // Nothing is inserted in mail-merge mode, matching the disabled default-template
-                // button.
-                if (_page.CustomData.IsMailMergeMode) return;
-
                 FieldTreeNode node = (FieldTreeNode)e.Node;
                 Range range = Globals.ThisAddIn.Application.Selection.Range;
 
                 // Form design is off while the field or box is inserted. The finally block turns
-                // it back on, also after an error and after the mail-merge early return.
+                // it back on, also after an error.
                 _page.FormDesignEnabled = false;
                 WordLayoutBuilder builder = new WordLayoutBuilder();
 

@@ -346,6 +346,7 @@ namespace DrataRen
                     }
                     Range.Text = "";
                     Range.InsertFile(extractedResp);
+                    System.IO.File.Delete(extractedResp);
                     return;
                 }
             }

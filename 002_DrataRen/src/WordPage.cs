@@ -226,6 +226,9 @@ namespace DrataRen
                 localeProp.Value = NordeVan.User.Session.instance.SelectedLocaleCode;
             }
             catch (Exception ex) { }
+            // A document that refuses the property (a protected one) keeps its locale as it is.
+            if (localeProp == null)
+                return;
             NordeVan.Sdata.SdataCulture.instance.SetFormatLocalCulture(localeProp.Value);
             // The culture is built from the property value as stored, not from the session value
             // directly. For a code such as "fr-FR", its LCID becomes the Word language ID of the
