@@ -99,16 +99,29 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "Open" }, controls("STATUS"));
             Assert.Equal(new[] { "4288.90" }, controls("AMOUNT"));
             Assert.Equal(new[] { new[] { "Item", "Quantity", "Price" }, new[] { "A103", "11", "389.90" } }, rows());
+
+            // A list's control outside any table shows the list's first record.
+            host.Application.Documents.Open(document("/sdata/x3/erp/DEMO/ORDERS('ORD0004')?representation=ORDERS.$details", text: "First item\r"));
+            object missing = Type.Missing;
+            doc.Range(0, 10).ContentControls.Add(Word.WdContentControlType.wdContentControlText, ref missing).Tag = "LINES.ITEM";
+
+            host.Execute("click refreshButton");
+
+            Assert.Equal(new[] { "A103" }, controls("LINES.ITEM"));
         }
 
         [Fact]
         public void PreviewOnATemplateDrawsThePrototypeThenTheRecords()
         {
             host.Start(example("OrderList.docx"));
+            // The heading in a control whose tag names no field: the prototype has no title for it.
+            object missing = Type.Missing;
+            doc.Range(0, 6).ContentControls.Add(Word.WdContentControlType.wdContentControlText, ref missing).Tag = "NOPE";
 
             host.Execute("click previewButton");
 
             Assert.True(doc.FormsDesign);
+            Assert.Equal(new[] { " " }, controls("NOPE"));
             Assert.Equal(new[] { "Amount" }, controls("$sum($resources.AMOUNT)"));
             Assert.Single(rows());
 
@@ -248,6 +261,19 @@ namespace Enterprise.Tests
             // Its ribbon is the logged-on one of a mail merge document: no data group, publishing as a mail merge template.
             Assert.EndsWith("mainGroup (Connection): logoutButton settingButton" + Environment.NewLine + "publishGroup (Publish): [publishButton] publishMailMergeButton", host.Execute("show"));
             Assert.Equal(6, dataSource().Count);
+
+            // File New cancelled: the page stays on its document, which stays open, in mode 3.
+            host.Application.Dialogs.FileNewCancelled = true;
+            Word.Document kept = host.Application.Documents.Open(document("/sdata/x3/erp/DEMO/ORDERS?representation=ORDERS.$query&count=5", "2"));
+            for (int i = 0; i < 20; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+
+            Assert.Contains(kept, host.Application.Documents);
+            Assert.Same(kept, host.AddIn.GetWordPage(kept).Doc);
+            Assert.Equal("3", host.AddIn.GetWordPage(kept).CustomData.createMode);
         }
     }
 }
