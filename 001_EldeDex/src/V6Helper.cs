@@ -49,22 +49,19 @@ namespace EldeDex
             while (n < 2)
             {
                 var fi = new FileInfo(fullName);
-                nf = fullName;
+                nf = Path.ChangeExtension(fullName, format);
                 int nLoop = 0;
                 while (File.Exists(nf))
                 {
                     nLoop++;
-                    // For example "Report.xlsx" becomes "Report (1).xlsx".
-                    nf = fi.Directory.FullName + "\\" + Path.GetFileNameWithoutExtension(fi.Name) + " (" + nLoop.ToString() + ")" + fi.Extension;
+                    // For example "Report.xls" becomes "Report (1).xls": the name is looked for with
+                    // the content's extension, so an existing file of that name is never overwritten.
+                    nf = fi.Directory.FullName + "\\" + Path.GetFileNameWithoutExtension(fi.Name) + " (" + nLoop.ToString() + ")" + format;
                 }
 
                 n++;
                 try
                 {
-
-                    // Only the extension changes, not a directory name holding ".xlsx".
-                    nf = Path.ChangeExtension(nf, format);
-
                     using (var f = new System.IO.FileStream(nf, System.IO.FileMode.Create))
                     {
                         using (var writer = new System.IO.BinaryWriter(f))
@@ -77,6 +74,12 @@ namespace EldeDex
                 }
                 catch (Exception e)
                 {
+                    // After the temp folder also failed, the user is told and no file is opened.
+                    if (n == 2)
+                    {
+                        MessageHelper.ShowError(e.Message);
+                        return;
+                    }
                     fullName = Path.GetTempPath() + "\\" + fi.Name;
 
                 }

@@ -41,14 +41,14 @@ namespace DrataRen
             for (int tries = 0; tries < 2; )
             {
                 FileInfo info = new FileInfo(storedBinaryPath);
-                binaryFilePath = storedBinaryPath.Replace(".docx", extension);
+                binaryFilePath = Path.ChangeExtension(storedBinaryPath, extension);
                 int index = 0;
                 // Appends " (1)", " (2)" and so on until the name, with the content's extension, is
                 // unused, so an existing file is never overwritten.
                 while (File.Exists(binaryFilePath))
                 {
                     index++;
-                    binaryFilePath = (info.Directory.FullName + "\\" + Path.GetFileNameWithoutExtension(info.Name) + " (" + index.ToString() + ")" + info.Extension).Replace(".docx", extension);
+                    binaryFilePath = info.Directory.FullName + "\\" + Path.GetFileNameWithoutExtension(info.Name) + " (" + index.ToString() + ")" + extension;
                 }
                 tries++;
                 try
@@ -92,7 +92,7 @@ namespace DrataRen
             storedBinaryPath = binaryFilePath;
             // A .doc file is saved again as .docx; an underscore in front of the file name avoids
             // overwriting an existing file.
-            binaryFilePath = binaryFilePath.Replace(extension, ".docx");
+            binaryFilePath = Path.ChangeExtension(binaryFilePath, ".docx");
             while (File.Exists(binaryFilePath))
             {
                 binaryFilePath = Path.Combine(Path.GetDirectoryName(binaryFilePath), "_" + Path.GetFileName(binaryFilePath));

@@ -69,7 +69,8 @@ namespace Microsoft.Office.Interop.Excel
             wb.Attach(app, full);
             items.Add(wb);
             app.RaiseWorkbookOpen(wb);
-            wb.Activate();
+            // A workbook that its open event closed is not activated.
+            if (items.Contains(wb)) wb.Activate();
             return wb;
         }
 

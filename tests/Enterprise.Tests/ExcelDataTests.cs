@@ -395,6 +395,32 @@ namespace Enterprise.Tests
             Assert.Equal("/sdata/syracuse/collaboration/syracuse/documents('d-v6')/content", sage.CustomData.documentUrl);
             Assert.Equal("v6_doc", sage.CustomData.createMode);
             Assert.False(File.Exists(Path.ChangeExtension(placeholder, ".xls")));
+
+            // A legacy file of the name it would take is kept: the content goes to "V6Document (1).xls", saved again as "V6Document (1).xlsx".
+            string other = Directory.CreateDirectory(Path.Combine(folder, "other")).FullName;
+            File.WriteAllText(Path.Combine(other, "V6Document.xls"), "kept");
+            run(() => host.Application.Workbooks.Open(TestEnvironment.CopyOfExample("V6Document.xlsx", other, server.BaseUrl)));
+
+            Assert.Equal("kept", File.ReadAllText(Path.Combine(other, "V6Document.xls")));
+            Assert.Equal(Path.Combine(other, "V6Document (1).xlsx"), host.Application.ActiveWorkbook.FullName);
+            Assert.Equal("Embedded report", Convert.ToString(Sheet.Range["A1"].Value));
+
+            // Neither its folder nor the temp folder takes the file (a folder holds its name there): the user is told, nothing is opened.
+            string name = Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(Path.Combine(folder, name + ".xls"));
+            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), name + ".xls"));
+            try
+            {
+                string file = Path.Combine(folder, name + ".xlsx");
+                File.Move(TestEnvironment.CopyOfExample("V6Document.xlsx", other, server.BaseUrl), file);
+                var texts = TestEnvironment.AnswerMessageBoxes(() => host.Application.Workbooks.Open(file));
+                Assert.Contains(name, texts.Single());
+                Assert.Equal(2, host.Application.Workbooks.Count);
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(Path.GetTempPath(), name + ".xls"));
+            }
         }
     }
 }
