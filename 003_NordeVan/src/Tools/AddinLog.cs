@@ -16,9 +16,9 @@ namespace NordeVan.Tools
 
         public AddinLog(string name = "NordeVan.log")
         {
-            // The path is fixed at construction, so a later change of SelneLio is not
+            // The path is fixed at construction, so a later change of SageSettingPath is not
             // picked up by this instance.
-            filename = Session.instance.SelneLio + "\\" + name;
+            filename = Session.instance.SageSettingPath + "\\" + name;
         }
 
         public bool Enabled

@@ -26,7 +26,7 @@ namespace NordeVan.User
 
         public static Session instance;
 
-        public string SelneLio { get; set; }
+        public string SageSettingPath { get; set; }
 
         private UserProfile userProfile;
         private ILoginForm _loginForm = null;                   // Connection login form
@@ -84,8 +84,8 @@ namespace NordeVan.User
             VersionController = new VersionController(addinType);
 
             // Get Folder to User Application Data
-            SelneLio = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Sage";
-            preferenceFilename = SelneLio
+            SageSettingPath = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + "\\Sage";
+            preferenceFilename = SageSettingPath
                                 + (AddinType == AddinType.Outlook ? "\\PrideRen.settings" : "\\FennoRex.settings");
             loadPreferences();
 
@@ -474,7 +474,7 @@ namespace NordeVan.User
 
             // Update session url and copy it locally
             url = instance.MakeUrl(url);
-            string strLocalPath = SelneLio + "/" + fileName;
+            string strLocalPath = SageSettingPath + "/" + fileName;
 
             try
             {
@@ -526,9 +526,9 @@ namespace NordeVan.User
         //---------------------------------
         public void EnsurePreferencePathExist()
         {
-            if (!Directory.Exists(SelneLio))
+            if (!Directory.Exists(SageSettingPath))
             {
-                Directory.CreateDirectory(SelneLio);
+                Directory.CreateDirectory(SageSettingPath);
             }
         }
 

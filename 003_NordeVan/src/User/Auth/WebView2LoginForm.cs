@@ -24,7 +24,7 @@ namespace NordeVan.User.Auth
         private async void WebView2LoginForm_Load(object sender, EventArgs e) {
             try {
                 Session.instance.EnsurePreferencePathExist();
-                await this.InitializeCoreWebView2Async(Session.instance.SelneLio);
+                await this.InitializeCoreWebView2Async(Session.instance.SageSettingPath);
             }
             catch (Exception excep) {
                 Tools.AddinLog.instance.LogError("WebView2LoginForm_Load failed " + excep.Message);
