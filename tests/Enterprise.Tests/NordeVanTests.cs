@@ -118,7 +118,7 @@ namespace Enterprise.Tests
                 Assert.Equal(3, listed);
                 Assert.Equal(new[] { new[] { "C30", "Demo Holding" } }, shown);
                 Assert.Equal("C30 Demo Holding", field.SelectedItem.code + " " + field.SelectedItem.description);
-                Assert.Equal("C30: Demo Holding", field.Controls["seachField"].Text);
+                Assert.Equal("C30: Demo Holding", field.Controls["searchField"].Text);
             }
         }
 

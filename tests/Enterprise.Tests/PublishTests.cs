@@ -222,7 +222,7 @@ namespace Enterprise.Tests
                 {
                     endpoint.SelectedIndex = Array.IndexOf(endpoints, "ep-collab");
                     endpoint.SelectedIndex = Array.IndexOf(endpoints, "ep-x3");
-                    cleared = TestEnvironment.Find<TextBox>(lookupField(form, "company"), "seachField").Text;
+                    cleared = TestEnvironment.Find<TextBox>(lookupField(form, "company"), "searchField").Text;
                 }, () => search(form, "company"), () => search(form, "legislation"), () => search(form, "activityCode"));
             });
 

@@ -18,7 +18,7 @@ namespace NordeVan.Publisher
         private void InitializeComponent()
         {
             this.searchBtn = new System.Windows.Forms.Button();
-            this.seachField = new System.Windows.Forms.TextBox();
+            this.searchField = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 
             // searchBtn
@@ -33,19 +33,19 @@ namespace NordeVan.Publisher
             this.searchBtn.UseVisualStyleBackColor = true;
             this.searchBtn.Click += new System.EventHandler(this.searchBtn_Click);
             // 
-            // seachField
+            // searchField
             // 
-            this.seachField.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
-            this.seachField.Location = new System.Drawing.Point(0, 0);
-            this.seachField.Name = "seachField";
-            this.seachField.ReadOnly = true;
-            this.seachField.Size = new System.Drawing.Size(248, 20);
-            this.seachField.TabIndex = 1;
+            this.searchField.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right)));
+            this.searchField.Location = new System.Drawing.Point(0, 0);
+            this.searchField.Name = "searchField";
+            this.searchField.ReadOnly = true;
+            this.searchField.Size = new System.Drawing.Size(248, 20);
+            this.searchField.TabIndex = 1;
             // 
             // X3EntityLookupField
             // 
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Inherit;
-            this.Controls.Add(this.seachField);
+            this.Controls.Add(this.searchField);
             this.Controls.Add(this.searchBtn);
             this.Name = "X3EntityLookupField";
             this.Size = new System.Drawing.Size(277, 20);
@@ -56,6 +56,6 @@ namespace NordeVan.Publisher
         #endregion
 
         private System.Windows.Forms.Button searchBtn;
-        private System.Windows.Forms.TextBox seachField;
+        private System.Windows.Forms.TextBox searchField;
     }
 }

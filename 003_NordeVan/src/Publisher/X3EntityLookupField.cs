@@ -31,11 +31,11 @@ namespace NordeVan.Publisher
                 _selectedItem = value;
                 if(_selectedItem != null)
                 {
-                    seachField.Text = (string.IsNullOrEmpty(_selectedItem.code) ? "" : _selectedItem.code + ": ") + _selectedItem.description;
+                    searchField.Text = (string.IsNullOrEmpty(_selectedItem.code) ? "" : _selectedItem.code + ": ") + _selectedItem.description;
                 }
                 else
                 {
-                    seachField.Text = "";
+                    searchField.Text = "";
                 }
             }
         }
