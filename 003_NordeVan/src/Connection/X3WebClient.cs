@@ -121,7 +121,7 @@ namespace NordeVan.Connection
 		public void Dispose()
 		{
 			if (webClient != null)
-				(webClient as IDisposable).Dispose();
+				webClient.Dispose();
 
 			webClient = null;
 		}

@@ -18,10 +18,9 @@ namespace NordeVan.Tools
         private static string encodeLastPart(string lastPart)
         {
             var result = new StringBuilder();
-            string value = lastPart;
-            for (int i = 0; i < value.Length; i++)
+            for (int i = 0; i < lastPart.Length; i++)
             {
-                char c = value[i];
+                char c = lastPart[i];
                 // Letters, digits, underscore and dot are kept; everything else, including
                 // non-ASCII letters, is escaped.
                 var matches = Regex.Matches(c.ToString(), "[a-zA-Z0-9_.]");

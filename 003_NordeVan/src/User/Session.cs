@@ -369,7 +369,7 @@ namespace NordeVan.User
 
                 using (X3WebClient webClient = new X3WebClient())
                 {
-                    userProfile = webClient.PostAdministrationJson<UserProfile>("officeAddins/$service/getProfile" + suffix.ToString(), null);
+                    userProfile = webClient.PostAdministrationJson<UserProfile>("officeAddins/$service/getProfile" + suffix, null);
                 }
 
                 if (oldLocale != userProfile.selectedLocale?._id && SelectedLocaleCode != null)
