@@ -509,19 +509,19 @@ namespace NordeVan.Publisher
                         string createMode = _customData.createMode;
                         // Create modes "1" to "3" all collapse to "3"; any other value marks the
                         // file as a report that is itself a template.
-                        if (createMode == "1" || createMode == "2" || createMode == "3")
+                        if (createMode == OfficeCustomData.MODE_MAIL_MERGE_NEW_EMPTY_DOC || createMode == OfficeCustomData.MODE_MAIL_MERGE_NEW_DOC_BY_WORD_TEMPLATE || createMode == OfficeCustomData.MODE_MAIL_MERGE_USE_TEMPLATE)
                         {
-                            _customData.createMode = "3";
+                            _customData.createMode = OfficeCustomData.MODE_MAIL_MERGE_USE_TEMPLATE;
                         }
                         else
                         {
-                            _customData.createMode = "rpt_is_tpl";
+                            _customData.createMode = OfficeCustomData.MODE_EDIT_TEMPLATE;
                         }
                         _customData.writeDictionaryToDocument();
                     }
                     else
                     {
-                        _customData.createMode = "plain_doc";
+                        _customData.createMode = OfficeCustomData.MODE_PLAIN_DOC;
                         _customData.setDocumentUrlAddress(Session.instance.MakeAdministrationUrl(_repository + "('" + docPublished._id + "')?representation=" + _representation));
                         _customData.setDocumentTitleAddress(docCreated.description);
                         _customData.writeDictionaryToDocument();
