@@ -67,7 +67,7 @@ namespace NordeVan.User
         }
 
         SessionState _state;
-        string _webServeUrl; // Cache of the current url
+        string _webServerUrl; // Cache of the current url
 
         // Preferences settings file
         string preferenceFilename;
@@ -163,9 +163,9 @@ namespace NordeVan.User
         {
             get
             {
-                if (_webServeUrl != null)
+                if (_webServerUrl != null)
                 {
-                    return _webServeUrl;
+                    return _webServerUrl;
                 }
 
                 string url = null;
@@ -181,16 +181,16 @@ namespace NordeVan.User
 
                 if (!string.IsNullOrEmpty(url))
                 {
-                    _webServeUrl = saveWebServerUrl(url);
+                    _webServerUrl = saveWebServerUrl(url);
                 }
 
-                return _webServeUrl;
+                return _webServerUrl;
             }
             set
             {
-                if (_webServeUrl != value)
+                if (_webServerUrl != value)
                 {
-                    _webServeUrl = saveWebServerUrl(value);
+                    _webServerUrl = saveWebServerUrl(value);
                 }
             }
         }
