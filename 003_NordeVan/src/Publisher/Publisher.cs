@@ -297,7 +297,7 @@ namespace NordeVan.Publisher
             }
         }
         
-        List<AdminEntity> newGetCheckedItems(CheckedListBox checkedListBox)
+        List<AdminEntity> getCheckedItems(CheckedListBox checkedListBox)
         {
             List<AdminEntity> items = new List<AdminEntity>();
 
@@ -466,19 +466,19 @@ namespace NordeVan.Publisher
                 docCreated.description = _form.DescriptionField.Text;
                 docCreated.owner = new AdminEntity() { _id = _form.OwnerField.SelectedValue.ToString() };
                 docCreated.isReadOnly = _form.IsReadOnlyField.Checked;
-                docCreated.teams = newGetCheckedItems(_form.TeamsField);
-                docCreated.tags = newGetCheckedItems(_form.TagsField);
+                docCreated.teams = getCheckedItems(_form.TeamsField);
+                docCreated.tags = getCheckedItems(_form.TagsField);
 
                 // The repository name without its trailing "s" gives the entity name, e.g.
                 // "documents" becomes "document" and "msoWordTemplateDocuments" becomes
                 // "msoWordTemplateDocument".
-                var documentUrl = "?docEntity=" + _repository.TrimEnd('s');
+                var documentQuery = "?docEntity=" + _repository.TrimEnd('s');
 
                 docPublished = null;
 
                 using (var client = new X3WebClient())
                 {
-                    docPublished = client.PostAdministrationJson<PublishDataset>("officeAddins/$service/saveDocument" + documentUrl, docCreated);
+                    docPublished = client.PostAdministrationJson<PublishDataset>("officeAddins/$service/saveDocument" + documentQuery, docCreated);
 
                 }
                 // The file is uploaded only when the metadata save returned an id; otherwise
@@ -529,11 +529,11 @@ namespace NordeVan.Publisher
 
                     // The content upload reuses the docEntity query and adds the new id, so it
                     // targets the record just saved.
-                    documentUrl = documentUrl + "&docId=" + docPublished._id;
+                    documentQuery = documentQuery + "&docId=" + docPublished._id;
 
                     using (var client = new X3WebClient())
                     {
-                        string documentPutContentUrl = Session.instance.MakeAdministrationUrl("officeAddins/$service/saveDocumentContent" + documentUrl);
+                        string documentPutContentUrl = Session.instance.MakeAdministrationUrl("officeAddins/$service/saveDocumentContent" + documentQuery);
                         if (client.UploadFile(documentPutContentUrl, _customData.GetDocumentContent(), _customData.documentTitle, "POST"))
                             done = true;
                     }
