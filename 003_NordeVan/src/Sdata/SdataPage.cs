@@ -392,7 +392,7 @@ namespace NordeVan.Sdata {
         public QuerySortFilterCriteria BuildQueryCriteria()
         {
             QuerySortFilterCriteria query = new QuerySortFilterCriteria();
-            List<string> strList = new List<string>();
+            List<string> sortTerms = new List<string>();
             foreach (SortCriteria criteria in sortCriterias)
             {
                 if (!ValidateSortCriteria(criteria))
@@ -402,14 +402,14 @@ namespace NordeVan.Sdata {
                 // Rebinds the criterion to the current field object by name, so criteria kept
                 // across a field reload pick up the new definitions.
                 criteria.field = fields[criteria.name];
-                strList.Add(criteria.field.QueryCode + " " + criteria.sort);
+                sortTerms.Add(criteria.field.QueryCode + " " + criteria.sort);
             }
-            if (strList.Count > 0)
+            if (sortTerms.Count > 0)
             {
                 // Sort terms are joined with commas, for example "NAM asc,DAT desc".
-                query.sort = string.Join(",", strList.ToArray());
+                query.sort = string.Join(",", sortTerms.ToArray());
             }
-            List<string> strList2 = new List<string>();
+            List<string> filterTerms = new List<string>();
             foreach (FilterCriteria criteria in filterCriterias)
             {
                 if (!ValidateFilterCriteria(criteria))
@@ -420,12 +420,12 @@ namespace NordeVan.Sdata {
                 string f = buildSdataFilter(criteria.field, criteria.filterOperator, criteria.filterValue);
                 if (!string.IsNullOrEmpty(f))
                 {
-                    strList2.Add(f);
+                    filterTerms.Add(f);
                 }
             }
-            if (strList2.Count > 0)
+            if (filterTerms.Count > 0)
             {
-                query.filter = string.Join(" and ", strList2.ToArray());
+                query.filter = string.Join(" and ", filterTerms.ToArray());
             }
             return query;
         }
