@@ -45,7 +45,7 @@ namespace NordeVan
 
             CurrentCode = code.ToLower();
 
-            Name = assembly.FullName.Split(',')[0]; ;
+            Name = assembly.FullName.Split(',')[0];
 
             Strings = LoadDictionary(assembly, DEFAULT_CODE);
             if (Strings == null)
