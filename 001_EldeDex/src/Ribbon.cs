@@ -39,7 +39,7 @@ namespace EldeDex
         /// Sets visibility and enabled state of the tab's controls from the session state;
         /// isSagePage false disables the main buttons and hides the other groups.
         /// </summary>
-        public void ChekButtonsState(bool isSagePage = true)
+        public void CheckButtonsState(bool isSagePage = true)
         {
             if (isSagePage)
             {

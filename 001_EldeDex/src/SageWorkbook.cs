@@ -112,7 +112,7 @@ namespace EldeDex
                     {
                         NordeVan.User.Session.instance.State = NordeVan.User.SessionState.DISCONNECTED;
                     }
-                    Globals.ThisAddIn.Ribbon.ChekButtonsState(true);
+                    Globals.ThisAddIn.Ribbon.CheckButtonsState(true);
                 }
             }
         }

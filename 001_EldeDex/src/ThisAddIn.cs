@@ -35,7 +35,7 @@ namespace EldeDex
             Application.WorkbookBeforeClose += Application_WorkbookBeforeClose;
             Application.SheetActivate += Application_SheetActivate;
             Application.SheetChange += Application_SheetChange;
-            Session.instance.OnSessionStateChanged += () => Ribbon.ChekButtonsState(GetSageWorkbook(null) != null);
+            Session.instance.OnSessionStateChanged += () => Ribbon.CheckButtonsState(GetSageWorkbook(null) != null);
         }
 
         private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
@@ -69,7 +69,7 @@ namespace EldeDex
         public void OnUserProfileChanged()
         {
             Ribbon.Localize();
-            Ribbon.ChekButtonsState(GetSageWorkbook(null) != null);
+            Ribbon.CheckButtonsState(GetSageWorkbook(null) != null);
         }
 
         private void Application_WorkbookOpen(Excel.Workbook workbook)
@@ -89,7 +89,7 @@ namespace EldeDex
             {
                 sageWorkbook.OnActivation();
             }
-            Ribbon.ChekButtonsState(true);
+            Ribbon.CheckButtonsState(true);
             if (sageWorkbook.ReservedSheet.IsLoaded && !sageWorkbook.IsRendering)
             {
                 sageWorkbook.OnSheetActivate(workbook.ActiveSheet);
