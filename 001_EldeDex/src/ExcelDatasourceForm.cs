@@ -44,7 +44,7 @@ namespace EldeDex
 
         public ExcelPageDatasource Datasource { get; private set; }
 
-        public void Initalize(SageWorkbook sageWorkbook)
+        public void Initialize(SageWorkbook sageWorkbook)
         {
             SageWorkbook = sageWorkbook;
             Datasource = sageWorkbook.ActiveSheetDatasource;
@@ -96,7 +96,7 @@ namespace EldeDex
             }
             catch (Exception ex)
             {
-                AddinLog.instance.LogError("ExcelDatasourceForm.Initalize failed " + ex.Message);
+                AddinLog.instance.LogError("ExcelDatasourceForm.Initialize failed " + ex.Message);
                 MessageHelper.ShowException(ex);
             }
             finally

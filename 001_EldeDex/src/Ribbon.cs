@@ -124,7 +124,7 @@ namespace EldeDex
             if (Globals.ThisAddIn.GetSageWorkbook(null) == null)
                 return; // only enabled if Sage page
             SettingsForm form = new SettingsForm();
-            form.Initalize();
+            form.Initialize();
             form.ShowDialog();
         }
 
@@ -137,7 +137,7 @@ namespace EldeDex
             // set up before the form reads it.
             Sage.OnSheetActivate(Sage.Workbook.ActiveSheet); // ! sometimes when opening file the current workbook datasource is not initialized
             ExcelDatasourceForm form = new ExcelDatasourceForm();
-            form.Initalize(Sage);
+            form.Initialize(Sage);
             form.ShowDialog();
         }
 

@@ -16,7 +16,7 @@ namespace EldeDex
             InitializeComponent();
         }
 
-        public void Initalize()
+        public void Initialize()
         {
             try
             {
