@@ -250,7 +250,7 @@ namespace EldeDex
                 }
                 ExcelPageDatasource.DefaultEndpoint = SelectedEndpoint;
                 SageWorkbook.RefreshSheet(true);
-                SageWorkbook.SaveReserverSheetDatasources();
+                SageWorkbook.SaveReservedSheetDatasources();
                 // As at logon: Refresh is offered once the workbook holds datasources.
                 Globals.ThisAddIn.Ribbon.refreshButton.Enabled = SageWorkbook.ReservedSheet.datasources != "";
                 DialogResult = DialogResult.OK;

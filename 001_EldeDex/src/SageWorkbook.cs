@@ -81,8 +81,8 @@ namespace EldeDex
                         ReservedSheet.CreateSheet(Workbook);
                         loadCustomDataXMLNode();
                         ActivatedOnce = true;
-                        CreateDatasouce(Workbook.ActiveSheet);
-                        SaveReserverSheetDatasources();
+                        CreateDatasource(Workbook.ActiveSheet);
+                        SaveReservedSheetDatasources();
                     }
                     if (CustomData.serverUrl != NordeVan.User.Session.instance.WebServerUrl)
                     {
@@ -238,7 +238,7 @@ namespace EldeDex
             // select page to render
             if (ActiveSheetDatasource == null)
             {
-                ActiveSheetDatasource = CreateDatasouce(activeSheet);
+                ActiveSheetDatasource = CreateDatasource(activeSheet);
             }
             else if (ActiveSheetDatasource.Page.DataRecords == null)
             {
@@ -360,7 +360,7 @@ namespace EldeDex
             CustomData.InitChooseTemplate();
         }
 
-        public ExcelPageDatasource CreateDatasouce(Microsoft.Office.Interop.Excel.Worksheet sheet)
+        public ExcelPageDatasource CreateDatasource(Microsoft.Office.Interop.Excel.Worksheet sheet)
         {
             ExcelPageDatasource dtsrc = new ExcelPageDatasource();
             dtsrc.uuid = System.Guid.NewGuid().ToString();
@@ -508,7 +508,7 @@ namespace EldeDex
         /// <summary>
         /// Save the Datasources dictionary into the custom xml data of the excel document
         /// </summary>
-        public void SaveReserverSheetDatasources()
+        public void SaveReservedSheetDatasources()
         {
             string val = Newtonsoft.Json.JsonConvert.SerializeObject(DatasourcesDict);
             // Writes only on change, so an unchanged list does not rewrite the reserved sheet.
@@ -553,7 +553,7 @@ namespace EldeDex
             {
                 // Datasources are saved before publishing so the stored list matches the workbook
                 // sent.
-                SaveReserverSheetDatasources();
+                SaveReservedSheetDatasources();
                 NordeVan.Publisher.Publisher publisher = new NordeVan.Publisher.Publisher(CustomData);
                 if (asTemplate)
                 {
