@@ -6,7 +6,7 @@ namespace EldeDex
     /// </summary>
     public class ReservedSheetMap
     {
-        public const string DICTIONARY_ADRESS = "A1";
+        public const string DICTIONARY_ADDRESS = "A1";
 
         // Map of all parameters stored in a reserved Excel sheet, by their addresses in the sheet
         public string dictionnaryAddress { get; set; }
@@ -37,7 +37,7 @@ namespace EldeDex
         {
             // The map must stay in A1 because Load always reads the JSON from A1, whatever this
             // property holds.
-            if (string.IsNullOrEmpty(dictionnaryAddress)) dictionnaryAddress = DICTIONARY_ADRESS;
+            if (string.IsNullOrEmpty(dictionnaryAddress)) dictionnaryAddress = DICTIONARY_ADDRESS;
             if (string.IsNullOrEmpty(serverUrlAddress)) serverUrlAddress = "A2";
             if (string.IsNullOrEmpty(documentUrlAddress)) documentUrlAddress = "A3";
             if (string.IsNullOrEmpty(documentTitleAddress)) documentTitleAddress = "A4";
