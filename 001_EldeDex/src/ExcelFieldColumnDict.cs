@@ -97,15 +97,15 @@ namespace EldeDex {
             this.Page.Sheet.Names.Add(officeName, lColumn.Range, true); // Column value range
         }
 
-        public void CreateColumnAt(List<SdataPageLayoutItem> newItems, string statFieldCode) {
-            var statIndex = this.GetValidColumn(statFieldCode);
-            if (statIndex == null) {
+        public void CreateColumnAt(List<SdataPageLayoutItem> newItems, string startFieldCode) {
+            var startColumn = this.GetValidColumn(startFieldCode);
+            if (startColumn == null) {
                 return;
             }
             foreach (var item in newItems) {
                 // Every item is inserted at the same index, so each new column lands left of the
                 // ones added before it.
-                AddColumn(item.Code, statIndex.Column.Index);
+                AddColumn(item.Code, startColumn.Column.Index);
             }
         }
 
