@@ -235,10 +235,10 @@ namespace EldeDex
         {
             try
             {
-                Excel.Names excelWorkbookNames = Sheet.Names;
-                if(excelWorkbookNames != null && excelWorkbookNames.Count > 0)
+                Excel.Names excelSheetNames = Sheet.Names;
+                if(excelSheetNames != null && excelSheetNames.Count > 0)
                 {
-                    foreach(Excel.Name name in excelWorkbookNames)
+                    foreach(Excel.Name name in excelSheetNames)
                     {
                         // The key is a column's name or a datasource's, whose column names are
                         // "<key>.<code>"; Excel shows a sheet's name after "<sheet>!".
