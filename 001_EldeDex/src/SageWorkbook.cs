@@ -434,7 +434,7 @@ namespace EldeDex
             // gets two datasources.
             if (sheetNames.Count != DatasourcesDict.Count)
             {
-                sheetNames.Add("Sage.X3.ReservedSheet");
+                sheetNames.Add(ReservedSheet.SAGE_X3_SHEET_NAME);
                 // add ListObjects to sheets that wasn"t saved with a valid ListObject but contain data to display, like content generated from vba
                 foreach (var datasourceRecord in DatasourcesDict)
                 {
