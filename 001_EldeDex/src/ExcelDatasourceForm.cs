@@ -44,7 +44,7 @@ namespace EldeDex
 
         public ExcelPageDatasource Datasource { get; private set; }
 
-        public void Initalize(SageWorkbook sageWorkbook)
+        public void Initialize(SageWorkbook sageWorkbook)
         {
             SageWorkbook = sageWorkbook;
             Datasource = sageWorkbook.ActiveSheetDatasource;
@@ -96,7 +96,7 @@ namespace EldeDex
             }
             catch (Exception ex)
             {
-                AddinLog.instance.LogError("ExcelDatasourceForm.Initalize failed " + ex.Message);
+                AddinLog.instance.LogError("ExcelDatasourceForm.Initialize failed " + ex.Message);
                 MessageHelper.ShowException(ex);
             }
             finally
@@ -250,7 +250,7 @@ namespace EldeDex
                 }
                 ExcelPageDatasource.DefaultEndpoint = SelectedEndpoint;
                 SageWorkbook.RefreshSheet(true);
-                SageWorkbook.SaveReserverSheetDatasources();
+                SageWorkbook.SaveReservedSheetDatasources();
                 // As at logon: Refresh is offered once the workbook holds datasources.
                 Globals.ThisAddIn.Ribbon.refreshButton.Enabled = SageWorkbook.ReservedSheet.datasources != "";
                 DialogResult = DialogResult.OK;

@@ -39,7 +39,7 @@ namespace EldeDex
         /// Sets visibility and enabled state of the tab's controls from the session state;
         /// isSagePage false disables the main buttons and hides the other groups.
         /// </summary>
-        public void ChekButtonsState(bool isSagePage = true)
+        public void CheckButtonsState(bool isSagePage = true)
         {
             if (isSagePage)
             {
@@ -124,7 +124,7 @@ namespace EldeDex
             if (Globals.ThisAddIn.GetSageWorkbook(null) == null)
                 return; // only enabled if Sage page
             SettingsForm form = new SettingsForm();
-            form.Initalize();
+            form.Initialize();
             form.ShowDialog();
         }
 
@@ -137,7 +137,7 @@ namespace EldeDex
             // set up before the form reads it.
             Sage.OnSheetActivate(Sage.Workbook.ActiveSheet); // ! sometimes when opening file the current workbook datasource is not initialized
             ExcelDatasourceForm form = new ExcelDatasourceForm();
-            form.Initalize(Sage);
+            form.Initialize(Sage);
             form.ShowDialog();
         }
 
