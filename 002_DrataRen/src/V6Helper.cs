@@ -13,7 +13,7 @@ namespace DrataRen
     {
         public static void ExtractV6Document(WordPage page)
         {
-            string odfUrl = page.CustomData.documentUrl;
+            string documentUrl = page.CustomData.documentUrl;
             string serverUrl = page.CustomData.serverUrl;
             string storedBinaryPath = page.Doc.FullName;
             // Convert.FromBase64String never returns null; it throws on malformed text, so the
@@ -82,7 +82,7 @@ namespace DrataRen
             WordPage newPage = Globals.ThisAddIn.GetWordPage(doc);
             if (newPage == null)
                 return;
-            newPage.CustomData.InitializeV6Doc(serverUrl, odfUrl);
+            newPage.CustomData.InitializeV6Doc(serverUrl, documentUrl);
             if (extension == ".docx")
             {
                 doc.Save();
