@@ -456,8 +456,8 @@ namespace DrataRen
             // for them.
             if (CustomData.IsMailMergeMode)
             {
-                MailMergeDrawer mailDrwer = new MailMergeDrawer(this);
-                mailDrwer.Render();
+                MailMergeDrawer mailDrawer = new MailMergeDrawer(this);
+                mailDrawer.Render();
             }
             else
                 renderDataRecords();
