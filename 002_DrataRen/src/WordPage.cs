@@ -308,11 +308,11 @@ namespace DrataRen
             else if (fieldItem.Field.type == "application/x-image" || fieldItem.Field.type == "image")
                 type = WdContentControlType.wdContentControlPicture;
             object missing = System.Type.Missing;
-            Microsoft.Office.Interop.Word.ContentControl contentControle = range.ContentControls.Add(type, ref missing);
-            contentControle.SetPlaceholderText(null, null, fieldItem.Field.title);
-            contentControle.Tag = (fieldItem.ArrayFieldItem == null ? "" : fieldItem.ArrayFieldItem.Code + ".") + fieldItem.Field.code;
-            contentControle.Title = contentControle.Tag;
-            return contentControle;
+            Microsoft.Office.Interop.Word.ContentControl contentControl = range.ContentControls.Add(type, ref missing);
+            contentControl.SetPlaceholderText(null, null, fieldItem.Field.title);
+            contentControl.Tag = (fieldItem.ArrayFieldItem == null ? "" : fieldItem.ArrayFieldItem.Code + ".") + fieldItem.Field.code;
+            contentControl.Title = contentControl.Tag;
+            return contentControl;
         }
 
         private WordRecordData designModeSavedData;
