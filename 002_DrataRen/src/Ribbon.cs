@@ -41,7 +41,7 @@ namespace DrataRen
         /// document: login stays visible but disabled, settings is disabled, and the data and
         /// publish groups are hidden.
         /// </summary>
-        public void ChekButtonsState(WordPage page)
+        public void CheckButtonsState(WordPage page)
         {
             bool ocDocument = (page != null) && (page.CustomData != null);
 

@@ -74,7 +74,7 @@ namespace DrataRen
         {
             WordPage page = GetWordPage();
             Ribbon.Localize();
-            Ribbon.ChekButtonsState(page);
+            Ribbon.CheckButtonsState(page);
             if (page != null && page.CustomData != null)
             {
                 page.SetDocumentLocaleCode();
@@ -103,7 +103,7 @@ namespace DrataRen
             {
                 pages.Remove(doc);
                 pages[page.Doc] = page;
-                Ribbon.ChekButtonsState(page);
+                Ribbon.CheckButtonsState(page);
             }
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
@@ -126,7 +126,7 @@ namespace DrataRen
         private void Application_DocumentChange()
         {
             WordPage page = GetWordPage();
-            Ribbon.ChekButtonsState(page);
+            Ribbon.CheckButtonsState(page);
             if (page != null)
             {
                 bool firstActivation = !page.HasBeenActivated;
@@ -164,7 +164,7 @@ namespace DrataRen
 
         private void Session_OnSessionStateChanged()
         {
-            Ribbon.ChekButtonsState(GetWordPage());
+            Ribbon.CheckButtonsState(GetWordPage());
             foreach (WordPage page in pages.Values)
             {
                 page.AddinPanel.OnSessionStateChanged();

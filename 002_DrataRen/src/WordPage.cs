@@ -178,7 +178,7 @@ namespace DrataRen
                     // during the logon is kept.
                     if (NordeVan.User.Session.instance.State == NordeVan.User.SessionState.CONNECTING)
                         NordeVan.User.Session.instance.State = NordeVan.User.SessionState.DISCONNECTED;
-                    Globals.ThisAddIn.Ribbon.ChekButtonsState(this);
+                    Globals.ThisAddIn.Ribbon.CheckButtonsState(this);
                     ShowAddinPanel(true);
                     AddinPanel.ActivateSettingTab();
                 }
@@ -285,7 +285,7 @@ namespace DrataRen
                         new NordeVan.Publisher.Publisher(CustomData).OpenWordMailMergeTemplateForm();
                         break;
                 }
-                Globals.ThisAddIn.Ribbon.ChekButtonsState(this);
+                Globals.ThisAddIn.Ribbon.CheckButtonsState(this);
                 AddinPanel.SetDocumentInfo();
             }
             catch (Exception ex)
