@@ -78,7 +78,7 @@ namespace DrataRen
             if (page != null && page.CustomData != null)
             {
                 page.SetDocumentLocaleCode();
-                page.AddinPanel.Initalize(page);
+                page.AddinPanel.Initialize(page);
             }
         }
 

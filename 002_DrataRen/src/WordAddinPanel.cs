@@ -31,7 +31,7 @@ namespace DrataRen
         /// Runs again each time a different page becomes visible, rebuilding the lists, links and
         /// field tree for that page.
         /// </summary>
-        public void Initalize(WordPage page)
+        public void Initialize(WordPage page)
         {
             try
             {
@@ -98,7 +98,7 @@ namespace DrataRen
                     }
                 }
 
-                // The image list is built only once and kept for later calls to Initalize.
+                // The image list is built only once and kept for later calls to Initialize.
                 if (treeViewFields.ImageList == null)
                 {
                     ImageList images = new ImageList();
@@ -162,7 +162,7 @@ namespace DrataRen
                 return;
             }
 
-            Initalize(page);
+            Initialize(page);
         }
 
         public void RefreshWebServerList()
@@ -443,7 +443,7 @@ namespace DrataRen
         {
             FieldTreeNode node = new FieldTreeNode(item.Title, item);
             // The image key is the field's type or BOX_TYPE and must match a key registered in the
-            // ImageList built in Initalize.
+            // ImageList built in Initialize.
             node.SelectedImageKey = node.ImageKey = item.Field == null ? BOX_TYPE : item.Field.type;
 
             if (item.Items != null) // le field sera l'item représentant la box
