@@ -148,7 +148,7 @@ namespace DrataRen
         /// Writes the current field values into the dictionary but keeps any other keys, such as
         /// the mapped-row counts, that are already in it.
         /// </summary>
-        public Dictionary<String, object> RefreshDictionnary()
+        public Dictionary<String, object> RefreshDictionary()
         {
             //Dictionary is a hash of strings in word file
             Dictionary["serverUrl"] = this.serverUrl;
@@ -232,7 +232,7 @@ namespace DrataRen
         /// </summary>
         public override void writeDictionaryToDocument()
         {
-            String text = JsonConvert.SerializeObject(RefreshDictionnary());
+            String text = JsonConvert.SerializeObject(RefreshDictionary());
             if (Page.CustomDataXMLNode != null)
             {
                 Page.CustomDataXMLNode.Text = text;
