@@ -105,7 +105,7 @@ namespace DrataRen
                     images.Images.Add("application/x-string", global::DrataRen.Properties.Resources.s_aw_light_string);
                     images.Images.Add("application/x-decimal", global::DrataRen.Properties.Resources.s_aw_light_decimale);
                     images.Images.Add("application/x-quantity", global::DrataRen.Properties.Resources.s_aw_light_decimale);
-                    images.Images.Add("application/x-integer".ToString(), global::DrataRen.Properties.Resources.s_aw_light_decimale);
+                    images.Images.Add("application/x-integer", global::DrataRen.Properties.Resources.s_aw_light_decimale);
                     images.Images.Add("application/x-datetime", global::DrataRen.Properties.Resources.s_aw_light_datetime);
                     images.Images.Add("application/x-date", global::DrataRen.Properties.Resources.s_aw_light_date);
                     images.Images.Add("application/x-boolean", global::DrataRen.Properties.Resources.s_aw_light_boolean);
@@ -116,7 +116,7 @@ namespace DrataRen
                     images.Images.Add("application/x-graph", global::DrataRen.Properties.Resources.s_aw_light_graph);
                     images.Images.Add("application/x-binary", global::DrataRen.Properties.Resources.s_aw_light_string);
                     images.Images.Add(BOX_TYPE, global::DrataRen.Properties.Resources.s_aw_light_vignette);
-                    images.Images.Add("application/x-reference".ToString(), global::DrataRen.Properties.Resources.s_aw_light_string);
+                    images.Images.Add("application/x-reference", global::DrataRen.Properties.Resources.s_aw_light_string);
 
                     treeViewFields.ImageList = images;
                 }
