@@ -72,9 +72,9 @@ namespace DrataRen
             switch (page.CustomData.createMode)
             {
             case "rpt_build_tpl": case "rpt_is_tpl":
-                ( refreshButton).Visible = false;
+                refreshButton.Visible = false;
                  previewButton.Visible = true;
-                ( designFormButton).Visible = true;
+                designFormButton.Visible = true;
                 publishMailMergeButton.Visible = false;
                 break;
             case "rpt_fill_tpl":  case "plain_doc":
