@@ -146,7 +146,7 @@ namespace DrataRen
                     Row lastRow = table.Rows[rowStart + newRowCount];
                     Range rng = firstRow.Range;
                     firstRow.Select();
-                    int currentPage = 0;
+                    int cellCount = 0;
                     // we need to copy down the rows that need to be replicated 
                     foreach (WordRecordData record in records)
                     {
@@ -175,16 +175,16 @@ namespace DrataRen
                                         }
                                     }
                                 }
-                                currentPage++;
+                                cellCount++;
                             }
                         }
                         // Counts filled cells; every 200 or so the COM wrappers created while
                         // filling are collected to keep memory down on large tables.
-                        if (currentPage > 200)
+                        if (cellCount > 200)
                         {
                             System.GC.Collect(); // forcing a garbage collect is not recommended!
                             System.GC.WaitForPendingFinalizers();
-                            currentPage = 0;
+                            cellCount = 0;
                         }
                     }
                 }
