@@ -20,7 +20,7 @@ namespace DrataRen
 
         public void Render()
         {
-            Document centerDoc = null;
+            Document previousDoc = null;
 
             // Mode "2" means the merge goes into a new document chosen by the user; once it is
             // chosen, the current document is kept aside and closed later.
@@ -34,7 +34,7 @@ namespace DrataRen
                 // page keeps its current document but the mode still moves to "3".
                 if (dialog.Show(ref dummy) == -1)
                 {
-                    centerDoc = Page.Doc;
+                    previousDoc = Page.Doc;
                     Page.Doc = Globals.ThisAddIn.Application.ActiveDocument;
                     Page.Doc.BuiltInDocumentProperties[WdBuiltInProperty.wdPropertyTitle] = docName;
                     Page.CustomData.WordDoc = Page.Doc;
@@ -73,11 +73,11 @@ namespace DrataRen
                     customDataXMLPart.SelectSingleNode("//SyracuseOfficeCustomData");
             }
 
-            if (centerDoc != null)
+            if (previousDoc != null)
             {
                 // Closed with a delay rather than at once, as the new document was just created
                 // from it in this same call.
-                Globals.ThisAddIn.DelayCloseDoc(centerDoc);
+                Globals.ThisAddIn.DelayCloseDoc(previousDoc);
             }
         }
 
