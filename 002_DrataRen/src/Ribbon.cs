@@ -22,7 +22,6 @@ namespace DrataRen
             // Setting Button
             settingButton.Label = WelroDorStrings.Get("ribbonSettingButton");
             // Data Group
-           ;
             // Refresh Button
             refreshButton.Label = WelroDorStrings.Get("ribbonRefreshButton");
             // Publish Group
