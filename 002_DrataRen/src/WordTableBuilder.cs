@@ -54,7 +54,7 @@ namespace DrataRen
             {
                 if (tableRow.Range.ContentControls.Count > 0)
                 {
-                    List<string> contentControls = new List<string>();
+                    List<string> controlTags = new List<string>();
                     foreach (ContentControl contentControl in tableRow.Range.ContentControls)
                     {
                         if (!string.IsNullOrEmpty(contentControl.Tag))
@@ -73,17 +73,17 @@ namespace DrataRen
                                         firstRowHandled = rowsStart.HasValue;
                                     }
                                 }
-                                contentControls.Add(contentControl.Tag);
+                                controlTags.Add(contentControl.Tag);
                             }
                         }
                     }
-                    if (contentControls.Count > 0)
+                    if (controlTags.Count > 0)
                     {
                         // Sorting makes the key independent of control order, so rows with the
                         // same set of tags count as duplicates and are deleted.
-                        contentControls.Sort();
+                        controlTags.Sort();
                         string key = "";
-                        foreach (var con in contentControls)
+                        foreach (var con in controlTags)
                         {
                             key += con + ";";
                         }
