@@ -22,7 +22,6 @@ namespace DrataRen
             // Setting Button
             settingButton.Label = WelroDorStrings.Get("ribbonSettingButton");
             // Data Group
-           ;
             // Refresh Button
             refreshButton.Label = WelroDorStrings.Get("ribbonRefreshButton");
             // Publish Group
@@ -41,7 +40,7 @@ namespace DrataRen
         /// document: login stays visible but disabled, settings is disabled, and the data and
         /// publish groups are hidden.
         /// </summary>
-        public void ChekButtonsState(WordPage page)
+        public void CheckButtonsState(WordPage page)
         {
             bool ocDocument = (page != null) && (page.CustomData != null);
 
@@ -72,9 +71,9 @@ namespace DrataRen
             switch (page.CustomData.createMode)
             {
             case "rpt_build_tpl": case "rpt_is_tpl":
-                ( refreshButton).Visible = false;
+                refreshButton.Visible = false;
                  previewButton.Visible = true;
-                ( designFormButton).Visible = true;
+                designFormButton.Visible = true;
                 publishMailMergeButton.Visible = false;
                 break;
             case "rpt_fill_tpl":  case "plain_doc":

@@ -31,7 +31,7 @@ namespace DrataRen
         /// Runs again each time a different page becomes visible, rebuilding the lists, links and
         /// field tree for that page.
         /// </summary>
-        public void Initalize(WordPage page)
+        public void Initialize(WordPage page)
         {
             try
             {
@@ -98,14 +98,14 @@ namespace DrataRen
                     }
                 }
 
-                // The image list is built only once and kept for later calls to Initalize.
+                // The image list is built only once and kept for later calls to Initialize.
                 if (treeViewFields.ImageList == null)
                 {
                     ImageList images = new ImageList();
                     images.Images.Add("application/x-string", global::DrataRen.Properties.Resources.s_aw_light_string);
                     images.Images.Add("application/x-decimal", global::DrataRen.Properties.Resources.s_aw_light_decimale);
                     images.Images.Add("application/x-quantity", global::DrataRen.Properties.Resources.s_aw_light_decimale);
-                    images.Images.Add("application/x-integer".ToString(), global::DrataRen.Properties.Resources.s_aw_light_decimale);
+                    images.Images.Add("application/x-integer", global::DrataRen.Properties.Resources.s_aw_light_decimale);
                     images.Images.Add("application/x-datetime", global::DrataRen.Properties.Resources.s_aw_light_datetime);
                     images.Images.Add("application/x-date", global::DrataRen.Properties.Resources.s_aw_light_date);
                     images.Images.Add("application/x-boolean", global::DrataRen.Properties.Resources.s_aw_light_boolean);
@@ -116,7 +116,7 @@ namespace DrataRen
                     images.Images.Add("application/x-graph", global::DrataRen.Properties.Resources.s_aw_light_graph);
                     images.Images.Add("application/x-binary", global::DrataRen.Properties.Resources.s_aw_light_string);
                     images.Images.Add(BOX_TYPE, global::DrataRen.Properties.Resources.s_aw_light_vignette);
-                    images.Images.Add("application/x-reference".ToString(), global::DrataRen.Properties.Resources.s_aw_light_string);
+                    images.Images.Add("application/x-reference", global::DrataRen.Properties.Resources.s_aw_light_string);
 
                     treeViewFields.ImageList = images;
                 }
@@ -162,7 +162,7 @@ namespace DrataRen
                 return;
             }
 
-            Initalize(page);
+            Initialize(page);
         }
 
         public void RefreshWebServerList()
@@ -443,7 +443,7 @@ namespace DrataRen
         {
             FieldTreeNode node = new FieldTreeNode(item.Title, item);
             // The image key is the field's type or BOX_TYPE and must match a key registered in the
-            // ImageList built in Initalize.
+            // ImageList built in Initialize.
             node.SelectedImageKey = node.ImageKey = item.Field == null ? BOX_TYPE : item.Field.type;
 
             if (item.Items != null) // le field sera l'item représentant la box

@@ -178,7 +178,7 @@ namespace DrataRen
                     // during the logon is kept.
                     if (NordeVan.User.Session.instance.State == NordeVan.User.SessionState.CONNECTING)
                         NordeVan.User.Session.instance.State = NordeVan.User.SessionState.DISCONNECTED;
-                    Globals.ThisAddIn.Ribbon.ChekButtonsState(this);
+                    Globals.ThisAddIn.Ribbon.CheckButtonsState(this);
                     ShowAddinPanel(true);
                     AddinPanel.ActivateSettingTab();
                 }
@@ -285,7 +285,7 @@ namespace DrataRen
                         new NordeVan.Publisher.Publisher(CustomData).OpenWordMailMergeTemplateForm();
                         break;
                 }
-                Globals.ThisAddIn.Ribbon.ChekButtonsState(this);
+                Globals.ThisAddIn.Ribbon.CheckButtonsState(this);
                 AddinPanel.SetDocumentInfo();
             }
             catch (Exception ex)
@@ -308,11 +308,11 @@ namespace DrataRen
             else if (fieldItem.Field.type == "application/x-image" || fieldItem.Field.type == "image")
                 type = WdContentControlType.wdContentControlPicture;
             object missing = System.Type.Missing;
-            Microsoft.Office.Interop.Word.ContentControl contentControle = range.ContentControls.Add(type, ref missing);
-            contentControle.SetPlaceholderText(null, null, fieldItem.Field.title);
-            contentControle.Tag = (fieldItem.ArrayFieldItem == null ? "" : fieldItem.ArrayFieldItem.Code + ".") + fieldItem.Field.code;
-            contentControle.Title = contentControle.Tag;
-            return contentControle;
+            Microsoft.Office.Interop.Word.ContentControl contentControl = range.ContentControls.Add(type, ref missing);
+            contentControl.SetPlaceholderText(null, null, fieldItem.Field.title);
+            contentControl.Tag = (fieldItem.ArrayFieldItem == null ? "" : fieldItem.ArrayFieldItem.Code + ".") + fieldItem.Field.code;
+            contentControl.Title = contentControl.Tag;
+            return contentControl;
         }
 
         private WordRecordData designModeSavedData;
@@ -456,8 +456,8 @@ namespace DrataRen
             // for them.
             if (CustomData.IsMailMergeMode)
             {
-                MailMergeDrawer mailDrwer = new MailMergeDrawer(this);
-                mailDrwer.Render();
+                MailMergeDrawer mailDrawer = new MailMergeDrawer(this);
+                mailDrawer.Render();
             }
             else
                 renderDataRecords();

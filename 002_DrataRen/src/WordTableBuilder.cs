@@ -54,7 +54,7 @@ namespace DrataRen
             {
                 if (tableRow.Range.ContentControls.Count > 0)
                 {
-                    List<string> contentControls = new List<string>();
+                    List<string> controlTags = new List<string>();
                     foreach (ContentControl contentControl in tableRow.Range.ContentControls)
                     {
                         if (!string.IsNullOrEmpty(contentControl.Tag))
@@ -73,17 +73,17 @@ namespace DrataRen
                                         firstRowHandled = rowsStart.HasValue;
                                     }
                                 }
-                                contentControls.Add(contentControl.Tag);
+                                controlTags.Add(contentControl.Tag);
                             }
                         }
                     }
-                    if (contentControls.Count > 0)
+                    if (controlTags.Count > 0)
                     {
                         // Sorting makes the key independent of control order, so rows with the
                         // same set of tags count as duplicates and are deleted.
-                        contentControls.Sort();
+                        controlTags.Sort();
                         string key = "";
-                        foreach (var con in contentControls)
+                        foreach (var con in controlTags)
                         {
                             key += con + ";";
                         }
@@ -146,7 +146,7 @@ namespace DrataRen
                     Row lastRow = table.Rows[rowStart + newRowCount];
                     Range rng = firstRow.Range;
                     firstRow.Select();
-                    int currentPage = 0;
+                    int cellCount = 0;
                     // we need to copy down the rows that need to be replicated 
                     foreach (WordRecordData record in records)
                     {
@@ -175,16 +175,16 @@ namespace DrataRen
                                         }
                                     }
                                 }
-                                currentPage++;
+                                cellCount++;
                             }
                         }
                         // Counts filled cells; every 200 or so the COM wrappers created while
                         // filling are collected to keep memory down on large tables.
-                        if (currentPage > 200)
+                        if (cellCount > 200)
                         {
                             System.GC.Collect(); // forcing a garbage collect is not recommended!
                             System.GC.WaitForPendingFinalizers();
-                            currentPage = 0;
+                            cellCount = 0;
                         }
                     }
                 }
