@@ -139,11 +139,11 @@ namespace EldeDex
             // An empty title falls back to a fixed default name.
             if (string.IsNullOrEmpty(title)) title = "Sage.X3.DS.Sheet";                 // Blank name.
 
-            if(title.Length > 29)                                                       // Make it no longer than 29 chars.
+            if(title.Length > SdataDataSource.TITLE_MAX_LENGTH)                          // Make it no longer than 29 chars.
             {
                 // Truncated to 29 characters to leave room for a uniqueness suffix within Excel's
                 // 31-character sheet name limit, as long as the suffix stays below 10.
-                title = title.Substring(0, 29);                             
+                title = title.Substring(0, SdataDataSource.TITLE_MAX_LENGTH);                             
             }
             title = OfficeCodeChecker.EncodeRangePrefix(title);                         // Encode unrecognized chars.
 
