@@ -4,6 +4,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
+using NordeVan;
 using NordeVan.Tools;
 using NordeVan.Sdata;
 using NordeVan.Sdata.SortFilter;
@@ -336,7 +337,7 @@ namespace EldeDex
                     {
                         // Report template modes with no fields yet ask only for metadata; other
                         // modes fall back to auto.
-                        if (Datasource.CreateMode == "rpt_build_tpl" || Datasource.CreateMode == "rpt_is_tpl")
+                        if (Datasource.CreateMode == OfficeCustomData.MODE_CREATE_TEMPLATE || Datasource.CreateMode == OfficeCustomData.MODE_EDIT_TEMPLATE)
                         {
                             mode = FetchMode.proto;
                         }

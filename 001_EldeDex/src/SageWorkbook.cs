@@ -330,7 +330,7 @@ namespace EldeDex
             // the same node text is also tried as stored content for the classic path.
             if (string.IsNullOrEmpty(CustomData.createMode))
             {
-                CustomData.createMode = "plain_doc";
+                CustomData.createMode = NordeVan.OfficeCustomData.MODE_PLAIN_DOC;
                 if (CustomDataXMLNode != null)
                 {
                     CvgContent = ExcelCvgContent.Load(CustomDataXMLNode.Text);
@@ -339,7 +339,7 @@ namespace EldeDex
 
             switch (CustomData.createMode)
             {
-                case "rpt_build_tpl":
+                case NordeVan.OfficeCustomData.MODE_CREATE_TEMPLATE:
                     // For a template being built, the datasources and server url come from the
                     // custom data and overwrite the reserved sheet values.
                     ReservedSheet.datasources = CustomData.datasources;
@@ -347,7 +347,7 @@ namespace EldeDex
                     CustomData.writeDictionaryToDocument();
                     break;
 
-                case "rpt_is_tpl":
+                case NordeVan.OfficeCustomData.MODE_EDIT_TEMPLATE:
                     if (string.IsNullOrEmpty(CustomData.documentTitle))
                     {
                         // Falls back to the original file name so a template instance always has a

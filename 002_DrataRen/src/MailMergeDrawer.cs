@@ -1,5 +1,6 @@
 using System.IO;
 using Microsoft.Office.Interop.Word;
+using NordeVan;
 
 namespace DrataRen
 {
@@ -24,7 +25,7 @@ namespace DrataRen
 
             // Mode "2" means the merge goes into a new document chosen by the user; once it is
             // chosen, the current document is kept aside and closed later.
-            if (Page.CustomData.createMode == "2")
+            if (Page.CustomData.createMode == OfficeCustomData.MODE_MAIL_MERGE_NEW_DOC_BY_WORD_TEMPLATE)
             {
                 var docName = Page.Doc.Name;
                 Page.ShowProgressForm(false);
@@ -42,7 +43,7 @@ namespace DrataRen
                     // and rebuilt on the new one after Remove below.
                     Page.CustomDataXMLNode = null;
                 }
-                Page.CustomData.createMode = "3";
+                Page.CustomData.createMode = OfficeCustomData.MODE_MAIL_MERGE_USE_TEMPLATE;
                 Page.CustomData.writeDictionaryToDocument();
                 Page.ShowProgressForm(true);
             }
@@ -55,8 +56,8 @@ namespace DrataRen
             // inserted only for modes "1" and "2".
             switch (Page.CustomData.createMode)
             {
-                case "1":
-                case "2":
+                case OfficeCustomData.MODE_MAIL_MERGE_NEW_EMPTY_DOC:
+                case OfficeCustomData.MODE_MAIL_MERGE_NEW_DOC_BY_WORD_TEMPLATE:
                     createMailMergeFields();
                     break;
             }

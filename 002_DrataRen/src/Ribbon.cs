@@ -70,21 +70,21 @@ namespace DrataRen
             // visibility earlier calls left.
             switch (page.CustomData.createMode)
             {
-            case "rpt_build_tpl": case "rpt_is_tpl":
+            case OfficeCustomData.MODE_CREATE_TEMPLATE: case OfficeCustomData.MODE_EDIT_TEMPLATE:
                 refreshButton.Visible = false;
                  previewButton.Visible = true;
                 designFormButton.Visible = true;
                 publishMailMergeButton.Visible = false;
                 break;
-            case "rpt_fill_tpl":  case "plain_doc":
+            case OfficeCustomData.MODE_CHOOSE_TEMPLATE:  case OfficeCustomData.MODE_PLAIN_DOC:
                 refreshButton.Visible = true;
                 previewButton.Visible = false;
                 designFormButton.Visible = true;
                 publishMailMergeButton.Visible = false;
                 break;
-            case "1":
-            case "2":
-            case "3":
+            case OfficeCustomData.MODE_MAIL_MERGE_NEW_EMPTY_DOC:
+            case OfficeCustomData.MODE_MAIL_MERGE_NEW_DOC_BY_WORD_TEMPLATE:
+            case OfficeCustomData.MODE_MAIL_MERGE_USE_TEMPLATE:
                 dataGroup.Visible = false;
                 publishAsDocButton.Visible = false;
                 publishAsTemplateButton.Visible = false;

@@ -1,5 +1,6 @@
 using Microsoft.Office.Interop.Word;
 using Newtonsoft.Json;
+using NordeVan;
 using NordeVan.Administration;
 using NordeVan.Connection;
 using NordeVan.Connection.Server;
@@ -222,10 +223,10 @@ namespace DrataRen
             {
                 switch (_page.CustomData.createMode)
                 {
-                    case "rpt_build_tpl":
+                    case OfficeCustomData.MODE_CREATE_TEMPLATE:
                         modeLabel.Text = WelroDorStrings.Get("modeCreateTemplate");
                         break;
-                    case "rpt_is_tpl":
+                    case OfficeCustomData.MODE_EDIT_TEMPLATE:
                         modeLabel.Text = WelroDorStrings.Get("modeEditTemplate");
 
                         // on retire l'extension
@@ -297,7 +298,7 @@ namespace DrataRen
                 string documentUrl = _page.CustomData.documentUrl;
                 // A page that is not itself a template looks its template up by file name, e.g.
                 // "Invoice.docx" gives msoWordTemplateDocuments(fileName eq 'Invoice.docx').
-                if (_page.CustomData.createMode != "rpt_is_tpl")
+                if (_page.CustomData.createMode != OfficeCustomData.MODE_EDIT_TEMPLATE)
                 {
                     // document en cours de création ou associé à un gabarit qui n'existe pas encore
                     string fileName = _page.CustomData.originalFileName;

@@ -59,7 +59,7 @@ namespace DrataRen
                 // not mail merge.
                 if(String.IsNullOrEmpty(this.createMode))
                 {
-                    this.createMode = "plain_doc";
+                    this.createMode = OfficeCustomData.MODE_PLAIN_DOC;
                 }
                 if (String.IsNullOrEmpty(this.documentTitle))
                 {
@@ -67,8 +67,8 @@ namespace DrataRen
                     // an empty title; the other modes keep the empty title.
                     switch (this.createMode)
                     {
-                        case "rpt_is_tpl":
-                        case "3":
+                        case OfficeCustomData.MODE_EDIT_TEMPLATE:
+                        case OfficeCustomData.MODE_MAIL_MERGE_USE_TEMPLATE:
                             this.documentTitle = this.originalFileName;
                             break;
                         default:
@@ -96,9 +96,9 @@ namespace DrataRen
             {
                 switch (this.createMode)
                 {
-                    case "1":
-                    case "2":
-                    case "3":
+                    case OfficeCustomData.MODE_MAIL_MERGE_NEW_EMPTY_DOC:
+                    case OfficeCustomData.MODE_MAIL_MERGE_NEW_DOC_BY_WORD_TEMPLATE:
+                    case OfficeCustomData.MODE_MAIL_MERGE_USE_TEMPLATE:
                         return true;
                     default:
                         return false;

@@ -1,6 +1,7 @@
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Tools;
+using NordeVan;
 using NordeVan.Administration;
 using NordeVan.Connection;
 using NordeVan.Publisher;
@@ -362,7 +363,7 @@ namespace DrataRen
                 string createMode = CustomData.createMode;
                 // These create modes rebuild the template, so the document goes into design mode.
                 // Because Data is still empty here, nothing is saved aside.
-                if (createMode == "rpt_build_tpl" || createMode == "rpt_is_tpl")
+                if (createMode == OfficeCustomData.MODE_CREATE_TEMPLATE || createMode == OfficeCustomData.MODE_EDIT_TEMPLATE)
                 {
                     mode = FetchMode.proto;
                     FormDesignEnabled = true;
