@@ -458,7 +458,7 @@ namespace EldeDex
                                 ds.IsClassicDatasource = true;
                             }
 
-                            sheetNames.Add(sheet.Name); ;
+                            sheetNames.Add(sheet.Name);
                             break;
                         }
                     }
