@@ -29,7 +29,7 @@ namespace EldeDex
                         break;
                     }
                 }
-            } catch (Exception) {;}
+            } catch (Exception) {}
 
             // The map is reset before the early return so accessors never see a null map after a
             // failed load.
