@@ -149,12 +149,12 @@ namespace EldeDex
 
             // Table name doesn't not allow duplicate, even if the sheets are not related.
             int count = 1;
-            String newTitle = title;
+            String baseTitle = title;
             // The check is a prefix match, so a title is rejected when any other sheet's name
             // merely starts with it, in any letter case, as Excel compares sheet names.
             while (!this.isTitleUnique(title))
             {
-                title = newTitle + "_" + count++;
+                title = baseTitle + "_" + count++;
             }
             return title;
         }
