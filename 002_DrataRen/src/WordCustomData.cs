@@ -180,7 +180,7 @@ namespace DrataRen
             key = key + collectionName;
             if (Dictionary.ContainsKey(key))
             {
-                String strVal = ((String)Dictionary[key]);
+                String strVal = (String)Dictionary[key];
                 if (strVal != null)
                 {
                     int intVal;

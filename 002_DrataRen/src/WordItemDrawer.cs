@@ -328,7 +328,7 @@ namespace DrataRen
                     if (clob.ToLower().StartsWith(@"{\rtf"))
                     {
                         var content = clob.Split(new string[] { @"{\rtf1" }, StringSplitOptions.RemoveEmptyEntries);
-                        string tmp = @"{\rtf1" + content[(content.Length - 1)];
+                        string tmp = @"{\rtf1" + content[content.Length - 1];
                         for (var i = 0; i < content.Length; i++)
                         {
                             tmp = tmp.Substring(0, tmp.LastIndexOf("}"));
@@ -358,14 +358,14 @@ namespace DrataRen
 
         }
 
-        private void renderBarcode(Object dataValue, Document doc, Range aRange, string ti)
+        private void renderBarcode(Object dataValue, Document doc, Range aRange, string tagName)
         {
             String value = parseValue(Field, dataValue, null);
             value = formatValue(value);
 
             try
             {
-                aRange.Text = aRange.Text.Replace("<" + ti + ">", value);
+                aRange.Text = aRange.Text.Replace("<" + tagName + ">", value);
             }
             catch (Exception)
             {
