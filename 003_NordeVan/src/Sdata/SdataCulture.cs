@@ -12,15 +12,15 @@ namespace NordeVan.Sdata
     {
         public static SdataCulture instance;
         public const string SERVER_DATE_FORMAT = "yyyy-MM-dd";
-        public const string SERVER_LOCAL_CODE = "en-US";
+        public const string SERVER_LOCALE_CODE = "en-US";
 
         private CultureInfo serverCulture;
         private CultureInfo formatLocalCulture;
 
         public SdataCulture()
         {
-            serverCulture = CultureInfo.CreateSpecificCulture(SERVER_LOCAL_CODE);
-            formatLocalCulture = CultureInfo.CreateSpecificCulture(SERVER_LOCAL_CODE);
+            serverCulture = CultureInfo.CreateSpecificCulture(SERVER_LOCALE_CODE);
+            formatLocalCulture = CultureInfo.CreateSpecificCulture(SERVER_LOCALE_CODE);
             // Only UI culture depends on installed Office language
             Thread.CurrentThread.CurrentUICulture = CultureInfo.InstalledUICulture;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InstalledUICulture;
@@ -37,22 +37,22 @@ namespace NordeVan.Sdata
         /// <summary>
         /// Used by server localized message
         /// </summary>
-        public void SetThreadCulture(string localCode)
+        public void SetThreadCulture(string localeCode)
         {
             try
             {
-                SetFormatLocalCulture(localCode);
-                Thread.CurrentThread.CurrentUICulture = CultureInfo.CreateSpecificCulture(localCode);
+                SetFormatLocalCulture(localeCode);
+                Thread.CurrentThread.CurrentUICulture = CultureInfo.CreateSpecificCulture(localeCode);
                 // Sets the default for new threads; the current thread's CurrentCulture is left
                 // unchanged.
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CreateSpecificCulture(localCode);
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CreateSpecificCulture(localeCode);
             }
             catch { }
         }
 
-        public CultureInfo SetFormatLocalCulture(string localCode)
+        public CultureInfo SetFormatLocalCulture(string localeCode)
         {
-            formatLocalCulture = CultureInfo.CreateSpecificCulture(localCode);
+            formatLocalCulture = CultureInfo.CreateSpecificCulture(localeCode);
             return formatLocalCulture;
         }
 
