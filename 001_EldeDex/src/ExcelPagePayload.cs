@@ -7,7 +7,7 @@ namespace EldeDex
     /// Binds the generic page payload to the Excel datasource and result types so the fetch call
     /// can deserialize both sides.
     /// </summary>
-    public class ExcelPagePayload : SdataPagePayLoad<ExcelPageDatasource, ExcelPageDataResult>
+    public class ExcelPagePayload : SdataPagePayload<ExcelPageDatasource, ExcelPageDataResult>
     {
 
     }

@@ -34,6 +34,6 @@ namespace DrataRen
         }
     }
 
-    public class WordPagePayload : SdataPagePayLoad<SdataDataSource, WordRecordData> { }
+    public class WordPagePayload : SdataPagePayload<SdataDataSource, WordRecordData> { }
 
 }

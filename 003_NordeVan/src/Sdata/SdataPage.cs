@@ -514,7 +514,7 @@ namespace NordeVan.Sdata {
         public SdataPageLayoutItem ArrayFieldItem { get; set; }
     }
 
-    public class SdataPagePayLoad<T, R> where T : SdataDataSource
+    public class SdataPagePayload<T, R> where T : SdataDataSource
     {
         public T datasource { get; set; }
         public SdataPageLayout layout { get; set; }
